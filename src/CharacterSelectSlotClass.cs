@@ -1,6 +1,6 @@
 using UnityEngine;
 using MyInput;
-using Gameplay.GameData;
+using static Gameplay.GameData;
 using Gameplay;
 
 /// <summary>

@@ -1,5 +1,5 @@
 using Gameplay;
-using Gameplay.GameData;
+using static Gameplay.GameData;
 using MyInput;
 using System;
 using System.Collections.Generic;
@@ -66,7 +66,7 @@ public class CharacterSelectionSetupClass : BaseSetupMenuClass
         {
             // Occupied slots show their chosen team. In a team game, empty slots i = 0..4 get team
             // (i + 1) / 3, which is 0, 0, 1, 1, 1.
-            slots[i].updateBackgroundMaterial((Team)(slots[i].occupied ? (int)slots[i].data.team : ((origin.getIsTeamGame() ? (i + 1) / 3 : (int)Team.NONE)) ));
+            slots[i].updateBackgroundMaterial((Team)(slots[i].occupied ? (int)slots[i].data.team : ((origin.getIsTeamGame() ? (i + 1) / 3 : (int)Team.NO_TEAM)) ));
         }
 
         setEnabled(true);

@@ -1,5 +1,6 @@
 using Gameplay.Gamemodes;
 using MyInput;
+using Button = MyInput.Button;
 using MyUI;
 using System;
 using UnityEngine;

@@ -21,9 +21,9 @@ public class GoalIslandClass : BaseIslandClass
         get { return _teamTag; }
     }
 
-    public override LevelBuilderClass.IslandType type
+    public override IslandType type
     {
-        get { return LevelBuilderClass.IslandType.GOAL_ISLAND; }
+        get { return IslandType.GOAL_ISLAND; }
     }
     #region goalds specific methods
 
@@ -76,6 +76,20 @@ public class GoalIslandClass : BaseIslandClass
     protected override void OnRefreshBlocks()
     {
         base.OnRefreshBlocks();
+    }
+
+    // Mend: team and direction are written to a level file and read back ("TEAM x y"); they were
+    // lost, so a goal read from its file had neither.
+    public override string parseIsland()
+    {
+        return base.parseIsland() + " " + _teamTag + " " + _direction.x + " " + _direction.y;
+    }
+
+    public override void setData(string str_)
+    {
+        string[] data = str_.Split(' ');
+        _teamTag = (Gameplay.Team)Enum.Parse(typeof(Gameplay.Team), data[0]);
+        _direction = new Vector2(float.Parse(data[1]), float.Parse(data[2]));
     }
 
     public void flip()

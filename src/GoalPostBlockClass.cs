@@ -76,4 +76,16 @@ public class GoalPostBlockClass : BaseBlockClass {
   public void setSiren(bool active_) {
     _siren.gameObject.SetActive(active_);
   }
+
+  // Mend: a post read back from a level file gets its siren as written, and its goal's direction
+  // and team material, which the goal island's line read before the post existed.
+  public override void set(string[] args) {
+    setSiren(bool.Parse(args[0]));
+    setDirection(parent.Direction);
+    setMaterial(parent.parentLevel.EnvironmentData.getGoalPostMaterial(parent.teamTag));
+  }
+
+  public override string ToString() {
+    return base.ToString() + " " + getSiren();
+  }
 }

@@ -91,6 +91,18 @@ public class GoalWallBlockClass : BaseBlockClass {
     gameObject.SetActive(enabled_);
   }
 
+  // Mend: a wall read back from a level file keeps its enabled state (else the goal's open side
+  // comes back walled up), and gets its goal's direction and team material.
+  public override void set(string[] args) {
+    setEnabled(bool.Parse(args[0]));
+    setDirection(parent.Direction);
+    setMaterial(parent.parentLevel.EnvironmentData.getGoalPostMaterial(parent.teamTag));
+  }
+
+  public override string ToString() {
+    return base.ToString() + " " + getEnabled();
+  }
+
   private void OnTriggerEnter(Collider col_) {
     print(col_.name + " entered a trigger on a goalwallblock");
   }

@@ -1264,7 +1264,9 @@ public class LevelClass : MonoBehaviour
 		// After any rebuild, the island list is read again from the hierarchy, so it matches the
 		// children that really exist.
 		Islands.Clear();
-		Islands = GetComponentsInChildren<BaseIslandClass>().ToList();
+		// Mend: inactive islands count too, since a level read from a file is stored inactive and
+		// had none (so it was offered for Deathmatch only).
+		Islands = GetComponentsInChildren<BaseIslandClass>(true).ToList();
 		foreach (BaseIslandClass islandit in Islands) {
 			islandit.set(this);
 		}

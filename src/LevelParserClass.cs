@@ -75,6 +75,10 @@ public class LevelParserClass
             case IslandType.MOVING_ISLAND:
                 island = level_.createNewIsland<MovingIslandClass>();
 				break;
+            // Mend: goals are read back as goal islands (with their team and direction, setData).
+            case IslandType.GOAL_ISLAND:
+                island = level_.createNewIsland<GoalIslandClass>();
+                break;
             default:
                 island = level_.createNewIsland<BaseIslandClass>();
                 break;
@@ -117,9 +121,9 @@ public class LevelParserClass
             int materialStartIndex = str_.IndexOf(';', endIndex);
 
 			Material blockMaterial = null;
-			// Starts at the ')' itself and drops the character just before ';', so with an empty
-			// name the result has length zero and no material is looked up.
-			string materialNameStr = str_.Substring(endIndex, materialStartIndex - endIndex - 1);
+			// The name lies between ')' and ';'; an empty name has length zero and no material is
+			// looked up. (Mend: it was taken from the ')' on and one short, so never found.)
+			string materialNameStr = str_.Substring(endIndex + 1, materialStartIndex - endIndex - 1);
 
             if (materialNameStr.Length > 0)
             {
@@ -235,6 +239,11 @@ public class LevelParserClass
                 return BlockType.SPAWN_POINT;
 			case "SPRINGY_BLOCK":
 				return BlockType.SPRINGY_BLOCK;
+			// Mend: goal blocks are written, so they are read back too.
+			case "GOAL_POST":
+				return BlockType.GOAL_POST;
+			case "GOAL_WALL":
+				return BlockType.GOAL_WALL;
 			default:
                 return BlockType.BASE_BLOCK;
         }
@@ -248,6 +257,9 @@ public class LevelParserClass
                 return IslandType.MOVING_ISLAND;
             case "SPRINGY_ISLAND":
                 return IslandType.SPRINGY_ISLAND;
+            // Mend: a goal island was read back as a base island.
+            case "GOAL_ISLAND":
+                return IslandType.GOAL_ISLAND;
             default:
                 return IslandType.BASE_ISLAND;
         }

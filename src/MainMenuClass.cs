@@ -7,9 +7,11 @@ using System;
 using MyUI;
 
 using Gameplay;
-using Gameplay.GameData;
+using static Gameplay.GameData;
 
 using MyInput;
+using Action = MyInput.Action;
+using Button = MyInput.Button;
 
 using UnityEngine.SceneManagement;
 

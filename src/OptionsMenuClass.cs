@@ -2,6 +2,7 @@ using UnityEngine;
 using MyUI;
 using UnityEngine.Events;
 using MyInput;
+using Button = MyInput.Button;
 using UnityEngine.UI;
 
 /// <summary>

@@ -6,7 +6,6 @@ using EasyDebugConsole;
 using MyUI;
 using Gameplay;
 using Gameplay.Gamemodes.Nootball;
-using Gameplay.Abilities;
 
 
 

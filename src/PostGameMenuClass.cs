@@ -124,7 +124,7 @@ public class PostGameMenuClass : MonoBehaviour
 
             int placement = 1;
 
-            if(_level.gameData.winCondition == WinCondition.POINTS)
+            if(_level.gameData.winCondition == WinCondition.SCORE)
             {
                 for(int i = 0; i < placements.Length; i++)
                 {

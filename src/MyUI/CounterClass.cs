@@ -54,7 +54,7 @@ namespace MyUI
 
         protected override void OnAwake()
         {
-            _texts = _textParent.getComponentsInChildrenXLayersDown<BaseButtonClass>();
+            _texts = _textParent.getComponentsInChildrenXLayersDown<BaseButtonClass>(1);
             foreach(BaseButtonClass bc in _texts)
             {
                 bc.set(bc);

@@ -268,7 +268,7 @@ namespace Gameplay.Gamemodes.Nootball
             {
                 PlayerClass player = cmd_.GetComponent<PlayerClass>();
                 ShootAbility shootAbility = player.getAbility<ShootAbility>(BaseAbilityClass.AbilityType.SHOOT);
-                if (shootAbility.swallowedState == ShootAbility.SwallowedState.NOTHING_SWALLOWED)
+                if (shootAbility.swallowedState == ShootAbility.SwallowedState.SWALLOWED_BALL)
                 {
                     bool burp = false;
                     if (tag != "EnvironmentAirburst")

@@ -1,0 +1,214 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+using MyUI;
+
+namespace Player
+{
+    /// <summary>
+    /// `show`: what the screen would show, one fact a line:
+    ///   scene NAME
+    ///   text OBJECT: "TEXT"        visible UI texts (active, enabled, not transparent), named by their widget
+    ///   selected OBJECT            highlighted MyUI entries (the outermost of nested ones)
+    ///   value OBJECT: VALUE        swipe menus, sliders and counters on screen
+    ///   open OBJECT                an entered overlay (the settings)
+    ///   dialog OBJECT: "QUERY"     a dialog on screen
+    ///   music PATH                 music playing
+    ///   volume master M sound S music U
+    ///   in a match: player N at (x, y, z) lives L points P energy E; timer M:SS; team T score S
+    /// The closed settings overlay, and the main menu buttons while it is open, are animated off
+    /// screen in the game; they are left out here.
+    /// </summary>
+    public static class View
+    {
+        public static string Show()
+        {
+            StringBuilder sb = new StringBuilder();
+            sb.Append("scene ").Append(EngineHost.ActiveSceneName).Append('\n');
+            List<GameObject> objects = EngineHost.SceneObjects().Where(o => o != null && o.activeInHierarchy).ToList();
+            HashSet<Transform> hidden = offScreen(objects);
+            Func<Component, bool> onScreen = c => !isUnder(c.transform, hidden);
+
+            HashSet<Text> shadows = new HashSet<Text>(components<TextClass>(objects).Select(t => Fields.Get<Text>(t, "markedText")));
+            foreach (Text text in components<Text>(objects).Where(onScreen))
+            {
+                if (text.enabled && text.color.a > 0 && text.text.Length > 0 && !shadows.Contains(text))
+                {
+                    sb.Append("text ").Append(widgetName(text)).Append(": \"").Append(text.text).Append("\"\n");
+                }
+            }
+            foreach (BaseUIElementClass e in components<BaseUIElementClass>(objects).Where(onScreen))
+            {
+                if (e.isSelected && !ancestors<BaseUIElementClass>(e.transform.parent).Any(p => p.isSelected))
+                {
+                    sb.Append("selected ").Append(e.name).Append('\n');
+                }
+            }
+            foreach (BaseUIElementClass e in components<BaseUIElementClass>(objects).Where(onScreen))
+            {
+                string value = valueOf(e);
+                if (value != null)
+                {
+                    sb.Append("value ").Append(e.name).Append(": ").Append(value).Append('\n');
+                }
+            }
+            foreach (OptionsMenuClass options in components<OptionsMenuClass>(objects).Where(o => o.enabled))
+            {
+                sb.Append("open ").Append(options.name).Append('\n');
+            }
+            foreach (DialogClass dialog in components<DialogClass>(objects).Where(d => d.isDisplaying))
+            {
+                sb.Append("dialog ").Append(dialog.name).Append(": \"").Append(Fields.Get<TextClass>(dialog, "_queryText").textValue).Append("\"\n");
+            }
+            Match.Show(sb);
+            foreach (string music in AudioManager.instance.playingMusic)
+            {
+                sb.Append("music ").Append(music).Append('\n');
+            }
+            sb.Append("volume master ").Append(f(AudioManager.instance.masterVolume))
+              .Append(" sound ").Append(f(AudioManager.instance.soundVolume))
+              .Append(" music ").Append(f(AudioManager.instance.musicVolume)).Append('\n');
+            return sb.ToString();
+        }
+
+        public static bool IsMusic(string path)
+        {
+            return AudioManager.instance.playingMusic.Contains(path) || path.StartsWith("event:/Music");
+        }
+
+        internal static string f(float v)
+        {
+            return v.ToString("0.00", CultureInfo.InvariantCulture);
+        }
+
+        static IEnumerable<T> components<T>(List<GameObject> objects) where T : Component
+        {
+            return objects.SelectMany(o => o.GetComponents<T>());
+        }
+
+        /// <summary>The T on t and its parents, nearest first.</summary>
+        static IEnumerable<T> ancestors<T>(Transform t) where T : Component
+        {
+            for (; t != null; t = t.parent)
+            {
+                T c = t.GetComponent<T>();
+                if (c != null) yield return c;
+            }
+        }
+
+        static bool isUnder(Transform t, HashSet<Transform> roots)
+        {
+            for (; t != null; t = t.parent)
+            {
+                if (roots.Contains(t)) return true;
+            }
+            return false;
+        }
+
+        /// <summary>The closed settings overlay; the main menu buttons while it is open.</summary>
+        static HashSet<Transform> offScreen(List<GameObject> objects)
+        {
+            HashSet<Transform> hidden = new HashSet<Transform>();
+            bool optionsOpen = false;
+            foreach (OptionsMenuClass options in components<OptionsMenuClass>(objects))
+            {
+                if (options.enabled) optionsOpen = true;
+                else hidden.Add(options.transform);
+            }
+            if (optionsOpen)
+            {
+                foreach (MainMenuClass menu in components<MainMenuClass>(objects))
+                {
+                    hidden.Add(Fields.Get<RectTransform>(menu, "buttonHolder"));
+                }
+            }
+            return hidden;
+        }
+
+        /// <summary>The outermost UI element holding the text, else its TextClass, else the text itself.</summary>
+        static string widgetName(Text text)
+        {
+            BaseUIElementClass widget = ancestors<BaseUIElementClass>(text.transform).LastOrDefault();
+            if (widget != null) return widget.name;
+            TextClass label = ancestors<TextClass>(text.transform).FirstOrDefault();
+            return label != null ? label.name : text.name;
+        }
+
+        static string valueOf(BaseUIElementClass e)
+        {
+            if (e is SliderClass)
+            {
+                return f(((SliderClass)e).currentValue);
+            }
+            if (e is CounterClass)
+            {
+                return "" + ((CounterClass)e).getValue();
+            }
+            SwipeMenuClass swipe = e as SwipeMenuClass;
+            if (swipe != null)
+            {
+                BaseUIElementClass[] values = Fields.Get<BaseUIElementClass[]>(swipe, "_dataValues");
+                if (swipe.currentlySelected < 0 || values == null || swipe.currentlySelected >= values.Length) return "-";
+                TextButtonClass button = values[swipe.currentlySelected] as TextButtonClass;
+                return button != null ? "\"" + button.TextValue + "\"" : values[swipe.currentlySelected].name;
+            }
+            return null;
+        }
+    }
+}
+
+namespace Player
+{
+    /// <summary>
+    /// The match part of `show`, read by member name so that it holds whatever shape the match
+    /// classes take: each player's place, lives, points and energy, the timer and the team scores.
+    /// </summary>
+    static class Match
+    {
+        public static void Show(StringBuilder sb)
+        {
+            Type levelType = Type.GetType("LevelClass, Game");
+            object level = levelType == null ? null : levelType.GetProperty("Instance").GetValue(null);
+            if (level == null || (level as UnityEngine.Object) == null)
+            {
+                return;
+            }
+            IEnumerable<Component> players = ((System.Collections.IEnumerable)Fields.Member(level, "players") ?? new object[0])
+                .OfType<Component>().Where(p => p != null);
+            foreach (Component player in players)
+            {
+                object data = Fields.Member(player, "playerData");
+                object statistics = Fields.Member(player, "statistics");
+                Vector3 at = player.transform.position;
+                sb.Append("player ").Append(Fields.Member(data, "playerIndex"))
+                  .Append(" at (").Append(View.f(at.x)).Append(", ").Append(View.f(at.y)).Append(", ").Append(View.f(at.z)).Append(')')
+                  .Append(" lives ").Append(Fields.Call(Fields.Member(player, "playerGUI"), "livesLeft"))
+                  .Append(" points ").Append(Fields.Member(statistics, "Points"))
+                  .Append(" energy ").Append(number(Fields.Member(player, "currentEnergy")))
+                  .Append(player.gameObject.activeInHierarchy ? "" : " (dead)").Append('\n');
+            }
+            object timer = Fields.Member(level, "_timer");
+            if (timer as UnityEngine.Object != null)
+            {
+                int seconds = Mathf.CeilToInt((float)Fields.Member(timer, "_value"));
+                sb.Append("timer ").Append(seconds / 60).Append(':').Append((seconds % 60).ToString("00"))
+                  .Append((bool)Fields.Member(timer, "tickingUp") ? " (up)" : "").Append('\n');
+            }
+            object gameData = Fields.Member(level, "gameData");
+            if (gameData != null && (bool)Fields.Member(gameData, "teamsEnabled"))
+            {
+                sb.Append("team RED_TEAM score ").Append(number(Fields.Call(Fields.Member(level, "_redTeamScoreCounter"), "getValue"))).Append('\n');
+                sb.Append("team BLUE_TEAM score ").Append(number(Fields.Call(Fields.Member(level, "_blueTeamScoreCounter"), "getValue"))).Append('\n');
+            }
+        }
+
+        static string number(object v)
+        {
+            return v is float ? View.f((float)v) : "" + v;
+        }
+    }
+}

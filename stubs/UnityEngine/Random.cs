@@ -1,0 +1,49 @@
+// Stand-in for Unity's engine: UnityEngine.Random (global pseudo-random numbers, seedable).
+using System;
+
+namespace UnityEngine
+{
+    public static class Random
+    {
+        private static System.Random _random = new System.Random();
+
+        public static void InitState(int seed) { _random = new System.Random(seed); }
+
+        // 0..1, both ends included, as Unity.
+        public static float value => (float)(_random.Next(0, 16777217) / 16777216.0);
+
+        // min..max inclusive.
+        public static float Range(float min, float max) => min + (max - min) * value;
+
+        // min..max-1 (max excluded); with max < min, max+1..min, as Unity.
+        public static int Range(int min, int max)
+        {
+            if (min < max) return _random.Next(min, max);
+            if (min > max) return min - _random.Next(0, min - max);
+            return min;
+        }
+
+        public static Vector2 insideUnitCircle
+        {
+            get
+            {
+                double angle = _random.NextDouble() * Math.PI * 2.0;
+                double radius = Math.Sqrt(_random.NextDouble());
+                return new Vector2((float)(Math.Cos(angle) * radius), (float)(Math.Sin(angle) * radius));
+            }
+        }
+
+        public static Vector3 onUnitSphere
+        {
+            get
+            {
+                double z = _random.NextDouble() * 2.0 - 1.0;
+                double angle = _random.NextDouble() * Math.PI * 2.0;
+                double r = Math.Sqrt(1.0 - z * z);
+                return new Vector3((float)(Math.Cos(angle) * r), (float)(Math.Sin(angle) * r), (float)z);
+            }
+        }
+
+        public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Pow(_random.NextDouble(), 1.0 / 3.0);
+    }
+}
