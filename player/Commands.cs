@@ -74,9 +74,12 @@ namespace Player
             {
                 case "key":
                     EngineHost.TapKey(key(words));
+                    // the key's IMGUI event too (its character comes with `type`), e.g. Return or Backspace in a text field
+                    EngineHost.QueueKeyEvent(key(words), '\0');
                     return frames(2);
                 case "keydown":
                     EngineHost.SetKey(key(words), true);
+                    EngineHost.QueueKeyEvent(key(words), '\0');
                     return frames(1);
                 case "keyup":
                     EngineHost.SetKey(key(words), false);

@@ -66,6 +66,7 @@ namespace Player
         /// What Unity's deserializer leaves in a new component: serialized arrays and lists empty,
         /// strings "", UnityEvents and [Serializable] plain objects created. Fields already set stay.
         /// </summary>
+#pragma warning disable SYSLIB0050 // IsNotSerialized, IsSerializable: Unity's rules, not a formatter's
         public static void FillDefaults(object target)
         {
             for (Type t = target.GetType(); t != null && t != typeof(UnityEngine.MonoBehaviour); t = t.BaseType)
@@ -90,6 +91,8 @@ namespace Player
                 }
             }
         }
+
+#pragma warning restore SYSLIB0050
 
         static bool IsUnityEvent(Type t)
         {

@@ -18,7 +18,7 @@ namespace Player
         {
             ("StartMenuScene", StartMenuScene.Build),
             ("GameSetupScene", emptyScene),     // not built yet
-            ("LevelEditorScene", emptyScene),   // not built yet
+            ("LevelEditorScene", LevelEditorScene.Build),
         };
 
         public static void Setup(int seed = 0)

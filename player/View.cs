@@ -6,6 +6,7 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 using MyUI;
+using Gameplay;
 
 namespace Player
 {
@@ -164,51 +165,42 @@ namespace Player
 namespace Player
 {
     /// <summary>
-    /// The match part of `show`, read by member name so that it holds whatever shape the match
-    /// classes take: each player's place, lives, points and energy, the timer and the team scores.
+    /// The match part of `show`: each player's place, lives, points and energy, the timer and, in
+    /// a team game, the team scores.
     /// </summary>
     static class Match
     {
         public static void Show(StringBuilder sb)
         {
-            Type levelType = Type.GetType("LevelClass, Game");
-            object level = levelType == null ? null : levelType.GetProperty("Instance").GetValue(null);
-            if (level == null || (level as UnityEngine.Object) == null)
+            LevelClass level = LevelClass.Instance;
+            if (level == null || level.gameData == null)
             {
                 return;
             }
-            IEnumerable<Component> players = ((System.Collections.IEnumerable)Fields.Member(level, "players") ?? new object[0])
-                .OfType<Component>().Where(p => p != null);
-            foreach (Component player in players)
+            foreach (PlayerClass player in level.activePlayers)
             {
-                object data = Fields.Member(player, "playerData");
-                object statistics = Fields.Member(player, "statistics");
                 Vector3 at = player.transform.position;
-                sb.Append("player ").Append(Fields.Member(data, "playerIndex"))
+                sb.Append("player ").Append(player.playerData.playerIndex)
                   .Append(" at (").Append(View.f(at.x)).Append(", ").Append(View.f(at.y)).Append(", ").Append(View.f(at.z)).Append(')')
-                  .Append(" lives ").Append(Fields.Call(Fields.Member(player, "playerGUI"), "livesLeft"))
-                  .Append(" points ").Append(Fields.Member(statistics, "Points"))
-                  .Append(" energy ").Append(number(Fields.Member(player, "currentEnergy")))
-                  .Append(player.gameObject.activeInHierarchy ? "" : " (dead)").Append('\n');
+                  .Append(" lives ").Append(player.playerGUI.livesLeft())
+                  .Append(" points ").Append(player.statistics.Points)
+                  .Append(" energy ").Append(View.f(player.currentEnergy))
+                  .Append(player.isAlive() ? "" : " (dead)").Append('\n');
             }
-            object timer = Fields.Member(level, "_timer");
-            if (timer as UnityEngine.Object != null)
+            TimerClass timer = Fields.Get<TimerClass>(level, "_timer");
+            if (timer != null)
             {
-                int seconds = Mathf.CeilToInt((float)Fields.Member(timer, "_value"));
+                int seconds = Mathf.CeilToInt(Fields.Get<float>(timer, "_value"));
                 sb.Append("timer ").Append(seconds / 60).Append(':').Append((seconds % 60).ToString("00"))
-                  .Append((bool)Fields.Member(timer, "tickingUp") ? " (up)" : "").Append('\n');
+                  .Append(timer.tickingUp ? " (counting up)" : "").Append('\n');
             }
-            object gameData = Fields.Member(level, "gameData");
-            if (gameData != null && (bool)Fields.Member(gameData, "teamsEnabled"))
+            if (level.gameData.teamsEnabled)
             {
-                sb.Append("team RED_TEAM score ").Append(number(Fields.Call(Fields.Member(level, "_redTeamScoreCounter"), "getValue"))).Append('\n');
-                sb.Append("team BLUE_TEAM score ").Append(number(Fields.Call(Fields.Member(level, "_blueTeamScoreCounter"), "getValue"))).Append('\n');
+                foreach (Team team in new[] { Team.RED_TEAM, Team.BLUE_TEAM })
+                {
+                    sb.Append("team ").Append(team).Append(" score ").Append(level.getTeamScore(team)).Append('\n');
+                }
             }
-        }
-
-        static string number(object v)
-        {
-            return v is float ? View.f((float)v) : "" + v;
         }
     }
 }

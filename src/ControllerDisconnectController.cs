@@ -31,6 +31,15 @@ public class ControllerDisconnectController : MonoBehaviour {
         _dialog.Enter(inputInstances);
     }
 
+    // The input instances outlive this object, so its listeners go with it.
+    void OnDestroy () {
+        if (inputInstances != null) {
+            foreach (InputClass input in inputInstances) {
+                input.OnControllerDisconnect.RemoveListener(OnControllerDisconnect);
+            }
+        }
+    }
+
     void OnPromptReturn (bool value_) {
         // unpause
         Time.timeScale = 1;

@@ -1010,7 +1010,7 @@ public class LevelClass : MonoBehaviour
 		//hide level itself
 		this.gameObject.SetActive(false);
 
-		_gui.GetComponentInChildren<GameoverControllerClass>().DisableGreyScale();
+		_gui.GetComponentInChildren<GameoverControllerClass>(true).DisableGreyScale();
 	}
 
 	public void rematch()

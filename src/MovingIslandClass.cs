@@ -215,7 +215,7 @@ public class MovingIslandClass : BaseIslandClass
 		renderDebug();
 
 		// Velocity-change force, so this cancels one step of gravity without regard to mass.
-		force += -Physics.gravity;
+		force += -Physics.gravity * Time.fixedDeltaTime;
 		// if I've reached the target
 		if (_body.position == wayPoints[_nextWayPointIndex].position)
 		{

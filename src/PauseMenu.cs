@@ -57,8 +57,6 @@ public class PauseMenuClass : MonoBehaviour
         Instance = this;
         isPaused = false;
 
-        base.gameObject.SetActive(false);
-
         // Outside Nootball the gamemode-specific button is hidden, the first button takes its
         // anchors, and the list is rebuilt so that indices skip the hidden one.
         if(LevelClass.Instance.gameData.gameModeType != Gameplay.Gamemodes.GamemodeType.NOOTBALL)
@@ -72,6 +70,7 @@ public class PauseMenuClass : MonoBehaviour
             // GetComponentsInChildren skips inactive objects by default.
             _menuButtons = buttonHolder.GetComponentsInChildren<BaseButtonClass>();
         }
+        base.gameObject.SetActive(false);
     }
 
     void Update()

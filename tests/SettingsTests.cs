@@ -1,5 +1,5 @@
 using System.IO;
-using System.Reflection;
+using Player;
 using Xunit;
 
 public class SettingsTests
@@ -8,7 +8,7 @@ public class SettingsTests
     // dropping it stands for a new start of the game.
     private static void dropSettingsInstance()
     {
-        typeof(Settings).GetField("INSTANCE", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        Fields.SetStatic(typeof(Settings), "INSTANCE", null);
     }
 
     [Fact]

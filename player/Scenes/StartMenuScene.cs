@@ -7,8 +7,9 @@ namespace Player.Scenes
 {
     /// <summary>
     /// "StartMenuScene": the main menu with its five buttons and the settings overlay.
-    ///   Main Camera (MainCamera)          root; quick start destroys it
+    ///   Main Camera (MainCamera)          a quick-started match takes it over
     ///     Background Camera               layer and culling mask "Background Objects"
+    ///   Menu Camera                       root of the menu; quick start destroys it
     ///     Canvas
     ///       MainMenu (MainMenuClass)
     ///         Logo, ButtonHolder (New Game, Quick Start, Level Editor, Settings, Exit),
@@ -22,17 +23,19 @@ namespace Player.Scenes
         public static void Build()
         {
             GameObject camera = new GameObject("Main Camera");
-            camera.SetActive(false);
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
             camera.transform.position = new Vector3(0, 0, -10);
-
             GameObject background = new GameObject("Background Camera");
             background.transform.SetParent(camera.transform, false);
             background.layer = LayerMask.NameToLayer("Background Objects");
             background.AddComponent<Camera>().cullingMask = LayerMask.GetMask("Background Objects");
 
-            Transform canvas = Ui.Node("Canvas", camera.transform).transform;
+            // the menu's own root, which quick start destroys (the main camera stays for the match)
+            GameObject menuCamera = new GameObject("Menu Camera");
+            menuCamera.SetActive(false);
+            menuCamera.AddComponent<Camera>().cullingMask = LayerMask.GetMask("UI");
+            Transform canvas = Ui.Node("Canvas", menuCamera.transform).transform;
             GameObject menu = Ui.Node("MainMenu", canvas);
             Image logo = Ui.Image(menu.transform, "Logo", 0, 400);
 
@@ -65,7 +68,7 @@ namespace Player.Scenes
             buttons[2].registerForButtonPress(main.LEVEL_EDITOR);
             buttons[3].registerForButtonPress(main.OPTIONS);
             buttons[4].registerForButtonPress(main.EXIT_GAME);
-            camera.SetActive(true);
+            menuCamera.SetActive(true);
 
             // found by name and destroyed when a match starts; there is no light to draw with
             new GameObject("Directional Light");

@@ -154,15 +154,14 @@ namespace UnityEngine
             {
                 List<Shape> own;
                 if (shapesOfBody.TryGetValue(body, out own))
-                    resolve(body, own, shapes, shapesOfBody, contacts);
+                    resolve(body, own, shapes, contacts);
             }
             sendMessages(contacts, shapes);
         }
 
         // Meets one body's shapes with every other shape. Deepest overlaps go first, so a body sliding over
         // a row of blocks is lifted by the block under it before the next block's edge can stop it.
-        private static void resolve(Rigidbody body_, List<Shape> own_, List<Shape> shapes_, Dictionary<Rigidbody, List<Shape>> shapesOfBody_,
-            Dictionary<ColliderPair, Contact> contacts_)
+        private static void resolve(Rigidbody body_, List<Shape> own_, List<Shape> shapes_, Dictionary<ColliderPair, Contact> contacts_)
         {
             var meetings = new List<(Shape mine, Shape other, float volume)>();
             foreach (Shape mine in own_)
@@ -219,7 +218,7 @@ namespace UnityEngine
                     Vector3 shift = Vector3.zero;
                     shift[axis] = side * overlap[axis];
                     body_.position += shift;
-                    foreach (Shape shape in shapesOfBody_[body_])
+                    foreach (Shape shape in own_)
                     {
                         shape.min += shift;
                         shape.max += shift;
