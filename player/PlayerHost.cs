@@ -17,7 +17,7 @@ namespace Player
         static readonly (string name, System.Action build)[] Scenes =
         {
             ("StartMenuScene", StartMenuScene.Build),
-            ("GameSetupScene", emptyScene),     // not built yet
+            ("GameSetupScene", GameSetupScene.Build),
             ("LevelEditorScene", LevelEditorScene.Build),
         };
 

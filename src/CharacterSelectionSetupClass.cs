@@ -52,6 +52,8 @@ public class CharacterSelectionSetupClass : BaseSetupMenuClass
     protected override void OnEnterMenu(BaseSetupMenuClass previousMenu_)
     {
         ThemeData theme = origin.getSelectedLevel().EnvironmentData;
+        // Shown before its blocks are looked up: the lookup finds nothing on an inactive object.
+        setEnabled(true);
 
         var blocks = _characterSelectObject.GetComponentsInChildren<BaseBlockClass>();
 
@@ -69,7 +71,6 @@ public class CharacterSelectionSetupClass : BaseSetupMenuClass
             slots[i].updateBackgroundMaterial((Team)(slots[i].occupied ? (int)slots[i].data.team : ((origin.getIsTeamGame() ? (i + 1) / 3 : (int)Team.NO_TEAM)) ));
         }
 
-        setEnabled(true);
         base.OnEnterMenu(previousMenu_);
     }
 
@@ -134,8 +135,9 @@ public class CharacterSelectionSetupClass : BaseSetupMenuClass
     {
         base.OnAwake();
         _characterSelectObject = Instantiate(_characterSelectPrefab, Vector3.zero, Quaternion.identity) as GameObject;
-        _characterSelectObject.gameObject.SetActive(false);
+        // Hidden after the slots and spawns are looked up: the lookup finds nothing on an inactive object.
         addPlayerPreviews();
+        _characterSelectObject.gameObject.SetActive(false);
     }
 
     protected override void OnStart()

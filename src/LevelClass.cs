@@ -894,7 +894,7 @@ public class LevelClass : MonoBehaviour
 		killWorldBorder.drawRect(Color.red, 2f);
 		foreach (GameObject obj in looseObjects)
 		{
-			if (!killWorldBorder.Contains(obj.transform.position))
+			if (obj == null || !killWorldBorder.Contains(obj.transform.position))
 			{
 				looseObjectsToRemove.Add(obj);
 			}

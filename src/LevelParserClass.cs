@@ -184,7 +184,9 @@ public class LevelParserClass
         }
 
         LevelClass prefedLevel = Resources.Load<LevelClass>("World/Levels/EmptyLevel");
-		prefedLevel.name = "emptyLevel";
+		// Mend: the prefab asset itself was renamed "emptyLevel" here, so every new level in the
+		// editor was named so, and the save menu no longer blanked the default "EmptyLevel" name
+		// for typing (a typed name was appended to it).
 
 		LevelClass level = (UnityEngine.Object.Instantiate(prefedLevel.gameObject) as GameObject).GetComponent<LevelClass>();
         // Awake is called by hand because the copy is deactivated before the handlers need its

@@ -279,7 +279,7 @@ public class PauseMenuClass : MonoBehaviour
     {
         // The time scale and status are restored before the match ends and the rematch starts.
         ResumeGame();
-        LevelClass.Instance.gameOver(null, LevelClass.Instance.goToScoreScreen);
+        LevelClass.Instance.gameOver(null, null);
 		if(_gcc != null)
 		{
 			_gcc.hideCounter(true);

@@ -61,11 +61,11 @@ public class PostGameMenuClass : MonoBehaviour
             Debug.LogError("fewer playercolumns than players. wat");
         }
 
-        if(_level.gameData.winCondition == WinCondition.LIVES)
+        if(_level.gameData.winCondition == WinCondition.LIVES && _level.gameStats.lastStandingPlayerIndex > 0)
         {
             // Under LIVES the last standing player gets the mode's bonus before the scores are
             // read, so the bonus shows up in totals and placements.
-            _level.activePlayers.ToList()[_level.gameStats.lastStandingPlayerIndex].statistics.addPoints(_level.GameMode.ScoreData.LastManStandingValue);
+            _level.players[_level.gameStats.lastStandingPlayerIndex - 1].statistics.addPoints(_level.GameMode.ScoreData.LastManStandingValue);
         }
 
         // An empty player slot counts as score 0, so indices stay in line with the player slots.

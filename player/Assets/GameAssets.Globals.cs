@@ -80,7 +80,7 @@ namespace Player
 
             gv.minSpawnTime = 5;
             gv.maxSpawnTime = 10;
-            gv.pickupEnergyValue = 25;
+            gv.pickupEnergyValue = 0.25f;
             gv.selectedMenuButtonColor = Color.white;
             gv.normalMenuButtonColor = new Color(0.6f, 0.6f, 0.6f, 1f);
             gv.disabledMenuButtonColor = new Color(0.3f, 0.3f, 0.3f, 0.5f);
@@ -110,7 +110,7 @@ namespace Player
         }
 
         /// <summary>
-        /// One character's tuning (heavier characters scale force, speed and costs by weight) and
+        /// One character's tuning (energy runs 0..2, 1 and above is supercharged; heavier characters scale force, speed and costs by weight) and
         /// its skins in Resources: Player/name/Portraits/{Win,Default,Preview}Portraits/skin and
         /// Player/name/PlayerGraphics/Materials/skin, four of each (index playerIndex - 1).
         /// </summary>
@@ -131,19 +131,19 @@ namespace Player
             stats.shotRange = 12;
             stats.shotSpeed = 25;
             stats.shotPushback = 100 * weight;
-            stats.shotEnergyCost = 10;
-            stats.shotEnergyValue = 10;
+            stats.shotEnergyCost = 0.2f;
+            stats.shotEnergyValue = 0.3f;
             stats.chargedPushbackMod = 2;
-            stats.chargedShotEnergyCost = 50;
+            stats.chargedShotEnergyCost = 1;
             stats.shieldMinTime = 0.2f;
-            stats.energyBarDrainRate = 30;
-            stats.energyBarRefillRate = 20;
+            stats.energyBarDrainRate = 0.5f;
+            stats.energyBarRefillRate = 0.3f;
             stats.energyBarRefillDelay = 1;
-            stats.energyBarDeviationRate = 10;
-            stats.chargedEnergybarDeviationRate = 20;
+            stats.energyBarDeviationRate = 0.2f;
+            stats.chargedEnergybarDeviationRate = 0.1f;
             stats.energyBarDeviationDelay = 0.5f;
-            stats.minLedgeGrabEnergy = 10;
-            stats.chargeRegainRate = 10;
+            stats.minLedgeGrabEnergy = 0.1f;
+            stats.chargeRegainRate = 0.5f;
             stats.jumpSpeed = 12 / weight;
             stats.firstJumpGracePeriod = 0.1f;
             stats.airspeedModifier = 0.7f;

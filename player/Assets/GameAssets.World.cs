@@ -174,9 +174,9 @@ namespace Player
         }
 
         /// <summary>
-        /// A theme: background and lid prefabs, music and ambience, and its block materials in
-        /// World/Blocks/Materials/name/{Default,Special,KothTagged,KothShootyTagged}, the two
-        /// tagged folders with one material per possible player.
+        /// A theme: background (backdrop, trees, the Tootmore) and lid prefabs, music and ambience,
+        /// and its block materials in World/Blocks/Materials/name/{Default,Special,KothTagged,
+        /// KothShootyTagged}, the two tagged folders with one material per possible player.
         /// </summary>
         static ThemeData theme(string name)
         {
@@ -185,6 +185,8 @@ namespace Player
 
             GameObject background = new GameObject(name + "Background");
             meshChild(background, "Backdrop", mesh(name + "Backdrop"), material(name + "Backdrop")).transform.localPosition = new Vector3(0, 0, 40);
+            backgroundTrees(background, name);
+            tootmore(background, name);
             background.setLayerRecursively(BACKGROUND_OBJECTS);
 
             GameObject lid = new GameObject(name + "BlockLid");
@@ -222,6 +224,48 @@ namespace Player
             Fields.Set(theme, "_nootballGoalBlackTeamMaterial", material(name + "_GoalBlack"));
             Fields.Set(theme, "_nootballGoalWhiteTeamMaterial", material(name + "_GoalWhite"));
             return theme;
+        }
+
+        /// <summary>
+        /// Trees along the backdrop, each swaying with a random "Blend" of its Animator
+        /// (TreeRandAnimator, at Start).
+        /// </summary>
+        static void backgroundTrees(GameObject background, string theme)
+        {
+            Mesh shape = mesh(theme + "Tree");
+            Material look = material(theme + "Tree");
+            for (int i = 0; i < 4; i++)
+            {
+                GameObject tree = child(background, "Tree" + i, new Vector3(-30 + 20 * i, -4, 30));
+                meshChild(tree, "TreeModel", shape, look);
+                tree.AddComponent<Animator>();
+                add<TreeRandAnimator>(tree);
+            }
+        }
+
+        /// <summary>
+        /// The Tootmore, a three-headed watcher in the background: on a kill in a match, with the
+        /// chance _onDeathTriggerChange, one head blends its face in over _interpolationDuration,
+        /// holds it for _activatedDuration and blends it out (HeadBlendshapeController, blendshape 0
+        /// of the head's skinned mesh).
+        /// </summary>
+        static void tootmore(GameObject background, string theme)
+        {
+            GameObject go = child(background, "Tootmore", new Vector3(20, 2, 35));
+            Material look = material(theme + "Tootmore");
+            meshChild(go, "Body", mesh("TootmoreBody"), look);
+            for (int i = 0; i < 3; i++)
+            {
+                GameObject head = child(go, "Head" + i, new Vector3(-3 + 3 * i, 4, 0));
+                SkinnedMeshRenderer face = child(head, "HeadModel").AddComponent<SkinnedMeshRenderer>();
+                face.sharedMesh = mesh("TootmoreHead");
+                face.sharedMaterial = look;
+                Fields.Set(add<HeadBlendshapeController>(head), "_blendShapeIndex", 0);
+            }
+            TootmoreBlendshapeController controller = add<TootmoreBlendshapeController>(go);
+            Fields.Set(controller, "_onDeathTriggerChange", 0.3f);
+            Fields.Set(controller, "_interpolationDuration", 0.25f);
+            Fields.Set(controller, "_activatedDuration", 1.5f);
         }
 
         static void registerMaterials(string folder, string prefix, int count)

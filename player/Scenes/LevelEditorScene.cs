@@ -18,15 +18,15 @@ namespace Player.Scenes
     ///   LevelPool                         the level pool prefab, so that levels load while editing
     ///   Canvas
     ///     Hud (LevelEditorClass._ui)      block type display and hints
-    ///     Dialogs                         menu prompt, spawn point, Nootball and delete dialogs
     ///     Menus
     ///       EditorMenu (LevelEditorMenuClass): MenuBackground (MenuRenderQue),
     ///         ButtonHolder (Resume, New level, Save level, Load level, Exit)
     ///       SaveMenu (LevelEditorSaveMenuClass): NameField, Save, Back
-    ///       LoadMenu (LoadLevelClass): Rows, LargePreview, LevelInfo, DeletePrompt
-    ///     BlockEditor (MainBlockEditorClass): ButtonHolder (Apply, Cancel),
-    ///       ShootyEditor, SpawnEditor, SpringyEditor, GoalEditor
+    ///       LoadMenu (LoadLevelClass): Rows, LargePreview, LevelInfo, DeletePrompt, DeleteDialog
     ///   LevelEditor (LevelEditorClass)
+    ///     (Canvas) BlockEditor (MainBlockEditorClass): ButtonHolder (Apply, Cancel),
+    ///       ShootyEditor, SpawnEditor, SpringyEditor, GoalEditor
+    ///     (Canvas) Dialogs                menu prompt, spawn point and Nootball dialogs
     /// LT and RT change the environment (LevelEditorClass._previousEnvironment, _nextEnvironment).
     /// </summary>
     public static class LevelEditorScene
@@ -71,20 +71,16 @@ namespace Player.Scenes
                 Ui.Text(hud.transform, "Hint" + (i + 1), hints[i], 700, 450 - 50 * i);
             }
 
-            Transform dialogs = Ui.Node("Dialogs", canvas).transform;
-            DialogClass menuPrompt = Ui.Dialog(dialogs, "MenuPrompt");
-            DialogClass spawnPointDialog = Ui.Dialog(dialogs, "SpawnPointDialog");
-            DialogClass nootballDialog = Ui.Dialog(dialogs, "NootballDialog");
-            DialogClass deleteDialog = Ui.Dialog(dialogs, "DeleteDialog");
-
+            // Update order is awakening order, here creation order. A screen that another one
+            // opens or returns to in the same frame comes before it when it could take that same
+            // press (the menu before the save menu, the editor before the block editor, each
+            // screen before its dialogs); the load menu awakens on its first opening, last.
             Transform menus = Ui.Node("Menus", canvas).transform;
-            LevelEditorMenuClass menu = buildMenu(menus, menuPrompt);
-            buildSaveMenu(menus, screenshotter, spawnPointDialog, nootballDialog);
-            LoadLevelClass load = buildLoadMenu(menus, deleteDialog);
+            LevelEditorMenuClass menu = buildMenu(menus);
+            LevelEditorSaveMenuClass saveMenu = buildSaveMenu(menus, screenshotter);
+            LoadLevelClass load = buildLoadMenu(menus);
             // the scene-wired load event (a dynamic LevelClass listener in the inspector)
             Fields.Get<LoadLevelEvent>(load, "_onLoad").AddListener(menu.OnLoadLevelReturn);
-
-            MainBlockEditorClass blockEditor = buildBlockEditor(canvas);
 
             GameObject editorObject = new GameObject("LevelEditor");
             LevelEditorClass editor = Ui.Add<LevelEditorClass>(editorObject);
@@ -95,15 +91,20 @@ namespace Player.Scenes
             Fields.Set(editor, "_blockTypeDisplayer", blockType);
             Fields.Set(editor, "_ui", hud);
             Fields.Set(editor, "_placeMarkerPrefab", _markerPrefab);
-            Fields.Set(editor, "_blockEditor", blockEditor);
+            Fields.Set(editor, "_blockEditor", buildBlockEditor(canvas));
             Fields.Set(editor, "_frustumBlockWidth", 24);
             Fields.Set(editor, "_frustumMinBlockWidth", 24);
+
+            Transform dialogs = Ui.Node("Dialogs", canvas).transform;
+            Fields.Set(menu, "_menuPrompt", Ui.Dialog(dialogs, "MenuPrompt"));
+            Fields.Set(saveMenu, "_spawnPointDialog", Ui.Dialog(dialogs, "SpawnPointDialog"));
+            Fields.Set(saveMenu, "_illegalNootballLevelDialog", Ui.Dialog(dialogs, "NootballDialog"));
         }
 
         /// <summary>
         /// The pause menu: its backdrop and its five buttons, top to bottom, wired to the menu.
         /// </summary>
-        static LevelEditorMenuClass buildMenu(Transform parent, DialogClass prompt)
+        static LevelEditorMenuClass buildMenu(Transform parent)
         {
             GameObject go = Ui.Node("EditorMenu", parent);
             go.SetActive(false);
@@ -126,7 +127,6 @@ namespace Player.Scenes
             LevelEditorMenuClass menu = Ui.Add<LevelEditorMenuClass>(go);
             Fields.Set(menu, "buttonHolder", holder);
             Fields.Set(menu, "wrapButtons", true);
-            Fields.Set(menu, "_menuPrompt", prompt);
             buttons[0].registerForButtonPress(menu.OnResumeButtonPressed);
             buttons[1].registerForButtonPress(menu.OnNewLevelButtonPressed);
             buttons[2].registerForButtonPress(menu.OnSaveLevelButtonPressed);
@@ -139,7 +139,7 @@ namespace Player.Scenes
         /// <summary>
         /// The save menu; its UI elements are its direct children, the name field first.
         /// </summary>
-        static void buildSaveMenu(Transform parent, ScreenCaptureClass screenshotter, DialogClass spawnPointDialog, DialogClass nootballDialog)
+        static LevelEditorSaveMenuClass buildSaveMenu(Transform parent, ScreenCaptureClass screenshotter)
         {
             GameObject go = Ui.Node("SaveMenu", parent);
             go.SetActive(false);
@@ -148,18 +148,17 @@ namespace Player.Scenes
             TextButtonClass back = Ui.TextButton(go.transform, "Back", "Back", 150, -100);
             LevelEditorSaveMenuClass saveMenu = Ui.Add<LevelEditorSaveMenuClass>(go);
             Fields.Set(saveMenu, "_screenshotter", screenshotter);
-            Fields.Set(saveMenu, "_spawnPointDialog", spawnPointDialog);
-            Fields.Set(saveMenu, "_illegalNootballLevelDialog", nootballDialog);
             save.registerForButtonPress(saveMenu.OnSaveButtonPressed);
             back.registerForButtonPress(saveMenu.OnBackButtonPressed);
             go.SetActive(true);
+            return saveMenu;
         }
 
         /// <summary>
         /// The load menu: a grid of 4 x 2 previews under Rows, the selected level's large preview
         /// and info, and the delete hint (greyed out for standard levels).
         /// </summary>
-        static LoadLevelClass buildLoadMenu(Transform parent, DialogClass deleteDialog)
+        static LoadLevelClass buildLoadMenu(Transform parent)
         {
             GameObject go = Ui.Node("LoadMenu", parent);
             go.SetActive(false);
@@ -175,11 +174,11 @@ namespace Player.Scenes
             Fields.Set(load, "_rowParent", rows);
             Fields.Set(load, "_deleteLevelButton", Button.Y);
             Fields.Set(load, "_randomLevelButton", Button.X);
-            Fields.Set(load, "_deleteWarningPrompt", deleteDialog);
             Fields.Set(load, "_deleteLevelPrompt", deletePrompt);
             Fields.Set(load, "_DLPDisabledColor", new Color(1, 1, 1, 0.3f));
             Fields.Set(load, "_largePreview", largePreview);
             Fields.Set(load, "_levelInfo", levelInfo);
+            Fields.Set(load, "_deleteWarningPrompt", Ui.Dialog(go.transform, "DeleteDialog"));
             go.SetActive(true);
             return load;
         }

@@ -170,7 +170,9 @@ namespace LevelEditor.Menu.BlockEditing
             _currentEditor = _editors.FirstOrDefault(x => x.canEditBlock(blockToEdit_));
             _currentEditor.gameObject.SetActive(true);
             _currentEditor.set(this, blockToEdit_);
-            _uiElements = _mainBlockEditorButtonHolder.GetComponentsInChildren<BaseUIElementClass>();
+            // Mend: this editor is still inactive here (Enter activates it), so Apply and Cancel
+            // were not found and could never be selected; inactive ones count.
+            _uiElements = _mainBlockEditorButtonHolder.GetComponentsInChildren<BaseUIElementClass>(true);
             // Only editor elements one level down are added. Each element receives the full array
             // to link up its neighbours.
             _uiElements = _uiElements.Concat(_currentEditor.gameObject.getComponentsInChildrenXLayersDown<BaseUIElementClass>(1, false)).ToArray();

@@ -1,0 +1,112 @@
+using System;
+using System.IO;
+using System.Linq;
+using Gameplay;
+using Gameplay.Gamemodes;
+using Player;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Behaviours that only a scene or a prefab starts (issue 8), seen in a running match: a quick
+/// start from the main menu with pad 1, or a team game handed to LevelClass as the main menu hands
+/// it one.
+/// </summary>
+public class PlacedBehaviourTests : IDisposable
+{
+    private readonly string _oldDirectory = Directory.GetCurrentDirectory();
+    private readonly string _directory = Directory.CreateTempSubdirectory().FullName;
+
+    public PlacedBehaviourTests()
+    {
+        Directory.SetCurrentDirectory(_directory);
+        PlayerHost.Setup();
+    }
+
+    public void Dispose()
+    {
+        Directory.SetCurrentDirectory(_oldDirectory);
+        Directory.Delete(_directory, true);
+    }
+
+    private static void run(params string[] commands)
+    {
+        foreach (string command in commands) PlayerHost.Execute(command);
+    }
+
+    /// <summary>Quick Start (the second button) with pad 1: one player, past the countdown.</summary>
+    private static PlayerClass quickStart()
+    {
+        run("connect 1", "pad 1 DPAD_DOWN", "pad 1 A", "wait 5");
+        return LevelClass.Instance.activePlayers.Single();
+    }
+
+    [Fact]
+    public void HudPanelFadesWhileThePlayerIsBehindIt()
+    {
+        PlayerClass player = quickStart();
+        Image background = player.playerGUI.GetComponentInChildren<Image>();
+        Assert.Equal(1f, background.color.a);
+        // the player seen on screen just where its panel is
+        player.playerGUI.transform.position = Camera.main.WorldToScreenPoint(player.centerOfWeight);
+        run("wait 0.1");
+        Assert.InRange(background.color.a, 0.3f, 0.6f);
+        Assert.Equal(0, EngineHost.ErrorCount);
+    }
+
+    [Fact]
+    public void AKillMakesATootmoreHeadPullAFace()
+    {
+        PlayerClass player = quickStart();
+        GameObject background = LevelClass.Instance.Environment;
+        Assert.All(background.GetComponentsInChildren<TreeRandAnimator>(),
+            t => Assert.Contains(t.GetComponent<Animator>().GetParameterTexts(), p => p.StartsWith("Blend=")));
+        Fields.Set(background.GetComponentInChildren<TootmoreBlendshapeController>(), "_onDeathTriggerChange", 1f);
+        SkinnedMeshRenderer[] faces = background.GetComponentsInChildren<HeadBlendshapeController>()
+            .Select(h => h.GetComponentInChildren<SkinnedMeshRenderer>()).ToArray();
+        player.awardKill(null);
+        run("wait 0.5");
+        Assert.Single(faces, f => f.GetBlendShapeWeight(0) == 100);
+        run("wait 1.5");
+        Assert.All(faces, f => Assert.Equal(0, f.GetBlendShapeWeight(0)));
+        Assert.Equal(0, EngineHost.ErrorCount);
+    }
+
+    [Fact]
+    public void APickupShowsItsPowerupOverThePlayer()
+    {
+        PlayerClass player = quickStart();
+        run("wait 10");
+        BasePickupClass pickup = UnityEngine.Object.FindObjectOfType<BasePickupClass>();
+        pickup.transform.position = player.centerOfWeight;
+        run("wait 0.1");
+        PopupAnimationControl popup = player.GetComponentInChildren<PopupAnimationControl>();
+        Animator shown = Fields.Get<MyCollections.PowerupAnimatorPair[]>(popup, "_animators")
+            .Single(p => p.second.GetBool("InInventory")).second;
+        Assert.Equal(player.getAbility<UsePickupAbility>(BaseAbilityClass.AbilityType.USE_PICKUP).heldPowerup.type,
+            Fields.Get<MyCollections.PowerupAnimatorPair[]>(popup, "_animators").Single(p => p.second == shown).first);
+        Assert.All(shown.GetComponentsInChildren<Renderer>(), r => Assert.True(r.enabled));
+        Assert.Equal(0, EngineHost.ErrorCount);
+    }
+
+    [Fact]
+    public void ATeamPlayerWearsItsTeamGear()
+    {
+        run("wait 0.5");
+        GameObject gui = UnityEngine.Object.Instantiate(GlobalVariables.instance.InGameGuiPrefab);
+        LevelClass level = LevelPoolClass.Instance.LoadLevel(0);
+        GameData.PlayerData[] players = new GameData.PlayerData[4];
+        players[0] = new GameData.PlayerData(0, 1, 1, 0, Team.RED_TEAM);
+        players[1] = new GameData.PlayerData(1, 2, 2, 0, Team.BLUE_TEAM);
+        level.set(new GameData(LevelPoolClass.Instance.getLevelAt(0).gameObject, players, 2, GamemodeType.DEATHMATCH,
+            WinCondition.SCORE, true, 5, 3, 10), gui);
+        run("wait 1");
+        PlayerClass red = level.playersOfTeam(Team.RED_TEAM).Single();
+        PlayerClass blue = level.playersOfTeam(Team.BLUE_TEAM).Single();
+        Assert.Equal("TeamBlack_4_Helmet", Fields.Get<Renderer>(red, "_helmet").sharedMaterial.name);
+        Assert.Equal("TeamWhite_4_Helmet", Fields.Get<Renderer>(blue, "_helmet").sharedMaterial.name);
+        Assert.All(Fields.Get<Renderer[]>(blue, "_shoulderPads"), r => Assert.Equal("TeamWhite_1_ShoulderPad", r.sharedMaterial.name));
+        Assert.Equal(0, EngineHost.ErrorCount);
+    }
+}
