@@ -51,6 +51,7 @@ public class GameplayRuleTests : IDisposable
         statistics.addStatisticsUpdatedListener((s, e) => events.Add(e));
 
         statistics.addPoints(0.6f);
+        Assert.Equal(0, statistics.Points);
         statistics.addPoints(0.6f);
         Assert.Equal(1, statistics.Points);
 
