@@ -27,6 +27,11 @@ public class TootmoreBlendshapeController : MonoBehaviour {
   }
 
   private void OnPlayerStatisticsUpdated(PlayerStatistics statistics_, string eventData_) {
+    // Mend: a background that LevelClass.updateEnvironment replaced stays a listener after it is
+    // destroyed, and its heads are gone.
+    if (this == null) {
+      return;
+    }
     // Only events whose data begins with "didOneKill" count, so any suffix after that text still
     // rolls.
     if (eventData_.StartsWith("didOneKill")) {

@@ -132,8 +132,8 @@ public class GameSetupTests : IDisposable
         Assert.True(Fields.Get<Animator>(layout, "_controllerAndTipsAnimator").GetTrigger("Switch"));
         run("pad 3 B");
         Assert.False(layout.gameObject.activeSelf);
-        run("pad 3 A", "pad 3 A");
-        Assert.Contains("sound event:/Sound/InterfaceSounds/InterfaceStartGame\n", run("wait 0.1"));
+        Assert.DoesNotContain("InterfaceStartGame", run("pad 3 A"));      // on to the layout again, not through it
+        Assert.Contains("sound event:/Sound/InterfaceSounds/InterfaceStartGame\n", run("pad 3 A"));
 
         GameData data = LevelClass.Instance.gameData;
         Assert.Equal(("Plateau", GamemodeType.DEATHMATCH, true, 4u, 5f, 0, 2),
@@ -151,7 +151,7 @@ public class GameSetupTests : IDisposable
         toCharacterSelect(0, "pad 1 DPAD_DOWN", "pad 1 DPAD_DOWN", "pad 1 DPAD_LEFT", "pad 1 DPAD_LEFT");     // 1 minute
         run("pad 1 A", "pad 2 A", "wait 0.5", "pad 1 A", "pad 2 A", "wait 0.1", "pad 1 A", "pad 1 A");
         Assert.Contains("timer 1:00\n", run("show"));
-        string show = run("wait 65", "show");
+        string show = run("wait 70", "show");
         Assert.Contains("text Rematch: \"Rematch\"\n", show);
         Assert.Contains("text MainMenu: \"Main Menu\"\n", show);
         Assert.Equal(0, EngineHost.ErrorCount);

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Gameplay;
 using Gameplay.Gamemodes;
+using MyCollections;
 using Player;
 using UnityEngine;
 using UnityEngine.UI;
@@ -62,13 +63,15 @@ public class PlacedBehaviourTests : IDisposable
         GameObject background = LevelClass.Instance.Environment;
         Assert.All(background.GetComponentsInChildren<TreeRandAnimator>(),
             t => Assert.Contains(t.GetComponent<Animator>().GetParameterTexts(), p => p.StartsWith("Blend=")));
+        // the placed chance is 0.3; here every kill pulls a face
         Fields.Set(background.GetComponentInChildren<TootmoreBlendshapeController>(), "_onDeathTriggerChange", 1f);
         SkinnedMeshRenderer[] faces = background.GetComponentsInChildren<HeadBlendshapeController>()
             .Select(h => h.GetComponentInChildren<SkinnedMeshRenderer>()).ToArray();
         player.awardKill(null);
+        // 0.25 s to blend in, 1.5 s held, 0.25 s to blend out
         run("wait 0.5");
         Assert.Single(faces, f => f.GetBlendShapeWeight(0) == 100);
-        run("wait 1.5");
+        run("wait 2");
         Assert.All(faces, f => Assert.Equal(0, f.GetBlendShapeWeight(0)));
         Assert.Equal(0, EngineHost.ErrorCount);
     }
@@ -77,23 +80,27 @@ public class PlacedBehaviourTests : IDisposable
     public void APickupShowsItsPowerupOverThePlayer()
     {
         PlayerClass player = quickStart();
-        run("wait 10");
-        BasePickupClass pickup = UnityEngine.Object.FindObjectOfType<BasePickupClass>();
+        BasePickupClass pickup = null;
+        for (int i = 0; i < 40 && pickup == null; i++)
+        {
+            run("wait 0.5");
+            pickup = UnityEngine.Object.FindObjectOfType<BasePickupClass>();
+        }
+        // the player reaches the balloon
         pickup.transform.position = player.centerOfWeight;
         run("wait 0.1");
         PopupAnimationControl popup = player.GetComponentInChildren<PopupAnimationControl>();
-        Animator shown = Fields.Get<MyCollections.PowerupAnimatorPair[]>(popup, "_animators")
-            .Single(p => p.second.GetBool("InInventory")).second;
-        Assert.Equal(player.getAbility<UsePickupAbility>(BaseAbilityClass.AbilityType.USE_PICKUP).heldPowerup.type,
-            Fields.Get<MyCollections.PowerupAnimatorPair[]>(popup, "_animators").Single(p => p.second == shown).first);
-        Assert.All(shown.GetComponentsInChildren<Renderer>(), r => Assert.True(r.enabled));
+        PowerupAnimatorPair shown = Fields.Get<PowerupAnimatorPair[]>(popup, "_animators").Single(p => p.second.GetBool("InInventory"));
+        Assert.Equal(player.getAbility<UsePickupAbility>(BaseAbilityClass.AbilityType.USE_PICKUP).heldPowerup.type, shown.first);
+        Assert.All(shown.second.GetComponentsInChildren<Renderer>(), r => Assert.True(r.enabled));
         Assert.Equal(0, EngineHost.ErrorCount);
     }
 
     [Fact]
     public void ATeamPlayerWearsItsTeamGear()
     {
-        run("wait 0.5");
+        // a red and a blue player, handed to a level as MainMenuClass.startGame does
+        while (!LevelPoolClass.Instance.levelsReady) run("wait 0.1");
         GameObject gui = UnityEngine.Object.Instantiate(GlobalVariables.instance.InGameGuiPrefab);
         LevelClass level = LevelPoolClass.Instance.LoadLevel(0);
         GameData.PlayerData[] players = new GameData.PlayerData[4];
@@ -104,6 +111,7 @@ public class PlacedBehaviourTests : IDisposable
         run("wait 1");
         PlayerClass red = level.playersOfTeam(Team.RED_TEAM).Single();
         PlayerClass blue = level.playersOfTeam(Team.BLUE_TEAM).Single();
+        Assert.True(Fields.Get<Renderer>(red, "_helmet").gameObject.activeInHierarchy);
         Assert.Equal("TeamBlack_4_Helmet", Fields.Get<Renderer>(red, "_helmet").sharedMaterial.name);
         Assert.Equal("TeamWhite_4_Helmet", Fields.Get<Renderer>(blue, "_helmet").sharedMaterial.name);
         Assert.All(Fields.Get<Renderer[]>(blue, "_shoulderPads"), r => Assert.Equal("TeamWhite_1_ShoulderPad", r.sharedMaterial.name));

@@ -26,7 +26,8 @@ namespace Player.Scenes
         /// <summary>Where the previews drop from: slot i's spawn, above the floor.</summary>
         static readonly float[] SLOT_X = { -6, -2, 2, 6 };
 
-        static GameObject _stage;
+        // the scene's prefabs, made on its first load after a start of the player
+        static GameObject _stage, _levelPreview;
 
         public static void Build()
         {
@@ -172,7 +173,7 @@ namespace Player.Scenes
             DialogClass deleteDialog = Ui.Dialog(loader.transform, "DeleteLevelDialog");
             // not Ui.Add: the controllers array is not serialized (null until Enter)
             LoadLevelClass loadLevel = loader.AddComponent<LoadLevelClass>();
-            Fields.Set(loadLevel, "_previewPrefab", levelPreviewPrefab());
+            Fields.Set(loadLevel, "_previewPrefab", _levelPreview != null ? _levelPreview : (_levelPreview = levelPreviewPrefab()));
             Fields.Set(loadLevel, "_columnsCount", 3);
             Fields.Set(loadLevel, "_rowCount", 2);
             Fields.Set(loadLevel, "_rowParent", rows);
@@ -227,7 +228,7 @@ namespace Player.Scenes
         /// <summary>
         /// The character select stage (a prefab): four slots, then four spawn blocks above the
         /// floor (slot i pairs with spawn i, in hierarchy order), then the floor blocks the
-        /// previews drop onto. Built once per start of the player.
+        /// previews drop onto.
         /// </summary>
         static GameObject stage()
         {

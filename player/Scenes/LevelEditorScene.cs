@@ -71,10 +71,12 @@ namespace Player.Scenes
                 Ui.Text(hud.transform, "Hint" + (i + 1), hints[i], 700, 450 - 50 * i);
             }
 
-            // Update order is awakening order, here creation order. A screen that another one
-            // opens or returns to in the same frame comes before it when it could take that same
-            // press (the menu before the save menu, the editor before the block editor, each
-            // screen before its dialogs); the load menu awakens on its first opening, last.
+            // Update order is awakening order, here creation order. A screen given control by a
+            // press in another screen takes that press too when it updates later in the frame, so:
+            // the editor menu before the save menu (Back would reopen it), the editor before the
+            // block editor and the dialogs, each screen before its dialogs; the load menu and its
+            // dialog awaken at its first opening, last. The editor must come after its menu (or
+            // START would close the menu it opens), so a press that leaves the menu reaches it.
             Transform menus = Ui.Node("Menus", canvas).transform;
             LevelEditorMenuClass menu = buildMenu(menus);
             LevelEditorSaveMenuClass saveMenu = buildSaveMenu(menus, screenshotter);

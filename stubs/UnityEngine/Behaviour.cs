@@ -22,6 +22,7 @@ namespace UnityEngine
     {
         internal bool _awoken;
         internal bool _enabledSent;
+        internal int _enabledInPass;
         internal bool _started;
         internal List<Coroutine> _coroutines;
         internal EngineHost.Messages _messages;

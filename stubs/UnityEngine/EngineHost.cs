@@ -392,6 +392,7 @@ namespace UnityEngine
             if (behaviour._enabled && !behaviour._enabledSent)
             {
                 behaviour._enabledSent = true;
+                behaviour._enabledInPass = _passId;
                 call(behaviour, messagesOf(behaviour).OnEnable, null);
             }
         }
@@ -405,6 +406,7 @@ namespace UnityEngine
             if (value && !behaviour._enabledSent)
             {
                 behaviour._enabledSent = true;
+                behaviour._enabledInPass = _passId;
                 call(behaviour, messagesOf(behaviour).OnEnable, null);
             }
             else if (!value && behaviour._enabledSent)
@@ -750,15 +752,21 @@ namespace UnityEngine
             _pendingStart.RemoveAll(b => b._destroyed || b._started);
         }
 
-        // Enabled, started behaviours on active objects; those added meanwhile wait for the next pass.
+        // Counts the message passes; a behaviour enabled during a pass is left out of it.
+        private static int _passId = 1;
+
+        // Enabled, started behaviours on active objects; those added or enabled meanwhile wait for
+        // the next pass, as in Unity.
         private static void messagePass(Pass pass)
         {
             List<MonoBehaviour> list = _behaviours;
             int count = list.Count;
+            int passId = ++_passId;
             for (int i = 0; i < count; i++)
             {
                 MonoBehaviour behaviour = list[i];
                 if (behaviour._destroyed || !behaviour._started || !behaviour._enabled || !behaviour._gameObject.activeInHierarchy) continue;
+                if (behaviour._enabledInPass == passId) continue;
                 Messages messages = messagesOf(behaviour);
                 MethodInfo method = pass == Pass.Update ? messages.Update
                     : pass == Pass.FixedUpdate ? messages.FixedUpdate
