@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using MyUI;
 using Gameplay;
+using Gameplay.Gamemodes.KingOfTheHill;
 
 namespace Player
 {
@@ -165,8 +166,9 @@ namespace Player
 namespace Player
 {
     /// <summary>
-    /// The match part of `show`: each player's place, lives, points and energy, the timer and, in
-    /// a team game, the team scores.
+    /// The match part of `show`: each player's place, lives, points and energy, the ball, the
+    /// timer, the hill's timer and flag, and in a team game the team scores; after the match, the
+    /// score screen's columns (place 0 is the winner; the numbers as their digits show them).
     /// </summary>
     static class Match
     {
@@ -177,22 +179,40 @@ namespace Player
             {
                 return;
             }
+            if (!level.GUI.activeSelf)
+            {
+                scoreScreen(sb);
+                return;
+            }
             foreach (PlayerClass player in level.activePlayers)
             {
-                Vector3 at = player.transform.position;
                 sb.Append("player ").Append(player.playerData.playerIndex)
-                  .Append(" at (").Append(View.f(at.x)).Append(", ").Append(View.f(at.y)).Append(", ").Append(View.f(at.z)).Append(')')
+                  .Append(" at ").Append(position(player.transform.position))
                   .Append(" lives ").Append(player.playerGUI.livesLeft())
                   .Append(" points ").Append(player.statistics.Points)
                   .Append(" energy ").Append(View.f(player.currentEnergy))
-                  .Append(player.isAlive() ? "" : " (dead)").Append('\n');
+                  .Append(player.isAlive() ? "" : " (dead)")
+                  .Append(player.getAbility<ShootAbility>(BaseAbilityClass.AbilityType.SHOOT).swallowedState == ShootAbility.SwallowedState.SWALLOWED_BALL ? " (holds the ball)" : "").Append('\n');
+            }
+            foreach (FootBallPowerupClass ball in UnityEngine.Object.FindObjectsOfType<FootBallPowerupClass>())
+            {
+                sb.Append("ball at ").Append(position(ball.transform.position)).Append('\n');
             }
             TimerClass timer = Fields.Get<TimerClass>(level, "_timer");
             if (timer != null)
             {
-                int seconds = Mathf.CeilToInt(Fields.Get<float>(timer, "_value"));
-                sb.Append("timer ").Append(seconds / 60).Append(':').Append((seconds % 60).ToString("00"))
-                  .Append(timer.tickingUp ? " (counting up)" : "").Append('\n');
+                sb.Append("timer ").Append(clock(timer)).Append(timer.tickingUp ? " (counting up)" : "").Append('\n');
+            }
+            foreach (TimerClass hillTimer in level.GUI.GetComponentsInChildren<TimerClass>().Where(t => t.CompareTag("Gamemode")))
+            {
+                sb.Append("gamemode timer ").Append(clock(hillTimer)).Append('\n');
+            }
+            KingoftheHillGamemode koth = level.GameMode as KingoftheHillGamemode;
+            Animator flag = koth == null ? null : Fields.Get<Animator>(koth, "_flagInstance");
+            if (flag != null && flag.gameObject.activeInHierarchy)
+            {
+                sb.Append("flag at ").Append(position(flag.transform.position)).Append(" taken ").Append(View.f(flag.GetFloat("Taken")))
+                  .Append(' ').Append(flag.GetComponentInChildren<Renderer>().sharedMaterial.name).Append('\n');
             }
             if (level.gameData.teamsEnabled)
             {
@@ -201,6 +221,32 @@ namespace Player
                     sb.Append("team ").Append(team).Append(" score ").Append(level.getTeamScore(team)).Append('\n');
                 }
             }
+        }
+
+        static void scoreScreen(StringBuilder sb)
+        {
+            foreach (ScoreScreenColumnController column in UnityEngine.Object.FindObjectsOfType<ScoreScreenColumnController>().OrderBy(c => c.name))
+            {
+                sb.Append("column ").Append(column.playerData.playerIndex).Append(" place ").Append(Fields.Get<int>(column, "_placement"));
+                foreach (ScoreNumbers number in column.GetComponentsInChildren<ScoreNumbers>())
+                {
+                    string digits = string.Concat(number.GetComponentsInChildren<Image>().Where(i => i.color.a > 0 && i.sprite != null)
+                        .Select(i => i.sprite.name.Substring(i.sprite.name.Length - 1)));
+                    sb.Append(' ').Append(number.name.ToLowerInvariant()).Append(' ').Append(digits);
+                }
+                sb.Append(column.ready ? " ready" : "").Append('\n');
+            }
+        }
+
+        static string position(Vector3 at)
+        {
+            return "(" + View.f(at.x) + ", " + View.f(at.y) + ", " + View.f(at.z) + ")";
+        }
+
+        static string clock(TimerClass timer)
+        {
+            int seconds = Mathf.CeilToInt(Fields.Get<float>(timer, "_value"));
+            return seconds / 60 + ":" + (seconds % 60).ToString("00");
         }
     }
 }

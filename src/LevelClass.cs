@@ -537,9 +537,11 @@ public class LevelClass : MonoBehaviour
 			// Each player takes the first team spawn not yet used this round. The list falls back
 			// to NO_TEAM spawns and then to all spawns, and First throws once every candidate is
 			// used.
+			// Mend: when those are all taken, any free spawn; a level with team spawns threw here
+			// in a free-for-all match once its untagged spawns were used up.
 			SpawnBlockClass spawnPointToUse = getSpawnPointsEnsureNotEmpty(data.team)
 												.Except(usedSpawnPoints)
-													.First();
+													.FirstOrDefault() ?? getAllSpawns().Except(usedSpawnPoints).First();
 
 			usedSpawnPoints.Add(spawnPointToUse);
 			player.transform.position = spawnPointToUse.transform.position;
@@ -1038,7 +1040,7 @@ public class LevelClass : MonoBehaviour
 			SpawnBlockClass spawnPointToUse =
 				getSpawnPointsEnsureNotEmpty(dataIt.team)
 					.Except(usedSpawnPoints)
-							.First();
+							.FirstOrDefault() ?? getAllSpawns().Except(usedSpawnPoints).First(); // Mend: as in Start
 
 			PlayerClass player = SpawnPlayer(dataIt, playerUIs[dataIt.playerIndex-1], null, false);
 			player.transform.position = spawnPointToUse.transform.position;

@@ -68,7 +68,7 @@ public class GamemodeTests : IDisposable
     {
         run("pad 1 A", "wait 0.2", "pad 1 DPAD_DOWN", "pad 1 A", "pad 1 A", "wait 0.1", "pad 1 LSTICK_RIGHT", "pad 1 A", "wait 0.1",
             "pad 1 A", "pad 2 A", "wait 0.5", "pad 1 A", "pad 2 A", "wait 0.1", "pad 1 A", "pad 1 A");
-        string[] cmds = { "wait 15", "show", "wait 1", "wait 1", "wait 1", "show", "pad 1 A", "show", "pad 2 A", "show", "pad 1 DPAD_RIGHT", "show", "pad 1 DPAD_LEFT", "show", "pad 2 A", "wait 1", "show", "wait 5", "show" };
+        string[] cmds = { "wait 26", "show", "pad 1 A", "show", "pad 1 B", "show", "pad 1 A", "pad 2 A", "show", "pad 1 DPAD_RIGHT", "show", "pad 1 DPAD_LEFT", "show", "pad 2 A", "show", "wait 4.5", "show", "wait 2", "show" };
         foreach (string c in cmds)
         {
             string o = run(c);

@@ -302,7 +302,6 @@ public class LevelEditorTests : IDisposable
         stepRight();
         run("pad 1 LSTICK_DOWN", "pad 1 A");
         place(3, 0, BlockType.SPAWN_POINT);
-        place(1, 0, BlockType.SPAWN_POINT);
         place(0, 0, BlockType.SHOOTY_BLOCK);
         run("pad 1 DPAD_LEFT", "pad 1 X", "pad 1 LSTICK_UP");
         stepRight();
@@ -332,7 +331,8 @@ public class LevelEditorTests : IDisposable
         run("pad 1 LSTICK_RIGHT", "pad 1 A", "wait 0.1");
         run("pad 1 A", "pad 2 A", "wait 0.5", "pad 1 A", "pad 2 A", "wait 0.1", "pad 1 A", "pad 1 A", "wait 3");
         Assert.Equal("Hills", LevelClass.Instance.gameData.levelPrefab.name);
-        Assert.Equal(2, LevelClass.Instance.activePlayers.Count());
+        // a free-for-all on a level with a team spawn: the second player takes it
+        Assert.Equal(new[] { 6f, -6f }, LevelClass.Instance.activePlayers.Select(p => p.transform.position.x));
         Assert.Equal(0, EngineHost.ErrorCount);
     }
 

@@ -25,6 +25,7 @@ namespace Player.Scenes
             GameObject camera = new GameObject("Main Camera");
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
+            camera.AddComponent<EnableCameraDepthInForward>();
             camera.transform.position = new Vector3(0, 0, -10);
             GameObject background = new GameObject("Background Camera");
             background.transform.SetParent(camera.transform, false);
