@@ -47,8 +47,9 @@ public static class MyExtensionMethods {
         return final;
     }
     public static void setLayerRecursively(this GameObject go_, int layerValue_) {
-        // GetComponentsInChildren includes the root itself, so go_ gets the layer too.
-        foreach (Transform t in go_.GetComponentsInChildren<Transform>()) {
+        // GetComponentsInChildren includes the root itself, so go_ gets the layer too, and inactive
+        // objects (a player is given its layer before it is activated).
+        foreach (Transform t in go_.GetComponentsInChildren<Transform>(true)) {
             t.gameObject.layer = layerValue_;
         }
     }

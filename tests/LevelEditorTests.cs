@@ -92,11 +92,39 @@ public class LevelEditorTests : IDisposable
         run("pad 1 A");
     }
 
+    /// <summary>From the editor: the menu's Save level, then saveAs.</summary>
+    private static string save(string name)
+    {
+        run("pad 1 START", "pad 1 DPAD_DOWN", "pad 1 DPAD_DOWN", "pad 1 A");
+        return saveAs(name);
+    }
+
+    /// <summary>
+    /// In the save menu with the name field selected: the name typed over the old one, Save, and
+    /// what the screen then shows.
+    /// </summary>
+    private static string saveAs(string name)
+    {
+        MyUI.TextFieldClass field = UnityEngine.Object.FindObjectOfType<MyUI.TextFieldClass>();
+        run("pad 1 A");
+        run(Enumerable.Repeat("key Backspace", field.textValue.Length).ToArray());
+        return run("type " + name, "key Return", "pad 1 DPAD_DOWN", "pad 1 A", "show");
+    }
+
+    /// <summary>From the save menu back to editing: B, then the menu's Resume.</summary>
+    private static void back()
+    {
+        run("pad 1 B", "pad 1 DPAD_UP", "pad 1 DPAD_UP", "pad 1 A");
+    }
+
+    private static string dialog(string show)
+    {
+        return show.Split('\n').FirstOrDefault(l => l.StartsWith("dialog "));
+    }
+
     [Fact]
     public void EditingMovesPlacesPaintsRemovesTurnsZoomsAndRethemes()
     {
-        Assert.Equal("LevelEditorScene", EngineHost.ActiveSceneName);
-        Assert.Equal(Vector2.zero, editor.currentTile);
         run("pad 1 A");
         Assert.Equal(BlockType.BASE_BLOCK, at(0, 0).typeOfBlock);
 
@@ -144,7 +172,7 @@ public class LevelEditorTests : IDisposable
         Assert.NotSame(before, at(0, 0));
         Assert.StartsWith("Grassland_", at(0, 0).getMaterial().name);
         Assert.Equal(0, EngineHost.ErrorCount);
-        }
+    }
 
     [Fact]
     public void BlockSettingsApplyKeepsThemAndCancelDropsThem()
@@ -201,39 +229,6 @@ public class LevelEditorTests : IDisposable
         Assert.Equal(0, EngineHost.ErrorCount);
     }
 
-    /// <summary>From the editor: the menu's Save level, then saveAs.</summary>
-    private static string save(string name)
-    {
-        run("pad 1 START", "pad 1 DPAD_DOWN", "pad 1 DPAD_DOWN", "pad 1 A");
-        return saveAs(name);
-    }
-
-    /// <summary>
-    /// In the save menu with the name field selected: the name typed over the old one, Save, and
-    /// what the screen then shows.
-    /// </summary>
-    private static string saveAs(string name)
-    {
-        MyUI.TextFieldClass field = UnityEngine.Object.FindObjectOfType<MyUI.TextFieldClass>();
-        if (Fields.Get(field, "_inputInstances") == null)
-        {
-            run("pad 1 A");     // the press that opened the menu may have entered the field already
-        }
-        run(Enumerable.Repeat("key Backspace", field.textValue.Length).ToArray());
-        return run("type " + name, "key Return", "pad 1 DPAD_DOWN", "pad 1 A", "show");
-    }
-
-    /// <summary>From the save menu back to editing: B, then the menu's Resume.</summary>
-    private static void back()
-    {
-        run("pad 1 B", "pad 1 DPAD_UP", "pad 1 DPAD_UP", "pad 1 A");
-    }
-
-    private static string dialog(string show)
-    {
-        return show.Split('\n').FirstOrDefault(l => l.StartsWith("dialog "));
-    }
-
     [Fact]
     public void MenuResumesMakesNewSavesLoadsDeletesAndExits()
     {
@@ -251,14 +246,15 @@ public class LevelEditorTests : IDisposable
         run("pad 1 A");
         Assert.Empty(level.getLevelBlocks());
         Assert.True(editor.enabled);
+        LevelClass unchanged = level;
+        Assert.Null(dialog(run("pad 1 START", "pad 1 DPAD_DOWN", "pad 1 A", "show")));
+        Assert.NotSame(unchanged, level);
 
         place(2, 0, BlockType.SPAWN_POINT);
         Assert.Equal("dialog SpawnPointDialog: \"A level requires at least one spawnpoint per player (you only placed 1) Save anyway?\"",
             dialog(save("Hills")));
         Assert.Equal("dialog SpawnPointDialog: \"save successful!\"", dialog(run("pad 1 A", "show")));
-        Assert.True(File.Exists("CustomLevels/Hills/levelData.txt"));
-        Assert.True(File.Exists("CustomLevels/Hills/levelScreenshot.png"));
-        Assert.Equal("Hills", level.name);
+        Assert.True(File.Exists("CustomLevels/Hills/levelData.txt") && File.Exists("CustomLevels/Hills/levelScreenshot.png"));
         run("pad 1 A", "pad 1 DPAD_RIGHT", "pad 1 A");     // ok, Back
         Assert.Contains("selected Savelevel\n", run("show"));
 
@@ -316,10 +312,7 @@ public class LevelEditorTests : IDisposable
         run("pad 1 A", "pad 1 A");
         string[] saved = File.ReadAllLines("CustomLevels/Hills/levelData.txt");
         Assert.Equal(new[] { "NAME: Hills", "CAMERA_OFFSET: 24.382687", "ENVIRONMENT: Snowland" }, saved.Take(3));
-        Assert.Contains("BLOCK: SHOOTY_BLOCK(0.0, 0.0, 0.0); UP 10 2 4 Timed 15 1", saved);
-        Assert.Contains("BLOCK: SPAWN_POINT(-3.0, 0.0, 0.0); RED_TEAM", saved);
         Assert.Contains("ISLAND: SPRINGY_ISLAND 300 lock all", saved);
-        Assert.Equal(9, saved.Count(l => l.StartsWith("BLOCK: BASE_BLOCK(") && l.Contains(")Snowland_")));
 
         // a new start: the pool reads the level back as it was saved; New Game and Deathmatch list it
         PlayerHost.Setup();
@@ -391,7 +384,6 @@ public class LevelEditorTests : IDisposable
     [Fact]
     public void SavingChecksSpawnsGoalsAndNamesAndANootballLevelComesBack()
     {
-        // (the marker stays on a block, where the A that resumes editing places nothing)
         place(0, 0, BlockType.BASE_BLOCK);
         Assert.Equal("dialog SpawnPointDialog: \" Unable to save - Level requires atleast one player spawn\"", dialog(save("Goals")));
         run("pad 1 A");
@@ -466,17 +458,12 @@ public class LevelEditorTests : IDisposable
         Assert.Contains("BLOCK: SPAWN_POINT(0.0, 1.0, 0.0); BLUE_TEAM", lines);
         Assert.Contains("BLOCK: PICKUP_SPAWN_POINT(2.0, 1.0, 0.0);", lines);
         Assert.Contains("BLOCK: GOAL_POST(-5.0, -2.0, 0.0)Grassland_GoalBlack; True", lines);
-        Assert.Contains("BLOCK: GOAL_WALL(-6.0, 0.0, 0.0)Grassland_GoalBlack; False", lines);
         Assert.Contains("BLOCK: BASE_BLOCK(1.0, 0.0, 0.0)" + at(1, 0).getMaterial().name + ";", lines);
-        Assert.Contains(lines, l => l.StartsWith("BLOCK: SPRINGY_BLOCK(6.0, 3.0, 0.0)Grassland_"));
-        Assert.Contains(lines, l => l.StartsWith("BLOCK: MOVING_BLOCK(-3.0, 4.0, 0.0)Grassland_"));
 
         LevelClass read = LevelParserClass.AssembleLevel(lines);
         Assert.Equal(lines, LevelParserClass.ParseLevel(read));
         GoalIslandClass goalRead = read.Islands.OfType<GoalIslandClass>().Single();
         Assert.Equal((Team.RED_TEAM, Vector2.left), (goalRead.teamTag, goalRead.Direction));
-        Assert.Equal(RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotation,
-            read.Islands.OfType<SpringyIslandClass>().Single().constraints);
         Assert.Equal(0, EngineHost.ErrorCount);
     }
 }

@@ -11,7 +11,7 @@ using Button = MyInput.Button;
 namespace Player.Scenes
 {
     /// <summary>
-    /// "LevelEditorScene": the level editor with its menus, in creation (and awakening) order.
+    /// "LevelEditorScene": the level editor with its menus.
     ///   Main Camera (MainCamera; CameraController, DepthOfField, EnableCameraDepthInForward)
     ///     Background Camera               layer and culling mask "Background Objects"
     ///     Screenshot Camera (ScreenCaptureClass)   the main camera's view without the UI
@@ -22,11 +22,11 @@ namespace Player.Scenes
     ///       EditorMenu (LevelEditorMenuClass): MenuBackground (MenuRenderQue),
     ///         ButtonHolder (Resume, New level, Save level, Load level, Exit)
     ///       SaveMenu (LevelEditorSaveMenuClass): NameField, Save, Back
-    ///       LoadMenu (LoadLevelClass): Rows, LargePreview, LevelInfo, DeletePrompt, DeleteDialog
-    ///   LevelEditor (LevelEditorClass)
-    ///     (Canvas) BlockEditor (MainBlockEditorClass): ButtonHolder (Apply, Cancel),
+    ///       LoadMenu (LoadLevelClass): Rows, LargePreview, LevelInfo, DeletePrompt
+    ///     BlockEditor (MainBlockEditorClass): ButtonHolder (Apply, Cancel),
     ///       ShootyEditor, SpawnEditor, SpringyEditor, GoalEditor
-    ///     (Canvas) Dialogs                menu prompt, spawn point and Nootball dialogs
+    ///     Dialogs                         menu prompt, spawn point, Nootball and delete dialogs
+    ///   LevelEditor (LevelEditorClass)
     /// LT and RT change the environment (LevelEditorClass._previousEnvironment, _nextEnvironment).
     /// </summary>
     public static class LevelEditorScene
@@ -71,18 +71,20 @@ namespace Player.Scenes
                 Ui.Text(hud.transform, "Hint" + (i + 1), hints[i], 700, 450 - 50 * i);
             }
 
-            // Update order is awakening order, here creation order. A screen given control by a
-            // press in another screen takes that press too when it updates later in the frame, so:
-            // the editor menu before the save menu (Back would reopen it), the editor before the
-            // block editor and the dialogs, each screen before its dialogs; the load menu and its
-            // dialog awaken at its first opening, last. The editor must come after its menu (or
-            // START would close the menu it opens), so a press that leaves the menu reaches it.
             Transform menus = Ui.Node("Menus", canvas).transform;
             LevelEditorMenuClass menu = buildMenu(menus);
             LevelEditorSaveMenuClass saveMenu = buildSaveMenu(menus, screenshotter);
             LoadLevelClass load = buildLoadMenu(menus);
             // the scene-wired load event (a dynamic LevelClass listener in the inspector)
             Fields.Get<LoadLevelEvent>(load, "_onLoad").AddListener(menu.OnLoadLevelReturn);
+            MainBlockEditorClass blockEditor = buildBlockEditor(canvas);
+
+            // dialogs are not children of the screens that open them, which may hide themselves
+            Transform dialogs = Ui.Node("Dialogs", canvas).transform;
+            Fields.Set(menu, "_menuPrompt", Ui.Dialog(dialogs, "MenuPrompt"));
+            Fields.Set(saveMenu, "_spawnPointDialog", Ui.Dialog(dialogs, "SpawnPointDialog"));
+            Fields.Set(saveMenu, "_illegalNootballLevelDialog", Ui.Dialog(dialogs, "NootballDialog"));
+            Fields.Set(load, "_deleteWarningPrompt", Ui.Dialog(dialogs, "DeleteDialog"));
 
             GameObject editorObject = new GameObject("LevelEditor");
             LevelEditorClass editor = Ui.Add<LevelEditorClass>(editorObject);
@@ -93,14 +95,9 @@ namespace Player.Scenes
             Fields.Set(editor, "_blockTypeDisplayer", blockType);
             Fields.Set(editor, "_ui", hud);
             Fields.Set(editor, "_placeMarkerPrefab", _markerPrefab);
-            Fields.Set(editor, "_blockEditor", buildBlockEditor(canvas));
+            Fields.Set(editor, "_blockEditor", blockEditor);
             Fields.Set(editor, "_frustumBlockWidth", 24);
             Fields.Set(editor, "_frustumMinBlockWidth", 24);
-
-            Transform dialogs = Ui.Node("Dialogs", canvas).transform;
-            Fields.Set(menu, "_menuPrompt", Ui.Dialog(dialogs, "MenuPrompt"));
-            Fields.Set(saveMenu, "_spawnPointDialog", Ui.Dialog(dialogs, "SpawnPointDialog"));
-            Fields.Set(saveMenu, "_illegalNootballLevelDialog", Ui.Dialog(dialogs, "NootballDialog"));
         }
 
         /// <summary>
@@ -180,7 +177,6 @@ namespace Player.Scenes
             Fields.Set(load, "_DLPDisabledColor", new Color(1, 1, 1, 0.3f));
             Fields.Set(load, "_largePreview", largePreview);
             Fields.Set(load, "_levelInfo", levelInfo);
-            Fields.Set(load, "_deleteWarningPrompt", Ui.Dialog(go.transform, "DeleteDialog"));
             go.SetActive(true);
             return load;
         }

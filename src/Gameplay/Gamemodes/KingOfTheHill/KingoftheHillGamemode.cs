@@ -691,7 +691,8 @@ namespace Gameplay.Gamemodes.KingOfTheHill
         }
         public float getLastTimePlayerLeftHill()
         {
-            return _hillTimes.Last().second;
+            // Mend: a team mate who never stood on the hill has no stay; Last() threw for him.
+            return _hillTimes.Count > 0 ? _hillTimes.Last().second : float.MinValue;
         }
         public void setPlayer(PlayerClass player_)
         {
