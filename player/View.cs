@@ -21,7 +21,9 @@ namespace Player
     ///   dialog OBJECT: "QUERY"     a dialog on screen
     ///   music PATH                 music playing
     ///   volume master M sound S music U
-    ///   in a match: player N at (x, y, z) lives L points P energy E; timer M:SS; team T score S
+    ///   in a match: player N at (x, y, z) lives L points P energy E; ball at (x, y, z); timer M:SS;
+    ///   gamemode timer M:SS; flag at (x, y, z) taken T MATERIAL; team T score S
+    ///   after it:   column N place P points P kills K hits H blocks B pickups U [ready]
     /// The closed settings overlay, and the main menu buttons while it is open, are animated off
     /// screen in the game; they are left out here.
     /// </summary>

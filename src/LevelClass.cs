@@ -296,11 +296,11 @@ public class LevelClass : MonoBehaviour
 
 	public IEnumerable<PlayerClass> getPlayersOrderedByPlacement()
 	{
-		// With limited lives, players who died later rank higher. Players still alive are ordered
-		// by whatever getTimeOfDeath returns for them.
+		// With limited lives, players who died later rank higher. (Mend: players still alive, all
+		// alike by time of death, were left in slot order, so slot 1 placed first on any score.)
 		if (gameData.startingLives > 0)
 		{
-			return activePlayers.OrderByDescending(x => x.statistics.getTimeOfDeath());
+			return activePlayers.OrderByDescending(x => x.statistics.getTimeOfDeath()).ThenByDescending(x => x.statistics.Points);
 		}
 		return getPlayersOrderedByScore();
 	}
@@ -535,10 +535,8 @@ public class LevelClass : MonoBehaviour
 			player.setImmortal(GlobalVariables.instance.respawnImmortalityTime);
 			player.playerGUI.set(gameData.startingLives, data, gameData.winCondition);
 			// Each player takes the first team spawn not yet used this round. The list falls back
-			// to NO_TEAM spawns and then to all spawns, and First throws once every candidate is
-			// used.
-			// Mend: when those are all taken, any free spawn; a level with team spawns threw here
-			// in a free-for-all match once its untagged spawns were used up.
+			// to NO_TEAM spawns and then to all spawns; once every candidate is used, any free
+			// spawn (mend: First threw there, e.g. in a free-for-all on a level with team spawns).
 			SpawnBlockClass spawnPointToUse = getSpawnPointsEnsureNotEmpty(data.team)
 												.Except(usedSpawnPoints)
 													.FirstOrDefault() ?? getAllSpawns().Except(usedSpawnPoints).First();

@@ -47,7 +47,6 @@ public class PlayerClass : MonoBehaviour {
     private PopupAnimationControl _popup;
     private CameraController _cameraController;
     private SpawnArrowController _spawnArrow;
-    private PlayerEvent _onScoreUpdated = new PlayerEvent();
 
     private uint _startingLives;
     private bool _dead;
@@ -386,7 +385,7 @@ public class PlayerClass : MonoBehaviour {
         if (playerData.team != Team.NO_TEAM) {
             LevelClass.Instance.increaseTeamScore(playerData.team, points_);
         }
-        _onScoreUpdated.Invoke(this);
+        statistics.OnScoreUpdated.Invoke(this);
     }
 
     /// <summary>
@@ -399,12 +398,15 @@ public class PlayerClass : MonoBehaviour {
         }
     }
 
+    /// <summary>
+    /// The listeners are kept with the statistics, so they hear the respawned player too.
+    /// </summary>
     public void addPlayerScoreUpdateListener(UnityAction<PlayerClass> a_) {
-        _onScoreUpdated.AddListener(a_);
+        statistics.OnScoreUpdated.AddListener(a_);
     }
 
     public void removePlayerScoreUpdateListener(UnityAction<PlayerClass> a_) {
-        _onScoreUpdated.RemoveListener(a_);
+        statistics.OnScoreUpdated.RemoveListener(a_);
     }
     #endregion
 

@@ -26,6 +26,7 @@ public class PlayerStatistics
     private float _timeOfDeath = float.PositiveInfinity;
     private Dictionary<BaseAbilityClass.AbilityType, BaseAbilityClass.UsageData> _abilityData = new Dictionary<BaseAbilityClass.AbilityType, BaseAbilityClass.UsageData>();
     private StatisticsEvent _onStatisticsUpdated = new StatisticsEvent();
+    private PlayerEvent _onScoreUpdated = new PlayerEvent();
 
     /// <summary>
     /// Points are kept with their fractions (King of the Hill pays a little every frame) and shown
@@ -34,6 +35,14 @@ public class PlayerStatistics
     public int Points
     {
         get { return (int)_points; }
+    }
+
+    /// <summary>
+    /// Told by the player whose points changed (PlayerClass.givePoints).
+    /// </summary>
+    public PlayerEvent OnScoreUpdated
+    {
+        get { return _onScoreUpdated; }
     }
 
     public void addStatisticsUpdatedListener(UnityAction<PlayerStatistics, string> a_)

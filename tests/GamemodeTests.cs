@@ -61,13 +61,16 @@ public class GamemodeTests : IDisposable
         return run("show").Split('\n').Where(l => l.StartsWith("column ")).ToArray();
     }
 
-    private static void waitFor(Func<bool> condition)
+    /// <summary>Runs the game until the condition holds (at most a minute); returns what it printed.</summary>
+    private static string waitFor(Func<bool> condition)
     {
+        string printed = "";
         for (int i = 0; i < 1200 && !condition(); i++)
         {
-            run("wait 0.05");
+            printed += run("wait 0.05");
         }
         Assert.True(condition());
+        return printed;
     }
 
     /// <summary>
@@ -123,6 +126,13 @@ public class GamemodeTests : IDisposable
     private static int points(int player)
     {
         return LevelClass.Instance.players[player - 1].statistics.Points;
+    }
+
+    /// <summary>Pitch's pickup spawn point is at (0, 8); the ball falls from there.</summary>
+    private static void assertBallOnTheSpawnPoint()
+    {
+        Assert.StartsWith("ball at (0.00, ", line("ball at"));
+        Assert.InRange(UnityEngine.Object.FindObjectOfType<FootBallPowerupClass>().transform.position.y, 7.5f, 8f);
     }
 
     /// <summary>Red player 1 runs from the left to the landed ball with the block held: it swallows it.</summary>
@@ -190,9 +200,9 @@ public class GamemodeTests : IDisposable
         run("wait 1.7");
         Assert.EndsWith("FlagNeutral", line("flag at"));
         Assert.Equal(0, points(rival));
-        run("wait 3");
+        run("wait 4.2");
         Assert.EndsWith("taken 1.00 FlagPlayer" + rival, line("flag at"));
-        Assert.True(points(rival) > 0);
+        Assert.Equal(1, points(rival));
         Assert.Equal(0, EngineHost.ErrorCount);
     }
 
@@ -234,17 +244,18 @@ public class GamemodeTests : IDisposable
     public void NootballShotIntoTheOtherGoalScoresForTheShootersTeamAndTheBallComesBack()
     {
         nootball();
-        Assert.Equal("ball at (0.00, 8.00, 0.00)", line("ball at"));      // Pitch's pickup spawn point
+        assertBallOnTheSpawnPoint();
         swallowBall();
         Assert.Null(line("ball at"));
 
-        string shot = run("rstick 1 1 0.3", "pad 1 RT", "wait 1");
-        Assert.Contains("sound event:/Sound/Gamemodes/Nootball/Goal\n", shot);
+        run("rstick 1 1 0.3", "pad 1 RT");
+        Assert.Contains("sound event:/Sound/Gamemodes/Nootball/Goal\n", waitFor(() => line("ball at") == null));
         Assert.Contains("team RED_TEAM score 1\nteam BLUE_TEAM score 0\n", run("show"));
         Assert.Equal(1, points(1));
-        Assert.Null(line("ball at"));
-        Assert.Contains("sound event:/Sound/Gamemodes/Nootball/BallSpawn\n", run("wait 1.1"));
-        Assert.StartsWith("ball at (0.00, ", line("ball at"));
+        float goal = Time.time;
+        Assert.Contains("sound event:/Sound/Gamemodes/Nootball/BallSpawn\n", waitFor(() => line("ball at") != null));
+        Assert.InRange(Time.time - goal, 1.95f, 2.05f);
+        assertBallOnTheSpawnPoint();
         Assert.Equal(0, EngineHost.ErrorCount);
     }
 
@@ -253,12 +264,13 @@ public class GamemodeTests : IDisposable
     {
         nootball();
         swallowBall();
-        Assert.Contains("sound event:/Sound/Gamemodes/Nootball/OwnGoal\n", run("rstick 1 -1 0.3", "pad 1 RT", "wait 1"));
+        run("rstick 1 -1 0.2", "pad 1 RT");
+        Assert.Contains("sound event:/Sound/Gamemodes/Nootball/OwnGoal\n", waitFor(() => line("ball at") == null));
         Assert.Contains("team RED_TEAM score 0\nteam BLUE_TEAM score 1\n", run("show"));
         Assert.Equal(0, points(1));
 
         // the new ball, never shot, dropped into the blue goal
-        run("wait 1.1");
+        waitFor(() => line("ball at") != null);
         UnityEngine.Object.FindObjectOfType<FootBallPowerupClass>().transform.position = new Vector3(19, 3, 0);
         Assert.Contains("sound event:/Sound/Gamemodes/Nootball/Goal\n", run("wait 0.1"));
         Assert.Contains("team RED_TEAM score 1\nteam BLUE_TEAM score 1\n", run("show"));
@@ -276,11 +288,11 @@ public class GamemodeTests : IDisposable
         Assert.Same(LevelClass.Instance.players[0], UnityEngine.Object.FindObjectOfType<FootBallPowerupClass>().lastUser);
 
         // stunned for a second after the hit: the stick does not move it
-        string before = line("player 1 ");
+        float x = LevelClass.Instance.players[0].transform.position.x;
         run("stick 1 1 0", "wait 0.3");
-        Assert.Equal(before, line("player 1 "));
-        run("wait 0.5");
-        Assert.NotEqual(before, line("player 1 "));
+        Assert.InRange(LevelClass.Instance.players[0].transform.position.x - x, -0.1f, 0.1f);
+        run("wait 1");
+        Assert.True(LevelClass.Instance.players[0].transform.position.x - x > 1);
         Assert.Equal(0, EngineHost.ErrorCount);
     }
 
@@ -292,11 +304,17 @@ public class GamemodeTests : IDisposable
     {
         LevelClass level = kingOfTheHill(new string[0]);      // 10 points end it
         waitForHill();
-        int holder = hillSide() < 0 ? 1 : 2, other = 3 - holder;
+        int side = hillSide(), holder = side < 0 ? 1 : 2, other = 3 - holder;
+
+        // the other player comes over and shoots at the holder twice: one blocked, one a hit
+        put(other, side * 6);
+        run("rstick " + other + " " + side + " 0", "padhold " + holder + " LB", "pad " + other + " RT", "wait 0.5", "padrelease " + holder + " LB", "wait 1",
+            "pad " + other + " RT", "wait 0.5");
+        put(other, -side * 12);
         waitFor(() => level.Status == GameStatus.OVER);
         Assert.Contains("text GameText: \"GAME!\"\n", run("show"));
         run("wait 3");
-        Assert.Equal(new[] { "column " + holder + " place 0 points 10 kills 0 hits 0 blocks 0 pickups 0", "column " + other + " place 1 points 0 kills 0 hits 0 blocks 0 pickups 0" },
+        Assert.Equal(new[] { "column " + holder + " place 0 points 10 kills 0 hits 0 blocks 1 pickups 0", "column " + other + " place 1 points 0 kills 0 hits 1 blocks 0 pickups 0" },
             columns().OrderBy(c => c.Substring(7, 1) != "" + holder));
 
         Assert.Contains("sound event:/Sound/InterfaceSounds/InterfaceSelect\n", run("pad 1 A"));
@@ -335,7 +353,10 @@ public class GamemodeTests : IDisposable
         newGame();
         nootball("pad 1 DPAD_DOWN", "pad 1 DPAD_DOWN", "pad 1 DPAD_DOWN", "padhold 1 DPAD_LEFT", "wait 1", "padrelease 1 DPAD_LEFT", "pad 1 DPAD_RIGHT");
         swallowBall();
-        run("rstick 1 1 0.3", "pad 1 RT", "wait 1", "wait 3");
+        run("rstick 1 1 0.3", "pad 1 RT");
+        waitFor(() => LevelClass.Instance.Status == GameStatus.OVER);
+        Assert.DoesNotContain("BallSpawn", run("wait 3"));
+        Assert.Null(UnityEngine.Object.FindObjectOfType<FootBallPowerupClass>());
         string show = run("show");
         Assert.Contains("text BlackWinText: \"WINS\"\n", show);
         Assert.Contains("text WhiteLooseText: \"LOSES\"\n", show);

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Player.Scenes;
 using MyCollections;
 
 namespace Player
@@ -40,7 +41,7 @@ namespace Player
 
             // _playerParent stays unset: the PlayerParent getter makes the holder on first use
             GameObject prefab = new GameObject("GlobalVariables");
-            GlobalVariables gv = add<GlobalVariables>(prefab);
+            GlobalVariables gv = Ui.Add<GlobalVariables>(prefab);
 
             gv.maxPlayerCount = MAX_PLAYER_COUNT;
             gv.blockSize = BLOCK_SIZE;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Player.Scenes;
 using MyCollections;
 using ActivationType = ShootyBlockClass.ActivationType;
 
@@ -77,7 +78,7 @@ namespace Player
             emptyLevel.tag = "Level";
             child(emptyLevel, "IslandParent");
             GameObject looseBlocks = child(emptyLevel, "LooseBlocks");
-            LevelClass level = add<LevelClass>(emptyLevel);
+            LevelClass level = Ui.Add<LevelClass>(emptyLevel);
             level.looseBlocksParent = looseBlocks.transform;
             level.pickupLifeTime = 10;
             Fields.Set(level, "_environmentData", themes[0]);
@@ -85,7 +86,7 @@ namespace Player
 
             GameObject levelPool = new GameObject("LevelPool");
             GameObject levels = child(levelPool, "Levels");
-            Fields.Set(add<LevelPoolClass>(levelPool), "_levelParent", levels.transform);
+            Fields.Set(Ui.Add<LevelPoolClass>(levelPool), "_levelParent", levels.transform);
             register("World/Levels/LevelPool", levelPool);
         }
 
@@ -97,7 +98,7 @@ namespace Player
         static GameObject blockPrefab<T>(string name, Mesh shape) where T : BaseBlockClass
         {
             GameObject go = new GameObject(name);
-            T block = add<T>(go);
+            T block = Ui.Add<T>(go);
             BoxCollider box = go.AddComponent<BoxCollider>();
             box.size = BLOCK_SIZE;
             box.isTrigger = !block.isSolid;
@@ -136,7 +137,7 @@ namespace Player
             shotCollider.radius = 0.5f;
             shotCollider.isTrigger = true;
             shot.AddComponent<Rigidbody>().useGravity = false;
-            add<EnvironmentAirburstClass>(shot);
+            Ui.Add<EnvironmentAirburstClass>(shot);
 
             ShootyBlockClass block = go.GetComponent<ShootyBlockClass>();
             Fields.Set(block, "_shotSoundEventPath", "event:/Sound/Environment/ShootyBlockShot");
@@ -167,7 +168,7 @@ namespace Player
             BoxCollider line = goalLine.AddComponent<BoxCollider>();
             line.size = new Vector3(0.5f, BLOCK_SIZE.y, BLOCK_SIZE.z);
             line.isTrigger = true;
-            add<CollisionMessageDispatcher>(goalLine);
+            Ui.Add<CollisionMessageDispatcher>(goalLine);
             go.setLayerRecursively(TILE);
             Fields.Set(go.GetComponent<GoalWallBlockClass>(), "_lidParent", lidParent.transform);
             return go;
@@ -190,7 +191,7 @@ namespace Player
             background.setLayerRecursively(BACKGROUND_OBJECTS);
 
             GameObject lid = new GameObject(name + "BlockLid");
-            BlockLidController lidController = add<BlockLidController>(lid);
+            BlockLidController lidController = Ui.Add<BlockLidController>(lid);
             Material lidMaterial = material(name + "Lid");
             Fields.Set(lidController, "_straightLid", meshChild(lid, "StraightLid", mesh("StraightLid"), lidMaterial).gameObject);
             Fields.Set(lidController, "_singleLid", meshChild(lid, "SingleLid", mesh("SingleLid"), lidMaterial).gameObject);
@@ -239,7 +240,7 @@ namespace Player
                 GameObject tree = child(background, "Tree" + i, new Vector3(-30 + 20 * i, -4, 30));
                 meshChild(tree, "TreeModel", shape, look);
                 tree.AddComponent<Animator>();
-                add<TreeRandAnimator>(tree);
+                Ui.Add<TreeRandAnimator>(tree);
             }
         }
 
@@ -260,9 +261,9 @@ namespace Player
                 SkinnedMeshRenderer face = child(head, "HeadModel").AddComponent<SkinnedMeshRenderer>();
                 face.sharedMesh = mesh("TootmoreHead");
                 face.sharedMaterial = look;
-                Fields.Set(add<HeadBlendshapeController>(head), "_blendShapeIndex", 0);
+                Fields.Set(Ui.Add<HeadBlendshapeController>(head), "_blendShapeIndex", 0);
             }
-            TootmoreBlendshapeController controller = add<TootmoreBlendshapeController>(go);
+            TootmoreBlendshapeController controller = Ui.Add<TootmoreBlendshapeController>(go);
             Fields.Set(controller, "_onDeathTriggerChange", 0.3f);
             Fields.Set(controller, "_interpolationDuration", 0.25f);
             Fields.Set(controller, "_activatedDuration", 1.5f);

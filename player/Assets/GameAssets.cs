@@ -147,7 +147,7 @@ namespace Player
             return t;
         }
 
-        static Sprite sprite(string name)
+        internal static Sprite sprite(string name)
         {
             Texture2D t = texture(name);
             Sprite s = Sprite.Create(t, new Rect(0, 0, t.width, t.height), new Vector2(0.5f, 0.5f));
@@ -156,7 +156,7 @@ namespace Player
         }
 
         /// <summary>A child GameObject at a local position.</summary>
-        static GameObject child(GameObject parent, string name, Vector3 localPosition = default(Vector3))
+        internal static GameObject child(GameObject parent, string name, Vector3 localPosition = default(Vector3))
         {
             GameObject go = new GameObject(name);
             go.transform.SetParent(parent.transform, false);
@@ -165,21 +165,13 @@ namespace Player
         }
 
         /// <summary>A child with a blank mesh in a MeshFilter and a MeshRenderer.</summary>
-        static MeshFilter meshChild(GameObject parent, string name, Mesh shape, Material look)
+        internal static MeshFilter meshChild(GameObject parent, string name, Mesh shape, Material look)
         {
             GameObject go = child(parent, name);
             MeshFilter filter = go.AddComponent<MeshFilter>();
             filter.sharedMesh = shape;
             go.AddComponent<MeshRenderer>().sharedMaterial = look;
             return filter;
-        }
-
-        /// <summary>AddComponent, then the defaults Unity's deserializer gives serialized fields.</summary>
-        static T add<T>(GameObject go) where T : Component
-        {
-            T c = go.AddComponent<T>();
-            Fields.FillDefaults(c);
-            return c;
         }
     }
 }

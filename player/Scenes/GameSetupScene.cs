@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using MyUI;
 using MyUI.CardScrollSelect;
-using Button = MyInput.Button;
 
 namespace Player.Scenes
 {
@@ -134,26 +133,7 @@ namespace Player.Scenes
             Fields.Set(holder, "_imageHolders", new[] { Ui.Image(value.transform, "Tens", -30), Ui.Image(value.transform, "Ones", 30) });
             Fields.Set(holder, "_ani", Ui.Animator(value, "Highlighted", "Normal"));
             value.SetActive(true);
-            GameObject go = Ui.Node(name, parent, 0, y);
-            go.SetActive(false);
-            value.transform.SetParent(go.transform, false);
-            GameObject texts = Ui.Node("Texts", go.transform, -200);
-            Ui.TextButton(texts.transform, "Caption", caption);
-            CounterClass counter = Ui.Add<CounterClass>(go);
-            Fields.Set(counter, "_enableLowerBound", true);
-            Fields.Set(counter, "_lowerBound", lowerBound);
-            Fields.Set(counter, "_enableUpperBound", true);
-            Fields.Set(counter, "_upperBound", 99);
-            Fields.Set(counter, "_increaseValue", MyInput.Action.MOVE_RIGHT);
-            Fields.Set(counter, "_decreaseValue", MyInput.Action.MOVE_LEFT);
-            Fields.Set(counter, "_altIncreaseValue", Button.DPAD_RIGHT);
-            Fields.Set(counter, "_altDecreaseValue", Button.DPAD_LEFT);
-            Fields.Set(counter, "_valueHolder", holder);
-            Fields.Set(counter, "_textParent", texts);
-            Fields.Set(counter, "timeUntilRepeat", 0.5f);
-            Fields.Set(counter, "startingValue", startingValue);
-            go.SetActive(true);
-            return counter;
+            return Ui.Counter(parent, name, caption, startingValue, lowerBound, 99, 0, y, holder);
         }
 
         /// <summary>
@@ -173,7 +153,7 @@ namespace Player.Scenes
             DialogClass deleteDialog = Ui.Dialog(loader.transform, "DeleteLevelDialog");
             // not Ui.Add: the controllers array is not serialized (null until Enter)
             LoadLevelClass loadLevel = loader.AddComponent<LoadLevelClass>();
-            Fields.Set(loadLevel, "_previewPrefab", _levelPreview != null ? _levelPreview : (_levelPreview = levelPreviewPrefab()));
+            Fields.Set(loadLevel, "_previewPrefab", _levelPreview != null ? _levelPreview : (_levelPreview = Ui.LevelPreviewPrefab("Preview", -80)));
             Fields.Set(loadLevel, "_columnsCount", 3);
             Fields.Set(loadLevel, "_rowCount", 2);
             Fields.Set(loadLevel, "_rowParent", rows);
@@ -189,27 +169,6 @@ namespace Player.Scenes
             Fields.Get<LoadLevelEvent>(loadLevel, "_onLoad").AddListener(menu.OnLoadLevelReturn);
             go.SetActive(true);
             return menu;
-        }
-
-        /// <summary>One cell of the level grid: border, screenshot and name.</summary>
-        static GameObject levelPreviewPrefab()
-        {
-            using (EngineHost.BuildingAssets())
-            {
-                GameObject go = Ui.Node("LevelPreview", null);
-                go.SetActive(false);
-                Image border = Ui.Image(go.transform, "Border");
-                Image preview = Ui.Image(go.transform, "Preview");
-                TextClass name = Ui.Label(go.transform, "LevelName", "", 0, -80);
-                LoadLevelPreviewClass cell = Ui.Add<LoadLevelPreviewClass>(go);
-                Fields.Set(cell, "_border", border);
-                Fields.Set(cell, "_preview", preview);
-                Fields.Set(cell, "_previewText", name);
-                Fields.Set(cell, "_selectedBorder", placeholderSprite("SelectedBorder"));
-                Fields.Set(cell, "_normalBorder", placeholderSprite("NormalBorder"));
-                go.SetActive(true);
-                return go;
-            }
         }
 
         static CharacterSelectionSetupClass buildCharacterSelect(Transform parent)
@@ -271,10 +230,7 @@ namespace Player.Scenes
 
         static MeshRenderer plane(GameObject parent, string name, Vector3 localPosition)
         {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            go.transform.localPosition = localPosition;
-            return go.AddComponent<MeshRenderer>();
+            return GameAssets.child(parent, name, localPosition).AddComponent<MeshRenderer>();
         }
 
         /// <summary>A copy of a block prefab on the stage, at a block index.</summary>
@@ -297,7 +253,7 @@ namespace Player.Scenes
             go.SetActive(false);
             Image backdrop = Ui.Image(go.transform, "Backdrop");
             GameObject cards = Ui.Node("ControlsAndTips", go.transform, 0, 100);
-            Fields.Set(Ui.Add<CardScrollSelectClass>(cards), "_sprites", new[] { placeholderSprite("ControllerLayout"), placeholderSprite("Tips") });
+            Fields.Set(Ui.Add<CardScrollSelectClass>(cards), "_sprites", new[] { GameAssets.sprite("ControllerLayout"), GameAssets.sprite("Tips") });
             Animator switcher = cards.AddComponent<Animator>();
             switcher.ResetTrigger("Switch");
             Image startText = Ui.Image(go.transform, "StartText", 0, -400);
@@ -309,15 +265,6 @@ namespace Player.Scenes
             Fields.Set(menu, "_controllerAndTipsAnimator", switcher);
             go.SetActive(true);
             return menu;
-        }
-
-        static Sprite placeholderSprite(string name)
-        {
-            Texture2D texture = new Texture2D(64, 64);
-            texture.name = name;
-            Sprite sprite = Sprite.Create(texture, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
-            sprite.name = name;
-            return sprite;
         }
     }
 }

@@ -305,37 +305,14 @@ namespace Player.Scenes
                 LevelEditorMarkerClass marker = Ui.Add<LevelEditorMarkerClass>(_markerPrefab);
                 Fields.Set(marker, "_redMarker", red);
                 Fields.Set(marker, "_greenMarker", green);
-
-                _previewPrefab = Ui.Node("LevelPreview", null);
-                Image border = Ui.Image(_previewPrefab.transform, "Border");
-                Image preview = Ui.Image(_previewPrefab.transform, "Screenshot");
-                TextClass levelName = Ui.Label(_previewPrefab.transform, "LevelName", "", 0, -100);
-                LoadLevelPreviewClass previewClass = Ui.Add<LoadLevelPreviewClass>(_previewPrefab);
-                Fields.Set(previewClass, "_border", border);
-                Fields.Set(previewClass, "_preview", preview);
-                Fields.Set(previewClass, "_previewText", levelName);
-                Fields.Set(previewClass, "_selectedBorder", sprite("SelectedBorder"));
-                Fields.Set(previewClass, "_normalBorder", sprite("NormalBorder"));
             }
+            _previewPrefab = Ui.LevelPreviewPrefab("Screenshot", -100);
             _valuePrefab = Ui.TextButtonPrefab("Value");
         }
 
         static GameObject markerPart(string name, string material)
         {
-            GameObject part = new GameObject(name);
-            part.transform.SetParent(_markerPrefab.transform, false);
-            part.AddComponent<MeshFilter>().sharedMesh = new Mesh();
-            part.AddComponent<MeshRenderer>().sharedMaterial = new Material(material);
-            return part;
-        }
-
-        static Sprite sprite(string name)
-        {
-            Texture2D texture = new Texture2D(64, 64);
-            texture.name = name;
-            Sprite s = Sprite.Create(texture, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
-            s.name = name;
-            return s;
+            return GameAssets.meshChild(_markerPrefab, name, new Mesh(), new Material(material)).gameObject;
         }
     }
 }

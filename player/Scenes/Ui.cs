@@ -97,6 +97,30 @@ namespace Player.Scenes
         }
 
         /// <summary>
+        /// A LoadLevelPreviewClass prefab (an asset), one cell of a level grid: border, screenshot
+        /// (named previewName) and the level's name at nameY.
+        /// </summary>
+        public static GameObject LevelPreviewPrefab(string previewName, float nameY)
+        {
+            using (EngineHost.BuildingAssets())
+            {
+                GameObject go = Node("LevelPreview", null);
+                go.SetActive(false);
+                Image border = Image(go.transform, "Border");
+                Image preview = Image(go.transform, previewName);
+                TextClass name = Label(go.transform, "LevelName", "", 0, nameY);
+                LoadLevelPreviewClass cell = Add<LoadLevelPreviewClass>(go);
+                Fields.Set(cell, "_border", border);
+                Fields.Set(cell, "_preview", preview);
+                Fields.Set(cell, "_previewText", name);
+                Fields.Set(cell, "_selectedBorder", GameAssets.sprite("SelectedBorder"));
+                Fields.Set(cell, "_normalBorder", GameAssets.sprite("NormalBorder"));
+                go.SetActive(true);
+                return go;
+            }
+        }
+
+        /// <summary>
         /// AnimatedImageButtonClass: an Image with an Animator holding Highlighted/Normal/Hidden,
         /// and a caption Text as the art would show it.
         /// </summary>
@@ -163,22 +187,31 @@ namespace Player.Scenes
 
         /// <summary>
         /// CounterClass showing its value as text (TextNumberHolderClass), with a caption button as
-        /// its text. Increase/decrease: right/left (stick or dpad).
+        /// its text. Increase/decrease: right/left (stick or dpad). A valueHolder given (built and
+        /// awakened before) becomes its first child instead of the text value.
         /// </summary>
         public static CounterClass Counter(Transform parent, string name, string caption, int startingValue, int lowerBound, int upperBound,
-            float x = 0, float y = 0)
+            float x = 0, float y = 0, NumberHolderClass valueHolder = null)
         {
             GameObject go = Node(name, parent, x, y);
             go.SetActive(false);
+            if (valueHolder != null)
+            {
+                valueHolder.transform.SetParent(go.transform, false);
+            }
             GameObject texts = Node("Texts", go.transform, -200);
             TextButton(texts.transform, "Caption", caption);
-            GameObject value = Node("Value", go.transform, 200);
-            value.SetActive(false);
-            TextClass valueText = Label(value.transform, "Text", "" + startingValue);
-            TextNumberHolderClass holder = Add<TextNumberHolderClass>(value);
-            Fields.Set(holder, "_valueHolder", valueText);
-            Fields.Set(holder, "_ani", Animator(value, "Highlighted", "Normal"));
-            value.SetActive(true);
+            if (valueHolder == null)
+            {
+                GameObject value = Node("Value", go.transform, 200);
+                value.SetActive(false);
+                TextClass valueText = Label(value.transform, "Text", "" + startingValue);
+                TextNumberHolderClass holder = Add<TextNumberHolderClass>(value);
+                Fields.Set(holder, "_valueHolder", valueText);
+                Fields.Set(holder, "_ani", Animator(value, "Highlighted", "Normal"));
+                value.SetActive(true);
+                valueHolder = holder;
+            }
             CounterClass counter = Add<CounterClass>(go);
             Fields.Set(counter, "_enableLowerBound", true);
             Fields.Set(counter, "_lowerBound", lowerBound);
@@ -188,7 +221,7 @@ namespace Player.Scenes
             Fields.Set(counter, "_decreaseValue", MyInput.Action.MOVE_LEFT);
             Fields.Set(counter, "_altIncreaseValue", Button.DPAD_RIGHT);
             Fields.Set(counter, "_altDecreaseValue", Button.DPAD_LEFT);
-            Fields.Set(counter, "_valueHolder", holder);
+            Fields.Set(counter, "_valueHolder", valueHolder);
             Fields.Set(counter, "_textParent", texts);
             Fields.Set(counter, "timeUntilRepeat", 0.5f);
             Fields.Set(counter, "startingValue", startingValue);

@@ -187,6 +187,9 @@ namespace Gameplay.Gamemodes.KingOfTheHill
             // Runs after _teams is cleared so OnResetCurrentHill reaches no teams; materials and
             // spawn locks are still restored.
             resetCurrentHill();
+            // Mend: as in SwitchHill; a rematch's first hill counted as captured by nobody, so it
+            // threw on colouring and could never be captured.
+            _isCaptured = false;
             if (_flagInstance != null)
             {
                 Destroy(_flagInstance.gameObject);

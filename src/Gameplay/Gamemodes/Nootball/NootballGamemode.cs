@@ -28,6 +28,9 @@ namespace Gameplay.Gamemodes.Nootball
             if (_footballInstance != null)
             {
                 LevelClass.Instance.looseObjects.Remove(_footballInstance.gameObject);
+                // Mend: scheduled before the points are given, so that a goal that ends the game
+                // has it cancelled by OnGameOverDetails (the ball came back on the game-over screen).
+                Invoke("spawnNootBall", timeUntilBallRespawn);
                 PlayerClass lastUser = ball_.lastUser;
                 if (lastUser == null)
                 {
@@ -68,7 +71,6 @@ namespace Gameplay.Gamemodes.Nootball
 
                 // The respawn is scheduled before destroyBall. OnBallDestroyed then sees the
                 // pending invoke and does not spawn a second ball right away.
-                Invoke("spawnNootBall", timeUntilBallRespawn);
                 destroyBall();
             }
         }
