@@ -118,6 +118,7 @@ public class GamemodeTests : IDisposable
         waitFor(() => hillSide() != 0);
     }
 
+    /// <summary>Sets a player down on the floor at x (the left island is x &lt; 0, the right x &gt; 0).</summary>
     private static void put(int player, float x)
     {
         LevelClass.Instance.players[player - 1].transform.position = new Vector3(x, 2, 0);
@@ -355,7 +356,7 @@ public class GamemodeTests : IDisposable
         swallowBall();
         run("rstick 1 1 0.3", "pad 1 RT");
         waitFor(() => LevelClass.Instance.Status == GameStatus.OVER);
-        Assert.DoesNotContain("BallSpawn", run("wait 3"));
+        Assert.DoesNotContain("BallSpawn", run("wait 3"));      // the goal that ended it brings no ball back
         Assert.Null(UnityEngine.Object.FindObjectOfType<FootBallPowerupClass>());
         string show = run("show");
         Assert.Contains("text BlackWinText: \"WINS\"\n", show);
