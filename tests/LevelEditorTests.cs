@@ -191,7 +191,7 @@ public class LevelEditorTests : IDisposable
         run("pad 1 LSTICK_UP", "pad 1 LSTICK_RIGHT", "pad 1 A");   // the Down button
         press("LSTICK_DOWN", 6);
         run("pad 1 A");
-        Assert.Equal((Vector3.down, 20f, 12f, 3f, 6f, ShootyBlockClass.ActivationType.Timed),
+        Assert.Equal((Vector3.down, 800f, 12f, 3f, 6f, ShootyBlockClass.ActivationType.Timed),
             (shooty.targetDirection, shooty.ShotForce, shooty.Range, shooty.Cooldown, shooty.TriggerRange, shooty.triggerType));
 
         run("pad 1 X");
@@ -199,7 +199,7 @@ public class LevelEditorTests : IDisposable
         stepRight();
         press("LSTICK_DOWN", 5);
         run("pad 1 LSTICK_RIGHT", "pad 1 A");   // Cancel
-        Assert.Equal(20f, shooty.ShotForce);
+        Assert.Equal(800f, shooty.ShotForce);
 
         // spawn point team, springy island force and constraints, goal team
         place(3, 0, BlockType.SPAWN_POINT);

@@ -146,7 +146,7 @@ namespace Player
             Fields.Set(block, "_triggerRange", 4f);
             Fields.Set(block, "_triggerType", ActivationType.Movement);
             Fields.Set(block, "_shotSpeed", 10f);
-            Fields.Set(block, "_shotForce", 15f);
+            Fields.Set(block, "_shotForce", 600f);
             Fields.Set(block, "_shotEnergyValue", 1f);
             Fields.Set(block, "_shotPrefab", shot);
             Fields.Set(block, "_targetDirection", Vector3.right);

@@ -211,7 +211,7 @@ namespace Player.Scenes
             Fields.Set(shooty, "_rangeCounter", range);
             Fields.Set(shooty, "_cooldownCounter", cooldown);
             Fields.Set(shooty, "_triggerRangeCounter", triggerRange);
-            Fields.Set(shooty, "_forceMultiplier", 5f);
+            Fields.Set(shooty, "_forceMultiplier", 200f);
             Fields.Set(shooty, "_rangeMultiplier", 2f);
             Fields.Set(shooty, "_triggerRangeMultiplier", 2f);
             up.registerForButtonPress(shooty.OnUp);
