@@ -12,32 +12,15 @@ using Xunit;
 /// through the player's start and typed commands. Each test runs in a fresh working directory that
 /// holds one custom level, "Duo": Plateau with two spawns.
 /// </summary>
-public class GameSetupTests : IDisposable
+public class GameSetupTests : PlayerSession
 {
     private const string DENIED = "sound event:/Sound/InterfaceSounds/InterfaceDecline\n";
-    private readonly string _oldDirectory = Directory.GetCurrentDirectory();
-    private readonly string _directory = Directory.CreateTempSubdirectory().FullName;
 
     public GameSetupTests()
     {
-        Directory.SetCurrentDirectory(_directory);
-        string duo = Directory.CreateDirectory(Path.Combine("CustomLevels", "Duo")).FullName;
-        File.WriteAllLines(Path.Combine(duo, "levelData.txt"), File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Data", "Levels", "Plateau.txt"))
+        customLevel("Duo", File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Data", "Levels", "Plateau.txt"))
             .Where(l => !l.Contains("SPAWN_POINT(2.0") && !l.Contains("SPAWN_POINT(5.0")).Select(l => l.Replace("Plateau", "Duo")));
-        File.WriteAllBytes(Path.Combine(duo, "levelScreenshot.png"), new Texture2D(4, 4).EncodeToPNG());
-        PlayerHost.Setup();
-        run("pad 1 A", "wait 0.2");     // New Game
-    }
-
-    public void Dispose()
-    {
-        Directory.SetCurrentDirectory(_oldDirectory);
-        Directory.Delete(_directory, true);
-    }
-
-    private static string run(params string[] commands)
-    {
-        return string.Concat(commands.Select(PlayerHost.Execute));
+        newGame();
     }
 
     private static GameSetupClass setup

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Gameplay;
 using Player;
@@ -11,49 +10,21 @@ using Xunit;
 /// commands. Each test runs in a fresh working directory holding one custom level, "Hills": two
 /// islands with a gap between them and the spawns in the order left, right, left, right.
 /// </summary>
-public class GamemodeTests : IDisposable
+public class GamemodeTests : PlayerSession
 {
     private static readonly string[] NO_POINTS_LIMIT = { "pad 1 DPAD_DOWN", "pad 1 DPAD_DOWN", "pad 1 DPAD_DOWN", "padhold 1 DPAD_LEFT", "wait 1", "padrelease 1 DPAD_LEFT" };
-    private readonly string _oldDirectory = Directory.GetCurrentDirectory();
-    private readonly string _directory = Directory.CreateTempSubdirectory().FullName;
 
     public GamemodeTests()
     {
-        Directory.SetCurrentDirectory(_directory);
-        string hills = Directory.CreateDirectory(Path.Combine("CustomLevels", "Hills")).FullName;
-        File.WriteAllLines(Path.Combine(hills, "levelData.txt"), new[] { "NAME: Hills", "CAMERA_OFFSET: 32", "ENVIRONMENT: Grassland" }
+        customLevel("Hills", new[] { "NAME: Hills", "CAMERA_OFFSET: 32", "ENVIRONMENT: Grassland" }
             .Concat(island(-8, -1)).Concat(island(1, 8))
             .Concat(new[] { -6, 6, -3, 3 }.SelectMany(x => new[] { "ISLAND: BASE_ISLAND", "BLOCK: SPAWN_POINT(" + x + ".0, 1.0, 0.0); NO_TEAM" })));
-        File.WriteAllBytes(Path.Combine(hills, "levelScreenshot.png"), new Texture2D(4, 4).EncodeToPNG());
         newGame();
-    }
-
-    public void Dispose()
-    {
-        Directory.SetCurrentDirectory(_oldDirectory);
-        Directory.Delete(_directory, true);
     }
 
     private static string[] island(int from, int to)
     {
         return new[] { "ISLAND: BASE_ISLAND" }.Concat(Enumerable.Range(from, to - from + 1).Select(x => "BLOCK: BASE_BLOCK(" + x + ".0, 0.0, 0.0)Grassland_Default_0;")).ToArray();
-    }
-
-    private static void newGame()
-    {
-        PlayerHost.Setup();
-        run("pad 1 A", "wait 0.2");
-    }
-
-    private static string run(params string[] commands)
-    {
-        return string.Concat(commands.Select(PlayerHost.Execute));
-    }
-
-    /// <summary>The line of `show` that starts so, or null.</summary>
-    private static string line(string prefix)
-    {
-        return run("show").Split('\n').FirstOrDefault(l => l.StartsWith(prefix));
     }
 
     private static string[] columns()

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Gameplay;
 using Gameplay.Gamemodes;
 using Gameplay.Gamemodes.KingOfTheHill;
@@ -15,21 +14,11 @@ using Object = UnityEngine.Object;
 /// prefabs, the nootball and the collision dispatcher. Each test starts the player's own setup in a
 /// fresh working directory.
 /// </summary>
-public class GameplayRuleTests : IDisposable
+public class GameplayRuleTests : PlayerSession
 {
-    private readonly string _oldDirectory = Directory.GetCurrentDirectory();
-    private readonly string _directory = Directory.CreateTempSubdirectory().FullName;
-
     public GameplayRuleTests()
     {
-        Directory.SetCurrentDirectory(_directory);
         PlayerHost.Setup();
-    }
-
-    public void Dispose()
-    {
-        Directory.SetCurrentDirectory(_oldDirectory);
-        Directory.Delete(_directory, true);
     }
 
     [Fact]

@@ -13,28 +13,13 @@ using Xunit;
 /// settings, the editor menu with save and load, and custom levels after a new start. Each test
 /// runs in a fresh working directory, so CustomLevels starts empty and does not leak.
 /// </summary>
-public class LevelEditorTests : IDisposable
+public class LevelEditorTests : PlayerSession
 {
-    private readonly string _oldDirectory = Directory.GetCurrentDirectory();
-    private readonly string _directory = Directory.CreateTempSubdirectory().FullName;
-
     public LevelEditorTests()
     {
-        Directory.SetCurrentDirectory(_directory);
         PlayerHost.Setup();
         // Level Editor is the main menu's third button
         run("pad 1 DPAD_DOWN", "pad 1 DPAD_DOWN", "pad 1 A", "wait 0.2");
-    }
-
-    public void Dispose()
-    {
-        Directory.SetCurrentDirectory(_oldDirectory);
-        Directory.Delete(_directory, true);
-    }
-
-    private static string run(params string[] commands)
-    {
-        return string.Concat(commands.Select(PlayerHost.Execute));
     }
 
     private static LevelEditorClass editor

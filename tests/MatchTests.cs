@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Gameplay;
 using Gameplay.Gamemodes;
@@ -15,27 +14,13 @@ using Ability = BaseAbilityClass.AbilityType;
 /// hot-join, and the rules the jobs rest on, driven through the game's own methods where a typed
 /// command cannot reach. Each test starts the player's own setup in a fresh working directory.
 /// </summary>
-public class MatchTests : IDisposable
+public class MatchTests : PlayerSession
 {
     private const string JUMP = "sound event:/Sound/PlayerSounds/PlayerJump";
-    private readonly string _oldDirectory = Directory.GetCurrentDirectory();
-    private readonly string _directory = Directory.CreateTempSubdirectory().FullName;
 
     public MatchTests()
     {
-        Directory.SetCurrentDirectory(_directory);
         PlayerHost.Setup();
-    }
-
-    public void Dispose()
-    {
-        Directory.SetCurrentDirectory(_oldDirectory);
-        Directory.Delete(_directory, true);
-    }
-
-    private static string run(params string[] commands)
-    {
-        return string.Concat(commands.Select(PlayerHost.Execute));
     }
 
     /// <summary>Runs the game in short waits until the condition holds; fails if it does not in time.</summary>
@@ -48,11 +33,6 @@ public class MatchTests : IDisposable
         }
         Assert.True(condition());
         return output;
-    }
-
-    private static string line(string prefix)
-    {
-        return run("show").Split('\n').FirstOrDefault(l => l.StartsWith(prefix));
     }
 
     private static LevelClass level { get { return LevelClass.Instance; } }

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using Gameplay;
 using Gameplay.Gamemodes;
@@ -14,26 +12,11 @@ using Xunit;
 /// start from the main menu with pad 1, or a team game handed to LevelClass as the main menu hands
 /// it one.
 /// </summary>
-public class PlacedBehaviourTests : IDisposable
+public class PlacedBehaviourTests : PlayerSession
 {
-    private readonly string _oldDirectory = Directory.GetCurrentDirectory();
-    private readonly string _directory = Directory.CreateTempSubdirectory().FullName;
-
     public PlacedBehaviourTests()
     {
-        Directory.SetCurrentDirectory(_directory);
         PlayerHost.Setup();
-    }
-
-    public void Dispose()
-    {
-        Directory.SetCurrentDirectory(_oldDirectory);
-        Directory.Delete(_directory, true);
-    }
-
-    private static void run(params string[] commands)
-    {
-        foreach (string command in commands) PlayerHost.Execute(command);
     }
 
     /// <summary>Quick Start (the second button) with pad 1: one player, past the countdown.</summary>

@@ -9,26 +9,11 @@ using Xunit;
 /// The main menu and its settings, through the player's start and typed commands. Each test runs
 /// in a fresh working directory, so SettingsFile.txt starts absent and does not leak.
 /// </summary>
-public class StartMenuTests : IDisposable
+public class StartMenuTests : PlayerSession
 {
-    private readonly string _oldDirectory = Directory.GetCurrentDirectory();
-    private readonly string _directory = Directory.CreateTempSubdirectory().FullName;
-
     public StartMenuTests()
     {
-        Directory.SetCurrentDirectory(_directory);
         PlayerHost.Setup();
-    }
-
-    public void Dispose()
-    {
-        Directory.SetCurrentDirectory(_oldDirectory);
-        Directory.Delete(_directory, true);
-    }
-
-    private static string run(params string[] commands)
-    {
-        return string.Concat(commands.Select(PlayerHost.Execute));
     }
 
     private static string[] lines(string output, string prefix)

@@ -128,12 +128,12 @@ namespace Player
             return asset;
         }
 
-        static Material material(string name)
+        internal static Material material(string name)
         {
             return new Material(name);
         }
 
-        static Mesh mesh(string name)
+        internal static Mesh mesh(string name)
         {
             Mesh m = new Mesh();
             m.name = name;

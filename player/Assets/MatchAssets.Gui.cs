@@ -267,9 +267,9 @@ namespace Player
             BaseButtonClass mainMenu = Ui.AnimatedImageButton(menu.transform, "MainMenu", "Main Menu", 200, -460);
 
             PostGameMenuClass postGame = Ui.Add<PostGameMenuClass>(menu);
-            Fields.Set(postGame, "goldenBar", sprite("GoldenBar"));
-            Fields.Set(postGame, "whiteBar", sprite("WhiteBar"));
-            Fields.Set(postGame, "blackBar", sprite("BlackBar"));
+            Fields.Set(postGame, "goldenBar", GameAssets.sprite("GoldenBar"));
+            Fields.Set(postGame, "whiteBar", GameAssets.sprite("WhiteBar"));
+            Fields.Set(postGame, "blackBar", GameAssets.sprite("BlackBar"));
             Fields.Set(postGame, "_whiteWin", whiteWin);
             Fields.Set(postGame, "_whiteLoose", whiteLoose);
             Fields.Set(postGame, "_blackWin", blackWin);

@@ -50,38 +50,36 @@ namespace Player
                 new[] { "currentEnergy", "moveSpeed", "Aim", "Facing" },
                 new[] { "triggerFire", "triggerJump", "triggerUsePickup", "triggerTaunt1", "triggerTaunt2" });
 
-            GameObject model = child(go, "Model");
+            GameObject model = GameAssets.child(go, "Model");
             SkinnedMeshRenderer skin = model.AddComponent<SkinnedMeshRenderer>();
-            Mesh shape = new Mesh();
-            shape.name = name + "Mesh";
-            skin.sharedMesh = shape;
-            GameObject head = child(model, "Head", new Vector3(0, height * 0.35f, 0));
+            skin.sharedMesh = GameAssets.mesh(name + "Mesh");
+            GameObject head = GameAssets.child(model, "Head", new Vector3(0, height * 0.35f, 0));
             MeshRenderer helmet = MatchAssets.model(head, "Helmet");
             MeshRenderer[] pads = { MatchAssets.model(model, "ShoulderPadLeft"), MatchAssets.model(model, "ShoulderPadRight") };
-            GameObject spawnPoint = child(go, "ProjectileSpawnPoint", new Vector3(0, height * 0.1f, radius + 0.3f));
+            GameObject spawnPoint = GameAssets.child(go, "ProjectileSpawnPoint", new Vector3(0, height * 0.1f, radius + 0.3f));
 
             followUI(go);
             popup(go, height);
 
-            ShootAbility shoot = add<ShootAbility>(go);
+            ShootAbility shoot = Ui.Add<ShootAbility>(go);
             shoot.projectileSpawnPoint = spawnPoint;
             Fields.Set(shoot, "airburstPrefab", airburst);
             Fields.Set(shoot, "superChargedPrefab", supercharged);
             Fields.Set(shoot, "chargedPrefab", charged);
             Fields.Set(shoot, "dispesalPrefab", dispersal);
-            add<JumpAbility>(go);
-            SuckAbility suck = add<SuckAbility>(go);
+            Ui.Add<JumpAbility>(go);
+            SuckAbility suck = Ui.Add<SuckAbility>(go);
             suck.suckPrefab = shield;
             suck._headJoint = head;
-            ChargeAbility charge = add<ChargeAbility>(go);
+            ChargeAbility charge = Ui.Add<ChargeAbility>(go);
             Fields.Set(charge, "chargeEffectPrefab", chargeEffect);
             Fields.Set(charge, "superchargeEffectPrefab", superchargeEffect);
             Fields.Set(charge, "chargeSoundPath", "event:/Sound/PlayerSounds/PlayerCharge");
             taunt(go, MyInput.Action.TAUNT1, AbilityType.TAUNT1, "triggerTaunt1");
             taunt(go, MyInput.Action.TAUNT2, AbilityType.TAUNT2, "triggerTaunt2");
-            add<UsePickupAbility>(go);
+            Ui.Add<UsePickupAbility>(go);
 
-            PlayerClass player = add<PlayerClass>(go);
+            PlayerClass player = Ui.Add<PlayerClass>(go);
             Fields.Set(player, "_skinRenderers", new Renderer[] { skin });
             Fields.Set(player, "_helmet", helmet);
             Fields.Set(player, "_shoulderPads", pads);
@@ -90,7 +88,7 @@ namespace Player
 
         static void taunt(GameObject go, MyInput.Action button, AbilityType type, string trigger)
         {
-            TauntAbility taunt = add<TauntAbility>(go);
+            TauntAbility taunt = Ui.Add<TauntAbility>(go);
             Fields.Set(taunt, "_button", button);
             Fields.Set(taunt, "_abilityType", type);
             Fields.Set(taunt, "_triggerName", trigger);
@@ -125,21 +123,21 @@ namespace Player
         /// <summary>What the player holds, over its head: the ball, or a bomb or an anchor.</summary>
         static void popup(GameObject player, float height)
         {
-            GameObject go = child(player, "Popup", new Vector3(0, height, 0));
-            GameObject ball = child(go, "NootballPopup");
+            GameObject go = GameAssets.child(player, "Popup", new Vector3(0, height, 0));
+            GameObject ball = GameAssets.child(go, "NootballPopup");
             model(ball, "NootballPopupModel");
-            Animator ballAnimator = animator(ball, new[] { "hasNootball" }, null, null);
+            Animator ballAnimator = Ui.Animator(ball, "hasNootball");
             PowerupType[] types = { PowerupType.BOMB, PowerupType.ANCHOR };
             PowerupAnimatorPair[] pairs = new PowerupAnimatorPair[types.Length];
             for (int i = 0; i < types.Length; i++)
             {
-                GameObject item = child(go, types[i] + "Popup");
+                GameObject item = GameAssets.child(go, types[i] + "Popup");
                 model(item, types[i] + "PopupModel");
                 pairs[i] = new PowerupAnimatorPair();
                 pairs[i].first = types[i];
-                pairs[i].second = animator(item, new[] { "InInventory" }, null, null);
+                pairs[i].second = Ui.Animator(item, "InInventory");
             }
-            PopupAnimationControl control = add<PopupAnimationControl>(go);
+            PopupAnimationControl control = Ui.Add<PopupAnimationControl>(go);
             Fields.Set(control, "_nootballAni", ballAnimator);
             Fields.Set(control, "_animators", pairs);
         }
@@ -158,7 +156,7 @@ namespace Player
             body.isKinematic = true;
             body.useGravity = false;
             go.AddComponent<ParticleSystem>().duration = 0.3f;
-            AirburstClass airburst = add<AirburstClass>(go);
+            AirburstClass airburst = Ui.Add<AirburstClass>(go);
             Fields.Set(airburst, "_onSuperchargecollisionEffectPrefab", effect("SuperchargeCollision", 1f));
             return go;
         }

@@ -72,15 +72,15 @@ namespace Player
             Rigidbody body = go.AddComponent<Rigidbody>();
             body.useGravity = false;
             animator(go, null, new[] { "Screenshake" }, null);
-            CameraController controller = add<CameraController>(go);
+            CameraController controller = Ui.Add<CameraController>(go);
             Fields.Set(controller, "_fPointPadding", 4f);
             Fields.Set(controller, "_levelInsidePadding", 2f);
             Fields.Set(controller, "_levelOutsidePadding", 6f);
             Fields.Set(controller, "_maxSpeed", 20f);
             Fields.Set(controller, "_accelerationForce", 100f);
-            add<EnableCameraDepthInForward>(go);
+            Ui.Add<EnableCameraDepthInForward>(go);
             // the game over fade; off until then
-            add<ColorCorrectionCurves>(go).enabled = false;
+            Ui.Add<ColorCorrectionCurves>(go).enabled = false;
             return go;
         }
 
@@ -89,7 +89,7 @@ namespace Player
         {
             GameObject go = new GameObject("SpawnArrow");
             model(go, "ArrowModel");
-            add<SpawnArrowController>(go);
+            Ui.Add<SpawnArrowController>(go);
             return go;
         }
 
@@ -116,7 +116,7 @@ namespace Player
             trigger.isTrigger = true;
             trigger.radius = 0.8f;
             model(go, "Balloon");
-            BasePickupClass pickup = add<BasePickupClass>(go);
+            BasePickupClass pickup = Ui.Add<BasePickupClass>(go);
             Fields.Set(pickup, "OnPickupSpawn", "event:/Sound/Pickups/PickupSpawn");
             Fields.Set(pickup, "OnPickupSound", "event:/Sound/Pickups/PickupTaken");
             Fields.Set(pickup, "OnPickupDisappear", "event:/Sound/Pickups/PickupDisappear");
@@ -138,9 +138,9 @@ namespace Player
             body.constraints = RigidbodyConstraints.FreezePositionZ;
             go.AddComponent<SphereCollider>().radius = 0.5f;
             model(go, name + "Model");
-            BasePowerupClass powerup = add<BasePowerupClass>(go);
+            BasePowerupClass powerup = Ui.Add<BasePowerupClass>(go);
             Fields.Set(powerup, "_type", type);
-            Fields.Set(powerup, "_previewImage", sprite(name + "Preview"));
+            Fields.Set(powerup, "_previewImage", GameAssets.sprite(name + "Preview"));
             return powerup;
         }
 
@@ -153,9 +153,9 @@ namespace Player
             body.constraints = RigidbodyConstraints.FreezePositionZ;
             go.AddComponent<SphereCollider>().radius = 0.5f;
             model(go, "BallModel");
-            FootBallPowerupClass ball = add<FootBallPowerupClass>(go);
+            FootBallPowerupClass ball = Ui.Add<FootBallPowerupClass>(go);
             Fields.Set(ball, "_type", PowerupType.FOOTBALL);
-            Fields.Set(ball, "_previewImage", sprite("NootballPreview"));
+            Fields.Set(ball, "_previewImage", GameAssets.sprite("NootballPreview"));
             Fields.Set(ball, "_suckDelay", 0.5f);
             return ball;
         }
@@ -170,8 +170,8 @@ namespace Player
 
         static T gamemode<T>(GamemodeType type, string description) where T : Gamemode
         {
-            T mode = add<T>(new GameObject(type.ToString()));
-            Fields.Set(mode, "_previewImage", sprite(type + "Preview"));
+            T mode = Ui.Add<T>(new GameObject(type.ToString()));
+            Fields.Set(mode, "_previewImage", GameAssets.sprite(type + "Preview"));
             Fields.Set(mode, "_description", description);
             return mode;
         }
@@ -194,10 +194,10 @@ namespace Player
             Fields.Set(mode, "_maxPointsPerHill", 10f);
             Fields.Set(mode, "_maxRaycastRange", 2f);
             Fields.Set(mode, "_flagPrefab", flag());
-            Fields.Set(mode, "_neutralFlagMaterial", material("FlagNeutral"));
-            Fields.Set(mode, "_playerFlagMaterials", new[] { material("FlagPlayer1"), material("FlagPlayer2"), material("FlagPlayer3"), material("FlagPlayer4") });
-            Fields.Set(mode, "_blackTeamFlagMaterial", material("FlagBlackTeam"));
-            Fields.Set(mode, "_whiteTeamFlagMaterial", material("FlagWhiteTeam"));
+            Fields.Set(mode, "_neutralFlagMaterial", GameAssets.material("FlagNeutral"));
+            Fields.Set(mode, "_playerFlagMaterials", new[] { GameAssets.material("FlagPlayer1"), GameAssets.material("FlagPlayer2"), GameAssets.material("FlagPlayer3"), GameAssets.material("FlagPlayer4") });
+            Fields.Set(mode, "_blackTeamFlagMaterial", GameAssets.material("FlagBlackTeam"));
+            Fields.Set(mode, "_whiteTeamFlagMaterial", GameAssets.material("FlagWhiteTeam"));
             Fields.Set(mode, "_flagCapturedPEPrefab", effect("FlagCapturedFirework", 1f));
             Fields.Set(mode, "_flagCapturedEventPath", "event:/Sound/Gamemodes/KingOfTheHill/FlagCaptured");
             Fields.Set(mode, "_startDelay", 3f);
@@ -214,7 +214,7 @@ namespace Player
             animator(go, null, new[] { "Taken" }, null);
             model(go, "Pole");
             model(go, "Cloth");
-            GameObject spawn = child(go, "FireworkSpawn", new Vector3(0, 3, 0));
+            GameObject spawn = GameAssets.child(go, "FireworkSpawn", new Vector3(0, 3, 0));
             spawn.tag = "spawn";
             return go;
         }
@@ -232,7 +232,7 @@ namespace Player
             Fields.Set(mode, "_screenShake", new FloatyPair(0.5f, 5f));
             // the goal effect has its ParticleSystem on a child
             GameObject goalEffect = new GameObject("GoalMadeEffect");
-            child(goalEffect, "Confetti").AddComponent<ParticleSystem>().duration = 2f;
+            GameAssets.child(goalEffect, "Confetti").AddComponent<ParticleSystem>().duration = 2f;
             Fields.Set(mode, "_onGoalMadePEPrefab", goalEffect);
             Fields.Set(mode, "_onBallSpawnPE", effect("BallSpawnEffect", 1f));
             Fields.Set(mode, "_onGoalMadeSoundPath", "event:/Sound/Gamemodes/Nootball/Goal");
@@ -244,49 +244,18 @@ namespace Player
         // ---------------------------------------------------------------------------------------
         // placeholders and helpers
 
-        static T add<T>(GameObject go) where T : Component
-        {
-            return Ui.Add<T>(go);
-        }
-
-        static GameObject child(GameObject parent, string name, Vector3 localPosition = default(Vector3))
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            go.transform.localPosition = localPosition;
-            return go;
-        }
-
         /// <summary>A blank model: a child with a MeshRenderer.</summary>
         static MeshRenderer model(GameObject parent, string name, Vector3 localPosition = default(Vector3))
         {
-            MeshRenderer renderer = child(parent, name, localPosition).AddComponent<MeshRenderer>();
-            renderer.sharedMaterial = material(name);
+            MeshRenderer renderer = GameAssets.child(parent, name, localPosition).AddComponent<MeshRenderer>();
+            renderer.sharedMaterial = GameAssets.material(name);
             return renderer;
-        }
-
-        static Material material(string name)
-        {
-            return new Material(name);
-        }
-
-        static Sprite sprite(string name)
-        {
-            Texture2D texture = new Texture2D(64, 64);
-            texture.name = name;
-            Sprite s = Sprite.Create(texture, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
-            s.name = name;
-            return s;
         }
 
         /// <summary>An Animator holding the given parameters (the controller's bools, floats and triggers).</summary>
         static Animator animator(GameObject go, string[] bools, string[] floats, string[] triggers)
         {
-            Animator ani = go.AddComponent<Animator>();
-            foreach (string b in bools ?? new string[0])
-            {
-                ani.SetBool(b, false);
-            }
+            Animator ani = Ui.Animator(go, bools ?? new string[0]);
             foreach (string f in floats ?? new string[0])
             {
                 ani.SetFloat(f, 0);
