@@ -1,17 +1,14 @@
 /// <summary>
-/// The record of a whole match: every player's statistics by slot, and who was left standing.
+/// The record of a whole match: who was left standing.
 /// </summary>
 [System.Serializable]
 public class GameStatistics
 {
-    private PlayerStatistics[] _playerStatistics;
-
     /// <summary>
     /// playerStatistics_ has one entry per player slot; empty slots are null.
     /// </summary>
     public GameStatistics(PlayerStatistics[] playerStatistics_)
     {
-        _playerStatistics = playerStatistics_;
         lastStandingPlayerIndex = -1;
     }
 

@@ -9,8 +9,6 @@ namespace MyCollections {
         public T1 first;
         public T2 second;
         public T3 third;
-        public Tuple() {
-        }
         public Tuple(T1 first_, T2 second_, T3 third_) {
             first = first_;
             second = second_;

@@ -33,14 +33,12 @@ namespace UnityEngine.UI
     {
         [SerializeField] private string m_Text = string.Empty;
         [SerializeField] private Font m_Font;
-        [SerializeField] private int m_FontSize = 14;
         [SerializeField] private TextAnchor m_Alignment = TextAnchor.UpperLeft;
         [SerializeField] private bool m_BestFit;
         [System.NonSerialized] private TextGenerator _textCache;
 
         public virtual string text { get => m_Text; set => m_Text = value ?? string.Empty; }
         public Font font { get => m_Font; set => m_Font = value; }
-        public int fontSize { get => m_FontSize; set => m_FontSize = value; }
         public TextAnchor alignment { get => m_Alignment; set => m_Alignment = value; }
         public bool resizeTextForBestFit { get => m_BestFit; set => m_BestFit = value; }
 

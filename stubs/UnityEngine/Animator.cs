@@ -43,17 +43,6 @@ namespace UnityEngine
             return _floats.TryGetValue(name, out value) ? value : 0f;
         }
 
-        public void SetInteger(string name, int value)
-        {
-            _ints[name] = value;
-        }
-
-        public int GetInteger(string name)
-        {
-            int value;
-            return _ints.TryGetValue(name, out value) ? value : 0;
-        }
-
         public void SetTrigger(string name)
         {
             _triggers.Add(name);
@@ -90,14 +79,6 @@ namespace UnityEngine
             return null;
         }
 
-        // Stand-in for builders: puts a behaviour on the (absent) controller's states.
-        public T AddBehaviour<T>() where T : StateMachineBehaviour
-        {
-            T behaviour = ScriptableObject.CreateInstance<T>();
-            _behaviours.Add(behaviour);
-            return behaviour;
-        }
-
         // Instantiate: the clone holds the same parameters and its own copies of the behaviours.
         internal void copyFrom(Animator original, Cloner cloner)
         {
@@ -116,14 +97,11 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        public float normalizedTime { get; set; }
-        public float length { get; set; }
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 }

@@ -6,18 +6,13 @@ namespace UnityEngine
     public enum DepthTextureMode
     {
         None = 0,
-        Depth = 1,
-        DepthNormals = 2,
-        MotionVectors = 4
+        Depth = 1
     }
 
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public int cullingMask = -1;
-        public float depth;
         public bool orthographic;
         public float orthographicSize = 5f;
         public DepthTextureMode depthTextureMode = DepthTextureMode.None;
@@ -43,8 +38,6 @@ namespace UnityEngine
             get => _aspect > 0f ? _aspect : (float)Screen.width / Screen.height;
             set => _aspect = value;
         }
-
-        public void ResetAspect() { _aspect = -1f; }
 
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
@@ -82,7 +75,5 @@ namespace UnityEngine
         public Vector3 ScreenToViewportPoint(Vector3 position) => new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z);
 
         public Vector3 WorldToScreenPoint(Vector3 position) => ViewportToScreenPoint(WorldToViewportPoint(position));
-
-        public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
     }
 }

@@ -84,34 +84,27 @@ namespace UnityEngine
     // What OnCollisionEnter/Stay/Exit get: the other side of the contact.
     public class Collision
     {
-        internal Collision(Collider collider_, Rigidbody body_, Vector3 relativeVelocity_)
+        internal Collision(Collider collider_, Rigidbody body_)
         {
             collider = collider_;
             rigidbody = body_;
-            relativeVelocity = relativeVelocity_;
         }
 
         public Collider collider { get; }
         public Rigidbody rigidbody { get; }
-        public Vector3 relativeVelocity { get; }
         public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider.gameObject;
-        public Transform transform => gameObject.transform;
     }
 
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
         public Vector3 point { get; internal set; }
-        public Vector3 normal { get; internal set; }
         public float distance { get; internal set; }
-        public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public enum QueryTriggerInteraction
     {
         UseGlobal = 0,
-        Ignore = 1,
-        Collide = 2
+        Ignore = 1
     }
 }

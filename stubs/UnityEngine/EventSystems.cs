@@ -21,22 +21,11 @@ namespace UnityEngine.EventSystems
         void OnCancel(BaseEventData eventData);
     }
 
-    public enum MoveDirection
-    {
-        Left = 0,
-        Up = 1,
-        Right = 2,
-        Down = 3,
-        None = 4
-    }
-
     public class BaseEventData
     {
     }
 
     public class AxisEventData : BaseEventData
     {
-        public Vector2 moveVector { get; set; }
-        public MoveDirection moveDir { get; set; }
     }
 }

@@ -125,8 +125,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0, T1, T2> call) { addListener(call); }
 
-        public void RemoveListener(UnityAction<T0, T1, T2> call) { removeListener(call); }
-
         public void Invoke(T0 arg0, T1 arg1, T2 arg2)
         {
             foreach (Delegate call in listeners())

@@ -208,21 +208,6 @@ namespace UnityEngine
 
         // ---- messages ----
 
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            SendMessage(methodName, null, options);
-        }
-
         // Calls the method on every MonoBehaviour of this object that has it, enabled or not.
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
@@ -272,16 +257,6 @@ namespace UnityEngine
                 if (!go._destroyed && !go._isAsset && go._tag == tag && go.activeInHierarchy) return go;
             }
             return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> found = new List<GameObject>();
-            foreach (GameObject go in EngineHost.liveObjects())
-            {
-                if (!go._destroyed && !go._isAsset && go._tag == tag && go.activeInHierarchy) found.Add(go);
-            }
-            return found.ToArray();
         }
     }
 }

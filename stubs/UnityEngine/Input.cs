@@ -70,21 +70,11 @@ namespace UnityEngine
 
     public enum EventType
     {
-        MouseDown = 0,
-        MouseUp = 1,
-        MouseMove = 2,
-        MouseDrag = 3,
         KeyDown = 4,
         KeyUp = 5,
-        ScrollWheel = 6,
         Repaint = 7,
-        Layout = 8,
-        Ignore = 11,
-        Used = 12,
         [Obsolete("Use KeyDown instead (UnityUpgradable) -> KeyDown", false)]
-        keyDown = 4,
-        [Obsolete("Use KeyUp instead (UnityUpgradable) -> KeyUp", false)]
-        keyUp = 5
+        keyDown = 4
     }
 
     public enum KeyCode

@@ -39,11 +39,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetInstanceID()
-        {
-            return _instanceId;
-        }
-
         // A destroyed object is "null" as far as Unity's comparisons go.
         public static bool operator ==(Object x, Object y)
         {
@@ -53,11 +48,6 @@ namespace UnityEngine
         public static bool operator !=(Object x, Object y)
         {
             return !compareBaseObjects(x, y);
-        }
-
-        public static implicit operator bool(Object exists)
-        {
-            return !isNull(exists);
         }
 
         public override bool Equals(object other)
@@ -120,11 +110,6 @@ namespace UnityEngine
             EngineHost.destroyImmediate(obj, false);
         }
 
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-        {
-            EngineHost.destroyImmediate(obj, allowDestroyingAssets);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             EngineHost.dontDestroyOnLoad(target);
@@ -140,36 +125,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return (T)Cloner.instantiate(original, null, false, true, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Cloner.instantiate(original, parent, false, true, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Cloner.instantiate(original, parent, false, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Cloner.instantiate(original, parent, worldPositionStays, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static Object Instantiate(Object original)
-        {
-            return Cloner.instantiate(original, null, false, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Cloner.instantiate(original, null, false, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Cloner.instantiate(original, parent, false, false, Vector3.zero, Quaternion.identity);
         }
 
         // ---- finding ----

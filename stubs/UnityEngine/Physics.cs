@@ -40,11 +40,6 @@ namespace UnityEngine
             _ignoredLayers[layer2, layer1] = ignore;
         }
 
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-        {
-            return _ignoredLayers[layer1, layer2];
-        }
-
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DEFAULT_RAYCAST_LAYERS,
             QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
@@ -103,7 +98,7 @@ namespace UnityEngine
                     continue;
                 Vector3 normal = Vector3.zero;
                 normal[enterAxis] = dir[enterAxis] > 0f ? -1f : 1f;
-                hitInfo = new RaycastHit { collider = collider, distance = enter, normal = normal, point = origin + dir * enter - normal * radius };
+                hitInfo = new RaycastHit { collider = collider, distance = enter, point = origin + dir * enter - normal * radius };
             }
             return hitInfo.collider != null;
         }
@@ -328,13 +323,12 @@ namespace UnityEngine
             }
         }
 
-        // A touching pair as the messages need it: each side's collider and body, and their velocities when they met.
+        // A touching pair as the messages need it: each side's collider and body.
         private class Contact
         {
             public readonly bool trigger;
             private readonly Collider _a, _b;
             private readonly Rigidbody _bodyA, _bodyB;
-            private readonly Vector3 _velocityA, _velocityB;
 
             public Contact(Shape a_, Shape b_, bool trigger_)
             {
@@ -343,15 +337,13 @@ namespace UnityEngine
                 _b = b_.collider;
                 _bodyA = a_.body;
                 _bodyB = b_.body;
-                _velocityA = _bodyA != null ? _bodyA.velocity : Vector3.zero;
-                _velocityB = _bodyB != null ? _bodyB.velocity : Vector3.zero;
             }
 
             // To both sides: the collider's object and, when the collider sits on a child, its body's object.
             public void send(string message_)
             {
-                sendTo(_a, _bodyA, message_, trigger ? _b : new Collision(_b, _bodyB, _velocityB - _velocityA));
-                sendTo(_b, _bodyB, message_, trigger ? _a : new Collision(_a, _bodyA, _velocityA - _velocityB));
+                sendTo(_a, _bodyA, message_, trigger ? _b : new Collision(_b, _bodyB));
+                sendTo(_b, _bodyB, message_, trigger ? _a : new Collision(_a, _bodyA));
             }
 
             private static void sendTo(Collider self_, Rigidbody body_, string message_, object argument_)

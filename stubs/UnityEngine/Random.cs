@@ -22,28 +22,5 @@ namespace UnityEngine
             if (min > max) return min - _random.Next(0, min - max);
             return min;
         }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                double angle = _random.NextDouble() * Math.PI * 2.0;
-                double radius = Math.Sqrt(_random.NextDouble());
-                return new Vector2((float)(Math.Cos(angle) * radius), (float)(Math.Sin(angle) * radius));
-            }
-        }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                double z = _random.NextDouble() * 2.0 - 1.0;
-                double angle = _random.NextDouble() * Math.PI * 2.0;
-                double r = Math.Sqrt(1.0 - z * z);
-                return new Vector3((float)(Math.Cos(angle) * r), (float)(Math.Sin(angle) * r), (float)z);
-            }
-        }
-
-        public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Pow(_random.NextDouble(), 1.0 / 3.0);
     }
 }

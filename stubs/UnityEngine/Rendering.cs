@@ -40,16 +40,6 @@ namespace UnityEngine
             set => sharedMaterial = value;
         }
 
-        public Material[] materials
-        {
-            get
-            {
-                for (int i = 0; i < _materials.Length; i++) _materials[i] = instanceOf(_materials[i]);
-                return (Material[])_materials.Clone();
-            }
-            set => sharedMaterials = value;
-        }
-
         private Material instanceOf(Material shared_)
         {
             if (shared_ == null) return null;
@@ -99,9 +89,6 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        private readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
-        private readonly Dictionary<string, Color> _colors = new Dictionary<string, Color>();
-
         public int renderQueue = 2000;
         public Texture mainTexture;
 
@@ -110,8 +97,6 @@ namespace UnityEngine
             name = source.name;
             renderQueue = source.renderQueue;
             mainTexture = source.mainTexture;
-            _floats = new Dictionary<string, float>(source._floats);
-            _colors = new Dictionary<string, Color>(source._colors);
         }
 
         // Stand-in: Unity's string constructor took shader source; here the string is the name.
@@ -119,12 +104,5 @@ namespace UnityEngine
         {
             name = name_;
         }
-
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-
-        public void SetFloat(string name_, float value_) { _floats[name_] = value_; }
-        public float GetFloat(string name_) => _floats.TryGetValue(name_, out float value) ? value : 0f;
-        public void SetColor(string name_, Color value_) { _colors[name_] = value_; }
-        public Color GetColor(string name_) => _colors.TryGetValue(name_, out Color value) ? value : Color.white;
     }
 }

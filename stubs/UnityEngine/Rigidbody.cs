@@ -6,14 +6,9 @@ namespace UnityEngine
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0,
         FreezePositionX = 2,
         FreezePositionY = 4,
         FreezePositionZ = 8,
-        FreezeRotationX = 16,
-        FreezeRotationY = 32,
-        FreezeRotationZ = 64,
-        FreezePosition = 14,
         FreezeRotation = 112,
         FreezeAll = 126
     }
@@ -28,7 +23,6 @@ namespace UnityEngine
 
     public enum CollisionDetectionMode
     {
-        Discrete = 0,
         Continuous = 1
     }
 
@@ -37,14 +31,12 @@ namespace UnityEngine
         // Public fields are what Unity serializes, so Instantiate copies them.
         public float mass = 1f;
         public float drag;
-        public float angularDrag = 0.05f;
         public bool useGravity = true;
         public bool isKinematic;
         public RigidbodyConstraints constraints;
         public CollisionDetectionMode collisionDetectionMode;
 
         private Vector3 _velocity;
-        private Vector3 _angularVelocity;
         // Force/mass and Acceleration, applied over the next step.
         private Vector3 _acceleration;
         // Impulse/mass and VelocityChange, applied at the next step.
@@ -57,23 +49,10 @@ namespace UnityEngine
             set { _velocity = value; }
         }
 
-        // Kept only: bodies are not turned by the stand-in.
-        public Vector3 angularVelocity
-        {
-            get { return _angularVelocity; }
-            set { _angularVelocity = value; }
-        }
-
         public Vector3 position
         {
             get { return transform.position; }
             set { transform.position = value; }
-        }
-
-        public Quaternion rotation
-        {
-            get { return transform.rotation; }
-            set { transform.rotation = value; }
         }
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)

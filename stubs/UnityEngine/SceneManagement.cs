@@ -4,18 +4,7 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode
     {
-        Single = 0,
-        Additive = 1
-    }
-
-    public struct Scene
-    {
-        internal string _name;
-
-        public string name
-        {
-            get { return _name; }
-        }
+        Single = 0
     }
 
     public static class SceneManager
@@ -28,11 +17,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
             EngineHost.requestScene(sceneName, mode);
-        }
-
-        public static Scene GetActiveScene()
-        {
-            return new Scene { _name = EngineHost.ActiveSceneName };
         }
     }
 }

@@ -7,9 +7,6 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        ARGB4444 = 2,
-        RGB24 = 3,
         RGBA32 = 4,
         ARGB32 = 5
     }
@@ -26,21 +23,16 @@ namespace UnityEngine
     // Its pixels are always blank (transparent black): nothing renders here.
     public class Texture2D : Texture
     {
-        public TextureFormat format { get; private set; }
-
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             _width = width;
             _height = height;
-            format = textureFormat;
         }
 
         // Copies screen pixels; the screen is as blank as the texture.
         public void ReadPixels(Rect source, int destX, int destY) { }
-
-        public void Apply() { }
 
         // A real 8-bit RGBA PNG of the (blank) pixels.
         public byte[] EncodeToPNG()
@@ -129,23 +121,16 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-
         private Sprite() { }
 
-        // pivot_ is relative to the rect (0..1), stored in pixels as Unity does.
         public static Sprite Create(Texture2D texture_, Rect rect_, Vector2 pivot_)
         {
-            return new Sprite { texture = texture_, rect = rect_, pivot = new Vector2(pivot_.x * rect_.width, pivot_.y * rect_.height) };
+            return new Sprite();
         }
     }
 
     public class Font : Object
     {
-        public Font() { }
-
         public Font(string name_)
         {
             name = name_;

@@ -26,11 +26,6 @@ namespace UnityEngine
             get { return _inFixedStep ? _fixedDeltaTime : _deltaTime; }
         }
 
-        public static float unscaledDeltaTime
-        {
-            get { return (float)FRAME; }
-        }
-
         public static float fixedDeltaTime
         {
             get { return _fixedDeltaTime; }

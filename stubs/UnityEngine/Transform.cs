@@ -55,18 +55,6 @@ namespace UnityEngine
             get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return _localRotation.eulerAngles; }
-            set { localRotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 forward
         {
             get { return rotation * Vector3.forward; }
@@ -79,12 +67,6 @@ namespace UnityEngine
             set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
         }
 
-        public Vector3 right
-        {
-            get { return rotation * Vector3.right; }
-            set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
-        }
-
         public Vector3 TransformPoint(Vector3 position)
         {
             Vector3 p = _localPosition + _localRotation * Vector3.Scale(_localScale, position);
@@ -95,11 +77,6 @@ namespace UnityEngine
         {
             Vector3 p = _parent == null ? position : _parent.InverseTransformPoint(position);
             return divide(Quaternion.Inverse(_localRotation) * (p - _localPosition), _localScale);
-        }
-
-        public Vector3 TransformDirection(Vector3 direction)
-        {
-            return rotation * direction;
         }
 
         // Around the local axes.

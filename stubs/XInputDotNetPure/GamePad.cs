@@ -7,10 +7,6 @@ namespace XInputDotNetPure
 {
     public enum PlayerIndex
     {
-        One,
-        Two,
-        Three,
-        Four
     }
 
     // Released is 0, so a blank state has every button up.
