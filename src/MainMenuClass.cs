@@ -292,6 +292,7 @@ public class MainMenuClass : MonoBehaviour
 
             AudioManager.instance.stopAllMusic();
         }
+        LevelPoolClass.Instance.UseFilter = false;
     }
 
     private void displayLoadingLevels(bool display_)

@@ -259,7 +259,8 @@ public class OptionsMenuClass : MonoBehaviour, Enterable
                 swipeMenu.selectData(swipeMenu.currentlySelected + 1);
                 NavigatedSwipeMenu();
             }
-            else if ((inputInstance.WasButtonReleased(Action.MOVE_LEFT) || inputInstance.WasButtonReleased(Action.MOVE_RIGHT)) && !(_options[_currentlySelectedSlider] is SwipeMenuClass))
+            else if ((inputInstance.WasButtonReleased(Action.MOVE_LEFT) || inputInstance.WasButtonReleased(Action.MOVE_RIGHT)
+                || inputInstance.WasButtonReleased(Button.DPAD_LEFT) || inputInstance.WasButtonReleased(Button.DPAD_RIGHT)) && !(_options[_currentlySelectedSlider] is SwipeMenuClass))
             {
                 if (updateOptions())
                 {

@@ -90,6 +90,8 @@ public class MatchTests : PlayerSession
         run("wait 2");
         Assert.True(p.transform.position.x > x + 1);
         Assert.NotEqual("timer 3:00", line("timer"));
+        // the level is taken: the pool, which lives on into the menu and the editor, is unfiltered
+        Assert.False(LevelPoolClass.Instance.UseFilter);
         Assert.Equal(0, EngineHost.ErrorCount);
     }
 
@@ -136,7 +138,10 @@ public class MatchTests : PlayerSession
     {
         PlayerClass p1 = quickStart(true);
         PlayerClass p2 = player(2);
-        run("rstick 2 -1 0", "padhold 2 LT", "wait 0.1");
+        // the hot-joiner's spawn is a random one: the two face each other from the left spawns
+        p1.transform.position = new Vector3(-12, 2, 0);
+        p2.transform.position = new Vector3(-4, 2, 0);
+        run("wait 0.5", "rstick 2 -1 0", "padhold 2 LT", "wait 0.1");
         Assert.True(ability<SuckAbility>(p2, Ability.SUCK).IsActive);
         float x2 = p2.transform.position.x;
         float energy2 = p2.currentEnergy;

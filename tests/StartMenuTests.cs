@@ -81,6 +81,10 @@ public class StartMenuTests : PlayerSession
             run("pad 1 DPAD_DOWN", "padhold 1 LSTICK_LEFT", "wait 0.5", "padrelease 1 LSTICK_LEFT");
             Assert.True(volume() < before - 0.2f);
         }
+        // a D-pad step reaches the bus too, on its release
+        float music = AudioManager.instance.musicVolume;
+        run("pad 1 DPAD_LEFT");
+        Assert.True(AudioManager.instance.musicVolume < music);
         Assert.Equal(0, EngineHost.ErrorCount);
     }
 

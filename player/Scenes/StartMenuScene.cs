@@ -17,6 +17,7 @@ namespace Player.Scenes
     ///         Options (OptionsMenuClass): quality, resolution, fullscreen, master/sound/music volume
     ///   Directional Light
     ///   MenuBackground (MenuBackgroundController, kept across scenes)
+    ///   LevelPool                         loads the levels while the menu is open
     /// </summary>
     public static class StartMenuScene
     {
@@ -75,6 +76,7 @@ namespace Player.Scenes
             new GameObject("Directional Light");
 
             new GameObject("MenuBackground").AddComponent<MenuBackgroundController>();
+            Object.Instantiate(Resources.Load<GameObject>("World/Levels/LevelPool/LevelPool")).name = "LevelPool";
         }
 
         /// <summary>

@@ -155,6 +155,10 @@ namespace MyInput {
             poll();
             return enableInput && _imp.anyButtonReleased(_keybindings.correspondingButtons(a_));
         }
+        public bool WasButtonReleased (Button b_) {
+            poll();
+            return enableInput && _imp.WasButtonReleased(b_);
+        }
         /// <summary>
         /// Presses and releases of this frame are forgotten; held buttons stay down.
         /// </summary>
