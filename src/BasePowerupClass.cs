@@ -1,4 +1,6 @@
+using System.Linq;
 using UnityEngine;
+using MyCollections;
 
 /// <summary>
 /// Something a player can hold and use: what a pickup stores, and the nootball.
@@ -51,5 +53,23 @@ public class BasePowerupClass : MonoBehaviour
     public virtual void activate()
     {
         LevelClass.Instance.looseObjects.Add(gameObject);
+    }
+
+    /// <summary>
+    /// Pushes each living player within radius_ away from the powerup, less with distance, as a hit
+    /// by the owner (the owner itself, when asked, as a hit by nobody), and vibrates their controllers.
+    /// </summary>
+    protected void pushPlayers(float force_, float radius_, FloatyTuple vibration_, bool hitsOwner_)
+    {
+        foreach (PlayerClass player in LevelClass.Instance.activePlayers.ToArray())
+        {
+            if (!player.isAlive() || (player == _owner && !hitsOwner_) || Vector3.Distance(player.transform.position, transform.position) > radius_)
+            {
+                continue;
+            }
+            player.applyExplosionForce(force_, transform.position, radius_, 1f, ForceMode.Force);
+            player.OnAttacked(player == _owner ? null : _owner, gameObject, player.transform.position - transform.position, force_, false);
+            player.InputInstance.vibrateController(vibration_);
+        }
     }
 }

@@ -61,6 +61,8 @@ public class PlayerClass : MonoBehaviour {
 
     private bool _grounded = true;
     private bool _groundNear = true;
+    // The body of what the player last stood on, if it has one (a springy or moving island).
+    private Rigidbody _groundBody;
     private Vector3 _lookVector = Vector3.right;
     private float _lookDirection = 1;
     private float _aim;
@@ -668,9 +670,11 @@ public class PlayerClass : MonoBehaviour {
     /// Casts down from the middle and both sides of the body, so standing on an edge counts.
     /// </summary>
     private bool groundBelow(float range_) {
+        RaycastHit hit;
         for (int i = -1; i <= 1; i++) {
             Vector3 origin = centerOfWeight + Vector3.right * radius * 0.9f * i;
-            if (Physics.Raycast(origin, Vector3.down, halfHeight + range_, groundMask, QueryTriggerInteraction.Ignore)) {
+            if (Physics.Raycast(origin, Vector3.down, out hit, halfHeight + range_, groundMask, QueryTriggerInteraction.Ignore)) {
+                _groundBody = hit.collider.attachedRigidbody;
                 return true;
             }
         }
@@ -691,12 +695,12 @@ public class PlayerClass : MonoBehaviour {
     }
 
     /// <summary>
-    /// Drives the horizontal speed toward the stick's share of the top speed, with the
-    /// acceleration force as the limit (less in the air). In the air without a push along the
-    /// stick the body keeps its momentum, so knock-backs carry.
+    /// Drives the horizontal speed toward the stick's share of the top speed, on top of the speed
+    /// of the ground it stands on, with the acceleration force as the limit (less in the air). In
+    /// the air without a push along the stick the body keeps its momentum, so knock-backs carry.
     /// </summary>
     private void moveBody(Vector2 move_) {
-        float targetSpeed = move_.x * stats.maxMoveSpeed;
+        float targetSpeed = move_.x * stats.maxMoveSpeed + (_grounded && _groundBody != null ? _groundBody.velocity.x : 0f);
         float speedDifference = targetSpeed - _body.velocity.x;
         if (!_grounded && (move_.x == 0 || Mathf.Sign(speedDifference) != Mathf.Sign(move_.x))) {
             return;

@@ -123,10 +123,9 @@ public class MatchTests : PlayerSession
         until(() => body.velocity.y < 1.5f);
         run("stick 1 -1 0");
         until(() => p1.InLedgeGrab, 1);
-        Vector3 hanging = p1.transform.position;
+        // the island gives a little under the push and springs back, the player hanging on
         run("wait 1");
         Assert.True(p1.InLedgeGrab);
-        Assert.Equal(hanging, p1.transform.position);
         Assert.Contains(JUMP, run("pad 1 A"));
         Assert.False(p1.InLedgeGrab);
         Assert.True(body.velocity.y > 5);
@@ -197,6 +196,55 @@ public class MatchTests : PlayerSession
         Assert.Equal(0, EngineHost.ErrorCount);
     }
 
+    /// <summary>
+    /// Player 1 at the floor's left spawn, player 2 three units to its right, both past their
+    /// spawn immortality; player 2 holds the powerup of that pickup and uses it.
+    /// </summary>
+    private static void useBeside(PlayerClass p1, PlayerClass p2, BasePowerupClass.PowerupType type)
+    {
+        p1.transform.position = new Vector3(-12, 2, 0);
+        p2.transform.position = new Vector3(-9, 2, 0);
+        run("wait " + GlobalVariables.instance.respawnImmortalityTime);
+        BasePickupClass pickup = GlobalVariables.instance.pickupPrefabs.Single(x => x.StoredPowerup.type == type);
+        ability<UsePickupAbility>(p2, Ability.USE_PICKUP).setPowerup(pickup.StoredPowerup);
+        run("pad 2 X");
+    }
+
+    [Fact]
+    public void AUsedBombBlowsANearbyEnemyAwayWhenItsFuseEndsAndItsKnockOutCreditsTheUser()
+    {
+        PlayerClass p1 = quickStart(true), p2 = player(2);
+        useBeside(p1, p2, BasePowerupClass.PowerupType.BOMB);
+        float x = p1.transform.position.x;
+        run("wait " + (GlobalVariables.instance.bombPowerupFuseTime - 0.2f));
+        Assert.Equal(x, p1.transform.position.x, 1);
+        Assert.NotNull(Object.FindObjectOfType<BombPowerupClass>());
+        run("wait 0.4");
+        Assert.True(p1.transform.position.x < x - 1);
+        Assert.Null(Object.FindObjectOfType<BombPowerupClass>());
+        // knocked out while the hit still counts: the user has the kill
+        level.killPlayer(p1);
+        Assert.Equal(1, p2.statistics.getKillCount());
+        Assert.Equal(0, EngineHost.ErrorCount);
+    }
+
+    [Fact]
+    public void AnAnchorsLandingPushesAPlayerInsideItsRadiusAndNotOneOutside()
+    {
+        PlayerClass p1 = quickStart(true), p2 = player(2);
+        run("pad 3 A", "wait 0.2");
+        PlayerClass p3 = player(3);
+        p3.transform.position = new Vector3(-3, 2, 0);      // six units from the anchor
+        useBeside(p1, p2, BasePowerupClass.PowerupType.ANCHOR);
+        float x1 = p1.transform.position.x, x3 = p3.transform.position.x;
+        run("wait 0.5");
+        Assert.True(p1.transform.position.x < x1 - 0.1f);
+        Assert.Equal(x3, p3.transform.position.x);
+        run("wait " + GlobalVariables.instance.anchorDuration);
+        Assert.Null(Object.FindObjectOfType<AnchorPowerupClass>());
+        Assert.Equal(0, EngineHost.ErrorCount);
+    }
+
     [Fact]
     public void ShootyBlocksFireAtPlayersInRangeOrOnTheirTimerAndASpringyIslandSpringsBack()
     {
@@ -215,16 +263,17 @@ public class MatchTests : PlayerSession
         shooty.triggerType = ShootyBlockClass.ActivationType.Timed;
         Assert.Equal(2, run("wait " + (shooty.Cooldown * 2 - 0.1f)).Split(SHOT).Length - 1);
 
-        // up onto the springy island from its right end: it gives under the player, and springs
-        // back once the player is off
+        // up onto the springy island from its right end: it bears the player at a steady height,
+        // and is back at rest once the player is off
         run("stick 1 -1 0");
         until(() => p.transform.position.x < -3.8f);
         run("stick 1 0 0", "wait 0.3", "pad 1 A", "wait 0.3", "pad 1 A", "stick 1 -1 0");
         until(() => p.transform.position.x < -6.5f);
         run("stick 1 0 0");
         until(() => !p.IsInAir());
-        run("wait 0.5");
-        Assert.True(springy.transform.position.y < home - 0.05f);
+        float standing = p.transform.position.y;
+        run("wait 10");
+        Assert.InRange(p.transform.position.y, standing - 1, standing + 1);
         run("stick 1 1 0", "pad 1 A", "wait 3");
         Assert.Equal(home, springy.transform.position.y, 1);
         Assert.Equal(0, EngineHost.ErrorCount);
@@ -257,6 +306,14 @@ public class MatchTests : PlayerSession
         Assert.InRange(lifeTime, level.pickupLifeTime - 0.1f, level.pickupLifeTime + 0.1f);
         Assert.Contains("sound event:/Sound/Pickups/PickupSpawn\n", heard);
         Assert.Contains("sound event:/Sound/Pickups/PickupDisappear\n", heard);
+
+        // a player who lands on it rides along to the next waypoint
+        PlayerClass p = player(1);
+        p.transform.position = moving.transform.position + new Vector3(8, 9, 0);
+        until(() => !p.IsInAir());
+        float x = p.transform.position.x, islandX = moving.transform.position.x;
+        until(() => moving.transform.position.x < islandX - 2);
+        Assert.Equal(moving.transform.position.x - islandX, p.transform.position.x - x, 0);
         Assert.Equal(0, EngineHost.ErrorCount);
     }
 

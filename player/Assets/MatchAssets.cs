@@ -47,8 +47,8 @@ namespace Player
             gv.playerPrefabs = players();
             gv.pickupPrefabs = new[]
             {
-                pickup("BombPickup", powerup("Bomb", PowerupType.BOMB, "Bomb")),
-                pickup("AnchorPickup", powerup("Anchor", PowerupType.ANCHOR, "Untagged")),
+                pickup("BombPickup", powerup<BombPowerupClass>("Bomb", PowerupType.BOMB, "Bomb")),
+                pickup("AnchorPickup", powerup<AnchorPowerupClass>("Anchor", PowerupType.ANCHOR, "Untagged")),
             };
 
             register(deathmatch());
@@ -130,7 +130,7 @@ namespace Player
         /// <summary>
         /// A powerup as it is put into play: a loose body in the level's plane.
         /// </summary>
-        static BasePowerupClass powerup(string name, PowerupType type, string tag)
+        static BasePowerupClass powerup<T>(string name, PowerupType type, string tag) where T : BasePowerupClass
         {
             GameObject go = new GameObject(name);
             go.tag = tag;
@@ -138,7 +138,7 @@ namespace Player
             body.constraints = RigidbodyConstraints.FreezePositionZ;
             go.AddComponent<SphereCollider>().radius = 0.5f;
             model(go, name + "Model");
-            BasePowerupClass powerup = Ui.Add<BasePowerupClass>(go);
+            BasePowerupClass powerup = Ui.Add<T>(go);
             Fields.Set(powerup, "_type", type);
             Fields.Set(powerup, "_previewImage", GameAssets.sprite(name + "Preview"));
             return powerup;

@@ -1,6 +1,7 @@
 // Stand-in for Unity's engine: UnityEngine.Physics, a plain physics step and scene queries. Colliders are world-space
-// axis-aligned boxes; a solid collider pushes a dynamic body out along the shallowest free axis and stops its velocity
-// into the contact. Collision and trigger messages go out after each step, as in Unity.
+// axis-aligned boxes; a solid collider pushes a dynamic body out along the shallowest axis and stops its velocity into
+// the contact; two dynamic bodies share the push by their masses and meet at their common velocity. Collision and
+// trigger messages go out after each step, as in Unity.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -149,14 +150,15 @@ namespace UnityEngine
             {
                 List<Shape> own;
                 if (shapesOfBody.TryGetValue(body, out own))
-                    resolve(body, own, shapes, contacts);
+                    resolve(body, own, shapes, shapesOfBody, contacts);
             }
             sendMessages(contacts, shapes);
         }
 
         // Meets one body's shapes with every other shape. Deepest overlaps go first, so a body sliding over
         // a row of blocks is lifted by the block under it before the next block's edge can stop it.
-        private static void resolve(Rigidbody body_, List<Shape> own_, List<Shape> shapes_, Dictionary<ColliderPair, Contact> contacts_)
+        private static void resolve(Rigidbody body_, List<Shape> own_, List<Shape> shapes_, Dictionary<Rigidbody, List<Shape>> shapesOfBody_,
+            Dictionary<ColliderPair, Contact> contacts_)
         {
             var meetings = new List<(Shape mine, Shape other, float volume)>();
             foreach (Shape mine in own_)
@@ -198,33 +200,47 @@ namespace UnityEngine
                     contacts_[pair] = new Contact(mine, other, false);
                 if (!dynamic)
                     continue;
-                // The axis to push along: the shallowest one the body may move on.
-                int axis = -1;
-                for (int i = 0; i < 3; i++)
+                // The contact's axis is the shallowest one. A side frozen on it, or a solid without a dynamic body, is
+                // not moved along it and the other side takes the whole push; two dynamic sides share it by their masses.
+                int axis = 0;
+                for (int i = 1; i < 3; i++)
                 {
-                    if (!body_.isFrozen(i) && (axis < 0 || overlap[i] < overlap[axis]))
+                    if (overlap[i] < overlap[axis])
                         axis = i;
                 }
-                if (axis < 0)
+                Rigidbody otherBody = other.body != null && !other.body.isKinematic && !other.body.isFrozen(axis) ? other.body : null;
+                if (body_.isFrozen(axis) && otherBody == null)
                     continue;
+                float share = body_.isFrozen(axis) ? 0f : otherBody == null ? 1f : otherBody.mass / (body_.mass + otherBody.mass);
                 float side = mine.centre[axis] >= other.centre[axis] ? 1f : -1f;
                 if (overlap[axis] > 0f)
                 {
-                    Vector3 shift = Vector3.zero;
-                    shift[axis] = side * overlap[axis];
-                    body_.position += shift;
-                    foreach (Shape shape in own_)
-                    {
-                        shape.min += shift;
-                        shape.max += shift;
-                    }
+                    shift(body_, own_, axis, side * overlap[axis] * share);
+                    if (otherBody != null)
+                        shift(otherBody, shapesOfBody_[otherBody], axis, -side * overlap[axis] * (1f - share));
                 }
+                // Closing in, the two meet at their common velocity along the axis.
                 Vector3 velocity = body_.velocity;
-                if (velocity[axis] * side < 0f)
+                Vector3 otherVelocity = otherBody != null ? otherBody.velocity : Vector3.zero;
+                if ((velocity[axis] - otherVelocity[axis]) * side < 0f)
                 {
-                    velocity[axis] = 0f;
+                    velocity[axis] = otherVelocity[axis] = velocity[axis] * (1f - share) + otherVelocity[axis] * share;
                     body_.velocity = velocity;
+                    if (otherBody != null)
+                        otherBody.velocity = otherVelocity;
                 }
+            }
+        }
+
+        private static void shift(Rigidbody body_, List<Shape> own_, int axis_, float distance_)
+        {
+            Vector3 shift = Vector3.zero;
+            shift[axis_] = distance_;
+            body_.position += shift;
+            foreach (Shape shape in own_)
+            {
+                shape.min += shift;
+                shape.max += shift;
             }
         }
 
