@@ -31,32 +31,6 @@ namespace Player
             return (T)Get(target, field);
         }
 
-        /// <summary>Reads a field or property, or null when the object has none of that name.</summary>
-        public static object Member(object target, string name)
-        {
-            if (target == null) return null;
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, Instance);
-                if (f != null) return f.GetValue(target);
-                PropertyInfo p = t.GetProperty(name, Instance);
-                if (p != null && p.GetIndexParameters().Length == 0) return p.GetValue(target);
-            }
-            return null;
-        }
-
-        /// <summary>Calls a parameterless method by name, or returns null when there is none.</summary>
-        public static object Call(object target, string method)
-        {
-            if (target == null) return null;
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                MethodInfo m = t.GetMethod(name: method, bindingAttr: Instance, binder: null, types: Type.EmptyTypes, modifiers: null);
-                if (m != null) return m.Invoke(target, null);
-            }
-            return null;
-        }
-
         public static void SetStatic(Type type, string field, object value)
         {
             Find(type, field, Static).SetValue(null, value);

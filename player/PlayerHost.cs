@@ -52,10 +52,6 @@ namespace Player
             return Commands.Execute(commandLine);
         }
 
-        static void emptyScene()
-        {
-        }
-
         /// <summary>
         /// A new start is a new process in Unity: the settings are read from SettingsFile.txt again.
         /// (GameAssets.Register clears the caches of assets.)

@@ -287,8 +287,6 @@ public class CharacterSelectSlotClass : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
     {
-        // Not in the frame the preview is made: the A that joined this slot would also ready it.
-        if (_justCreatedPlayer) return;
         bool playerDenied = false;
         bool playerUnreadied = false;
         bool playerSwitchedCharacter = false;

@@ -1,6 +1,5 @@
 using Gameplay.Gamemodes;
 using MyInput;
-using Button = MyInput.Button;
 using MyUI;
 using System;
 using UnityEngine;

@@ -11,7 +11,6 @@ using static Gameplay.GameData;
 
 using MyInput;
 using Action = MyInput.Action;
-using Button = MyInput.Button;
 
 using UnityEngine.SceneManagement;
 

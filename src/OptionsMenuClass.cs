@@ -2,7 +2,6 @@ using UnityEngine;
 using MyUI;
 using UnityEngine.Events;
 using MyInput;
-using Button = MyInput.Button;
 using UnityEngine.UI;
 
 /// <summary>

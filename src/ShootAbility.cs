@@ -298,7 +298,7 @@ public class ShootAbility : BaseAbilityClass {
         swallowedState = SwallowedState.NOTHING;
         float camIntensity = Owner.superCharged ? GlobalVariables.instance.followUIChargedShotShakeIntensity : GlobalVariables.instance.followUIShotShakeIntensity;
         float camTime = Owner.superCharged ? GlobalVariables.instance.followUIChargedShotShakeDuration : GlobalVariables.instance.followUIShotShakeDuration;
-        Owner.FollowUI.Shake(camTime, camIntensity);
+        Owner.FollowUI.Shake(camIntensity, camTime);
         // Pushes the shooter opposite to the aim, scaled up when supercharged.
         Owner.applyForce((-(dir * Vector3.forward)) * pushbackStrength * (Owner.superCharged ? chargedPushbackModifier : 1.0f));
 

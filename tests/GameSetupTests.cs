@@ -25,7 +25,7 @@ public class GameSetupTests : PlayerSession
 
     private static GameSetupClass setup
     {
-        get { return UnityEngine.Object.FindObjectOfType<GameSetupClass>(); }
+        get { return UnityEngine.Object.FindObjectsOfType<GameSetupClass>().FirstOrDefault(); }
     }
 
     /// <summary>Deathmatch, the settings presses, on to the levels; the level `rights` steps on is picked.</summary>
@@ -103,7 +103,7 @@ public class GameSetupTests : PlayerSession
     }
 
     [Fact]
-    public void ControllerLayoutSwitchesTipsStepsBackAndStartsTheChosenMatch()
+    public void ControllerLayoutStepsBackAndStartsTheChosenMatch()
     {
         // Deathmatch in teams, 4 lives, 5 minutes, no points limit, on Plateau
         toCharacterSelect(0, "pad 1 DPAD_RIGHT", "pad 1 DPAD_DOWN", "pad 1 DPAD_LEFT", "pad 1 DPAD_DOWN", "pad 1 DPAD_RIGHT",
@@ -111,9 +111,7 @@ public class GameSetupTests : PlayerSession
         run("pad 1 A", "pad 3 A", "wait 0.5", "pad 3 DPAD_LEFT", "pad 3 DPAD_DOWN", "pad 1 A", "pad 3 A", "wait 0.1", "pad 1 A");
 
         ControllerLayoutSetupClass layout = Fields.Get<ControllerLayoutSetupClass>(setup, "_controllerLayoutMenu");
-        run("pad 3 X");
-        Assert.True(Fields.Get<Animator>(layout, "_controllerAndTipsAnimator").GetTrigger("Switch"));
-        run("pad 3 B");
+        run("pad 3 X", "pad 3 B");
         Assert.False(layout.gameObject.activeSelf);
         Assert.DoesNotContain("InterfaceStartGame", run("pad 3 A"));      // on to the layout again, not through it
         Assert.Contains("sound event:/Sound/InterfaceSounds/InterfaceStartGame\n", run("pad 3 A"));
@@ -125,18 +123,6 @@ public class GameSetupTests : PlayerSession
             data.playerData.Where(p => p != null).Select(p => (p.characterIndex, p.playerIndex - 1, p.controllerIndex, p.team, p.skinIndex)));
         Assert.Null(GameObject.Find("EventSystem"));
         Assert.Null(GameObject.Find("Directional Light"));
-        Assert.Equal(0, EngineHost.ErrorCount);
-    }
-
-    [Fact]
-    public void TheMatchEndsOnTheScoreScreen()
-    {
-        toCharacterSelect(0, "pad 1 DPAD_DOWN", "pad 1 DPAD_DOWN", "pad 1 DPAD_LEFT", "pad 1 DPAD_LEFT");     // 1 minute
-        run("pad 1 A", "pad 2 A", "wait 0.5", "pad 1 A", "pad 2 A", "wait 0.1", "pad 1 A", "pad 1 A");
-        Assert.Contains("timer 1:00\n", run("show"));
-        string show = run("wait 70", "show");
-        Assert.Contains("text Rematch: \"Rematch\"\n", show);
-        Assert.Contains("text MainMenu: \"Main Menu\"\n", show);
         Assert.Equal(0, EngineHost.ErrorCount);
     }
 

@@ -104,7 +104,7 @@ public class GamemodeTests : PlayerSession
     private static void assertBallOnTheSpawnPoint()
     {
         Assert.StartsWith("ball at (0.00, ", line("ball at"));
-        Assert.InRange(UnityEngine.Object.FindObjectOfType<FootBallPowerupClass>().transform.position.y, 7.5f, 8f);
+        Assert.InRange(UnityEngine.Object.FindObjectsOfType<FootBallPowerupClass>().FirstOrDefault().transform.position.y, 7.5f, 8f);
     }
 
     /// <summary>Red player 1 runs from the left to the landed ball with the block held: it swallows it.</summary>
@@ -243,7 +243,7 @@ public class GamemodeTests : PlayerSession
 
         // the new ball, never shot, dropped into the blue goal
         waitFor(() => line("ball at") != null);
-        UnityEngine.Object.FindObjectOfType<FootBallPowerupClass>().transform.position = new Vector3(19, 3, 0);
+        UnityEngine.Object.FindObjectsOfType<FootBallPowerupClass>().FirstOrDefault().transform.position = new Vector3(19, 3, 0);
         Assert.Contains("sound event:/Sound/Gamemodes/Nootball/Goal\n", run("wait 0.1"));
         Assert.Contains("team RED_TEAM score 1\nteam BLUE_TEAM score 1\n", run("show"));
         Assert.Equal(0, EngineHost.ErrorCount);
@@ -257,7 +257,7 @@ public class GamemodeTests : PlayerSession
         run("rstick 2 -1 0", "pad 2 RT", "wait 0.5");
         Assert.DoesNotContain("(holds the ball)", line("player 1 "));
         Assert.NotNull(line("ball at"));
-        Assert.Same(LevelClass.Instance.players[0], UnityEngine.Object.FindObjectOfType<FootBallPowerupClass>().lastUser);
+        Assert.Same(LevelClass.Instance.players[0], UnityEngine.Object.FindObjectsOfType<FootBallPowerupClass>().FirstOrDefault().lastUser);
 
         // stunned for a second after the hit: the stick does not move it
         float x = LevelClass.Instance.players[0].transform.position.x;
@@ -328,7 +328,7 @@ public class GamemodeTests : PlayerSession
         run("rstick 1 1 0.3", "pad 1 RT");
         waitFor(() => LevelClass.Instance.Status == GameStatus.OVER);
         Assert.DoesNotContain("BallSpawn", run("wait 3"));      // the goal that ended it brings no ball back
-        Assert.Null(UnityEngine.Object.FindObjectOfType<FootBallPowerupClass>());
+        Assert.Null(UnityEngine.Object.FindObjectsOfType<FootBallPowerupClass>().FirstOrDefault());
         string show = run("show");
         Assert.Contains("text BlackWinText: \"WINS\"\n", show);
         Assert.Contains("text WhiteLooseText: \"LOSES\"\n", show);

@@ -24,7 +24,7 @@ public class LevelEditorTests : PlayerSession
 
     private static LevelEditorClass editor
     {
-        get { return UnityEngine.Object.FindObjectOfType<LevelEditorClass>(); }
+        get { return UnityEngine.Object.FindObjectsOfType<LevelEditorClass>().FirstOrDefault(); }
     }
 
     private static LevelClass level
@@ -90,7 +90,7 @@ public class LevelEditorTests : PlayerSession
     /// </summary>
     private static string saveAs(string name)
     {
-        MyUI.TextFieldClass field = UnityEngine.Object.FindObjectOfType<MyUI.TextFieldClass>();
+        MyUI.TextFieldClass field = UnityEngine.Object.FindObjectsOfType<MyUI.TextFieldClass>().FirstOrDefault();
         run("pad 1 A");
         run(Enumerable.Repeat("key Backspace", field.textValue.Length).ToArray());
         return run("type " + name, "key Return", "pad 1 DPAD_DOWN", "pad 1 A", "show");
@@ -248,7 +248,7 @@ public class LevelEditorTests : PlayerSession
         string show = run("show");
         Assert.Contains("text LevelName: \"Pitch\"\ntext LevelName: \"Plateau\"\ntext LevelName: \"Hills\"\n", show);
         Assert.Contains("text LevelInfo: \"Standard Level\"\n", show);
-        LoadLevelClass load = UnityEngine.Object.FindObjectOfType<LoadLevelClass>();
+        LoadLevelClass load = UnityEngine.Object.FindObjectsOfType<LoadLevelClass>().FirstOrDefault();
         run("pad 1 X");
         Assert.NotEqual(0, Fields.Get<int>(load, "_currentlySelectedX"));
         while (Fields.Get<int>(load, "_currentlySelectedX") != 2) run("pad 1 LSTICK_RIGHT");
@@ -317,7 +317,7 @@ public class LevelEditorTests : PlayerSession
     [Fact]
     public void PlacementFollowsTheMarker()
     {
-        LevelEditorMarkerClass marker = UnityEngine.Object.FindObjectOfType<LevelEditorMarkerClass>();
+        LevelEditorMarkerClass marker = UnityEngine.Object.FindObjectsOfType<LevelEditorMarkerClass>().FirstOrDefault();
         place(0, 0, BlockType.BASE_BLOCK);
         Assert.False(marker.getCanPlace());     // an occupied tile
 

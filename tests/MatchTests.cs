@@ -151,7 +151,7 @@ public class MatchTests : PlayerSession
 
         run("padrelease 2 LT", "pad 2 RT");
         AirburstClass spat = Assert.Single(Object.FindObjectsOfType<AirburstClass>());
-        Assert.Equal("Unstoppable", LayerMask.LayerToName(spat.gameObject.layer));
+        Assert.Equal(LayerMask.NameToLayer("Unstoppable"), spat.gameObject.layer);
 
         // far out past the level's left end: the kill border takes a life, the respawn time gives it back
         until(() => !player(1).isAlive(), 5);
@@ -218,10 +218,10 @@ public class MatchTests : PlayerSession
         float x = p1.transform.position.x;
         run("wait " + (GlobalVariables.instance.bombPowerupFuseTime - 0.2f));
         Assert.Equal(x, p1.transform.position.x, 1);
-        Assert.NotNull(Object.FindObjectOfType<BombPowerupClass>());
+        Assert.NotNull(Object.FindObjectsOfType<BombPowerupClass>().FirstOrDefault());
         run("wait 0.4");
         Assert.True(p1.transform.position.x < x - 1);
-        Assert.Null(Object.FindObjectOfType<BombPowerupClass>());
+        Assert.Null(Object.FindObjectsOfType<BombPowerupClass>().FirstOrDefault());
         // knocked out while the hit still counts: the user has the kill
         level.killPlayer(p1);
         Assert.Equal(1, p2.statistics.getKillCount());
@@ -241,7 +241,7 @@ public class MatchTests : PlayerSession
         Assert.True(p1.transform.position.x < x1 - 0.1f);
         Assert.Equal(x3, p3.transform.position.x);
         run("wait " + GlobalVariables.instance.anchorDuration);
-        Assert.Null(Object.FindObjectOfType<AnchorPowerupClass>());
+        Assert.Null(Object.FindObjectsOfType<AnchorPowerupClass>().FirstOrDefault());
         Assert.Equal(0, EngineHost.ErrorCount);
     }
 
@@ -257,7 +257,7 @@ public class MatchTests : PlayerSession
         const string SHOT = "sound event:/Sound/Environment/ShootyBlockShot";
         Assert.Equal(ShootyBlockClass.ActivationType.Movement, shooty.triggerType);
         Assert.DoesNotContain(SHOT, run("stick 1 1 0") + until(() => p.transform.position.x > shooty.transform.position.x - shooty.TriggerRange * 2));
-        Assert.Contains(SHOT, until(() => Object.FindObjectOfType<EnvironmentAirburstClass>() != null, 4));
+        Assert.Contains(SHOT, until(() => Object.FindObjectsOfType<EnvironmentAirburstClass>().FirstOrDefault() != null, 4));
         // on its timer it fires with nobody in range
         run("stick 1 -1 0", "wait 1", "stick 1 0 0");
         shooty.triggerType = ShootyBlockClass.ActivationType.Timed;
@@ -292,7 +292,7 @@ public class MatchTests : PlayerSession
         {
             heard += run("wait 0.1");
             farthest = Mathf.Min(farthest, moving.transform.position.x);
-            if (spawned == 0 && (pickup = Object.FindObjectOfType<BasePickupClass>()) != null)
+            if (spawned == 0 && (pickup = Object.FindObjectsOfType<BasePickupClass>().FirstOrDefault()) != null)
             {
                 spawned = Time.time;
                 Assert.Single(level.getPickupSpawnPoints(), s => s.IsOccupied && s.transform.position == pickup.transform.position);
@@ -373,23 +373,23 @@ public class MatchTests : PlayerSession
 
         Assert.Contains("sound event:/Sound/InterfaceSounds/Gameover\n", run("pad 1 START", "pad 1 DPAD_UP", "pad 1 A"));
         Assert.Equal(GameStatus.OVER, level.Status);
-        until(() => Object.FindObjectOfType<PostGameMenuClass>() != null, 5);
+        until(() => Object.FindObjectsOfType<PostGameMenuClass>().FirstOrDefault() != null, 5);
         Assert.Equal(0, EngineHost.ErrorCount);
     }
 
     [Fact]
     public void RespawnBallIsOfferedInNootballAndBringsANewBall()
     {
-        Fields.Set(Object.FindObjectOfType<MainMenuClass>(), "_gamemode", GamemodeType.NOOTBALL);
+        Fields.Set(Object.FindObjectsOfType<MainMenuClass>().FirstOrDefault(), "_gamemode", GamemodeType.NOOTBALL);
         quickStart();
-        FootBallPowerupClass ball = Object.FindObjectOfType<FootBallPowerupClass>();
+        FootBallPowerupClass ball = Object.FindObjectsOfType<FootBallPowerupClass>().FirstOrDefault();
         Assert.NotNull(ball);
         run("pad 1 START", "pad 1 DPAD_UP", "pad 1 DPAD_UP");
         Assert.Contains("selected RespawnBall\n", run("show"));
         run("pad 1 A", "wait 0.5");
         Assert.Equal(1, Time.timeScale);
         Assert.True(ball == null);
-        Assert.NotNull(Object.FindObjectOfType<FootBallPowerupClass>());
+        Assert.NotNull(Object.FindObjectsOfType<FootBallPowerupClass>().FirstOrDefault());
         Assert.Equal(0, EngineHost.ErrorCount);
     }
 
@@ -417,7 +417,7 @@ public class MatchTests : PlayerSession
         quickStart(true);
         // the level's kill, as its border check makes it
         level.killPlayer(player(1));
-        SpawnArrowController arrow = Object.FindObjectOfType<SpawnArrowController>();
+        SpawnArrowController arrow = Object.FindObjectsOfType<SpawnArrowController>().FirstOrDefault();
         float x = arrow.transform.position.x;
         run("stick 1 1 0", "wait 0.3", "stick 1 0 0");
         Assert.True(arrow.transform.position.x > x + 1);

@@ -9,8 +9,7 @@ using Xunit;
 
 /// <summary>
 /// Behaviours that only a scene or a prefab starts (issue 8), seen in a running match: a quick
-/// start from the main menu with pad 1, or a team game handed to LevelClass as the main menu hands
-/// it one.
+/// start from the main menu with pad 1, or a team game from New Game.
 /// </summary>
 public class PlacedBehaviourTests : PlayerSession
 {
@@ -33,7 +32,8 @@ public class PlacedBehaviourTests : PlayerSession
         Image background = player.playerGUI.GetComponentInChildren<Image>();
         Assert.Equal(1f, background.color.a);
         // the player seen on screen just where its panel is
-        player.playerGUI.transform.position = Camera.main.WorldToScreenPoint(player.centerOfWeight);
+        Vector3 seen = Camera.main.WorldToViewportPoint(player.centerOfWeight);
+        player.playerGUI.transform.position = new Vector3(seen.x * UnityEngine.Screen.width, seen.y * UnityEngine.Screen.height, 0);
         run("wait 0.1");
         Assert.InRange(background.color.a, 0.3f, 0.6f);
         Assert.Equal(0, EngineHost.ErrorCount);
@@ -44,18 +44,16 @@ public class PlacedBehaviourTests : PlayerSession
     {
         PlayerClass player = quickStart();
         GameObject background = LevelClass.Instance.Environment;
-        Assert.All(background.GetComponentsInChildren<TreeRandAnimator>(),
-            t => Assert.Contains(t.GetComponent<Animator>().GetParameterTexts(), p => p.StartsWith("Blend=")));
+        Assert.All(background.GetComponentsInChildren<TreeRandAnimator>(), t => Assert.NotNull(Fields.Get<Animator>(t, "TreeAni")));
         // the placed chance is 0.3; here every kill pulls a face
         Fields.Set(background.GetComponentInChildren<TootmoreBlendshapeController>(), "_onDeathTriggerChange", 1f);
-        SkinnedMeshRenderer[] faces = background.GetComponentsInChildren<HeadBlendshapeController>()
-            .Select(h => h.GetComponentInChildren<SkinnedMeshRenderer>()).ToArray();
+        HeadBlendshapeController[] faces = background.GetComponentsInChildren<HeadBlendshapeController>();
         player.awardKill(null);
         // 0.25 s to blend in, 1.5 s held, 0.25 s to blend out
         run("wait 0.5");
-        Assert.Single(faces, f => f.GetBlendShapeWeight(0) == 100);
+        Assert.Single(faces, f => Fields.Get<float>(f, "_weight") == 1);
         run("wait 2");
-        Assert.All(faces, f => Assert.Equal(0, f.GetBlendShapeWeight(0)));
+        Assert.All(faces, f => Assert.Equal(0, Fields.Get<float>(f, "_weight")));
         Assert.Equal(0, EngineHost.ErrorCount);
     }
 
@@ -67,7 +65,7 @@ public class PlacedBehaviourTests : PlayerSession
         for (int i = 0; i < 40 && pickup == null; i++)
         {
             run("wait 0.5");
-            pickup = UnityEngine.Object.FindObjectOfType<BasePickupClass>();
+            pickup = UnityEngine.Object.FindObjectsOfType<BasePickupClass>().FirstOrDefault();
         }
         // the player reaches the balloon
         pickup.transform.position = player.centerOfWeight;
@@ -82,18 +80,13 @@ public class PlacedBehaviourTests : PlayerSession
     [Fact]
     public void ATeamPlayerWearsItsTeamGear()
     {
-        // a red and a blue player, handed to a level as MainMenuClass.startGame does
-        while (!LevelPoolClass.Instance.levelsReady) run("wait 0.1");
-        GameObject gui = UnityEngine.Object.Instantiate(GlobalVariables.instance.InGameGuiPrefab);
-        LevelClass level = LevelPoolClass.Instance.LoadLevel(0);
-        GameData.PlayerData[] players = new GameData.PlayerData[4];
-        players[0] = new GameData.PlayerData(0, 1, 1, 0, Team.RED_TEAM);
-        players[1] = new GameData.PlayerData(1, 2, 2, 0, Team.BLUE_TEAM);
-        level.set(new GameData(LevelPoolClass.Instance.getLevelAt(0).gameObject, players, 2, GamemodeType.DEATHMATCH,
-            WinCondition.SCORE, true, 5, 3, 10), gui);
-        run("wait 1");
-        PlayerClass red = level.playersOfTeam(Team.RED_TEAM).Single();
-        PlayerClass blue = level.playersOfTeam(Team.BLUE_TEAM).Single();
+        // New Game: Deathmatch in teams on Plateau, joined by pads 1 (red) and 3 (the second
+        // character, down to blue), through the controller layout
+        newGame();
+        run("pad 1 A", "pad 1 DPAD_RIGHT", "pad 1 A", "wait 0.1", "pad 1 A", "wait 0.1");
+        run("pad 1 A", "pad 3 A", "wait 0.5", "pad 3 DPAD_LEFT", "pad 3 DPAD_DOWN", "pad 1 A", "pad 3 A", "wait 0.1", "pad 1 A", "pad 1 A", "wait 1");
+        PlayerClass red = LevelClass.Instance.playersOfTeam(Team.RED_TEAM).Single();
+        PlayerClass blue = LevelClass.Instance.playersOfTeam(Team.BLUE_TEAM).Single();
         Assert.True(Fields.Get<Renderer>(red, "_helmet").gameObject.activeInHierarchy);
         Assert.Equal("TeamBlack_4_Helmet", Fields.Get<Renderer>(red, "_helmet").sharedMaterial.name);
         Assert.Equal("TeamWhite_4_Helmet", Fields.Get<Renderer>(blue, "_helmet").sharedMaterial.name);

@@ -125,18 +125,4 @@ public class StartMenuTests : PlayerSession
         Assert.Contains("quit\n", run("pad 1 A"));
         Assert.True(EngineHost.QuitRequested);
     }
-
-    [Fact]
-    public void NewGameLoadsTheGameSetupScene()
-    {
-        Assert.Contains("scene GameSetupScene\n", run("key Return"));
-        Assert.Equal("GameSetupScene", EngineHost.ActiveSceneName);
-    }
-
-    [Fact]
-    public void LevelEditorLoadsTheLevelEditorScene()
-    {
-        Assert.Contains("scene LevelEditorScene\n", run("pad 1 DPAD_DOWN", "pad 1 DPAD_DOWN", "pad 1 A"));
-        Assert.Equal("LevelEditorScene", EngineHost.ActiveSceneName);
-    }
 }

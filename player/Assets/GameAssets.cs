@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Player
@@ -41,7 +42,8 @@ namespace Player
 
         /// <summary>
         /// Static caches in src that hold assets of an earlier Register (after EngineHost.Reset they
-        /// are destroyed), so that the game loads these ones.
+        /// are destroyed), so that the game loads these ones; and the controllers, whose listeners
+        /// belong to the scenes destroyed.
         /// </summary>
         static void clearCaches()
         {
@@ -54,6 +56,7 @@ namespace Player
             Fields.SetStatic(typeof(ScoreNumbers), "numbers", null);
             Fields.SetStatic(typeof(MyUI.TextClass), "majkFont", null);
             Fields.SetStatic(typeof(GearMaterials), "INSTANCE", null);
+            Fields.SetStatic(typeof(MyInput.InputClass), "_instances", new Dictionary<int, MyInput.InputClass>());
         }
 
         static void registerLayers()

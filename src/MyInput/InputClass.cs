@@ -15,12 +15,6 @@ namespace MyInput {
         private static Dictionary<int, InputClass> _instances = new Dictionary<int, InputClass>();
         private static InputUpdater _updater;
 
-        static InputClass () {
-            // Stand-in hook: EngineHost.Reset stands for a fresh start of the game, so the
-            // instances (and the listeners of the scenes it destroys) go with the old world.
-            EngineHost.OnReset += () => _instances.Clear();
-        }
-
         public static InputClass GetInputInstance (int controllerIndex_) {
             InputClass input;
             if (!_instances.TryGetValue(controllerIndex_, out input)) {

@@ -44,7 +44,6 @@ namespace FMOD.Studio
 
         private readonly Dictionary<string, float> _parameters = new Dictionary<string, float>();
         private readonly Dictionary<int, float> _parametersByIndex = new Dictionary<int, float>();
-        private ATTRIBUTES_3D _attributes;
 
         public RESULT start()
         {
@@ -66,7 +65,6 @@ namespace FMOD.Studio
 
         public RESULT set3DAttributes(ATTRIBUTES_3D attributes)
         {
-            _attributes = attributes;
             return RESULT.OK;
         }
 

@@ -1,6 +1,6 @@
 // Stand-in for Unity's engine (core): Animator, AnimatorStateInfo and StateMachineBehaviour. There is
-// no animation: the Animator holds its parameters (bool, float, int, trigger) and speed, which the
-// player shows and tests read. Triggers stay set until ResetTrigger, as no transition consumes them.
+// no animation and no state machine: the Animator holds its bool and float parameters and speed, which
+// the game and the player's show read; triggers fire nothing.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,9 +9,6 @@ namespace UnityEngine
     {
         internal Dictionary<string, bool> _bools = new Dictionary<string, bool>();
         internal Dictionary<string, float> _floats = new Dictionary<string, float>();
-        internal Dictionary<string, int> _ints = new Dictionary<string, int>();
-        internal HashSet<string> _triggers = new HashSet<string>();
-        internal List<StateMachineBehaviour> _behaviours = new List<StateMachineBehaviour>();
 
         public float speed { get; set; } = 1f;
 
@@ -45,53 +42,24 @@ namespace UnityEngine
 
         public void SetTrigger(string name)
         {
-            _triggers.Add(name);
         }
 
         public void ResetTrigger(string name)
         {
-            _triggers.Remove(name);
         }
 
-        // Stand-in: whether the trigger was set (and not reset).
-        public bool GetTrigger(string name)
-        {
-            return _triggers.Contains(name);
-        }
-
-        // Stand-in: the parameters as "name=value", for the player's show.
-        public string[] GetParameterTexts()
-        {
-            List<string> texts = new List<string>();
-            foreach (KeyValuePair<string, bool> p in _bools) texts.Add(p.Key + "=" + p.Value);
-            foreach (KeyValuePair<string, float> p in _floats) texts.Add(p.Key + "=" + p.Value);
-            foreach (KeyValuePair<string, int> p in _ints) texts.Add(p.Key + "=" + p.Value);
-            foreach (string t in _triggers) texts.Add(t + "=trigger");
-            return texts.ToArray();
-        }
-
+        // No state machine, so no behaviours on its states.
         public T GetBehaviour<T>() where T : StateMachineBehaviour
         {
-            foreach (StateMachineBehaviour behaviour in _behaviours)
-            {
-                if (behaviour is T found) return found;
-            }
             return null;
         }
 
-        // Instantiate: the clone holds the same parameters and its own copies of the behaviours.
-        internal void copyFrom(Animator original, Cloner cloner)
+        // Instantiate: the clone holds the same parameters.
+        internal void copyFrom(Animator original)
         {
             speed = original.speed;
             _bools = new Dictionary<string, bool>(original._bools);
             _floats = new Dictionary<string, float>(original._floats);
-            _ints = new Dictionary<string, int>(original._ints);
-            _triggers = new HashSet<string>(original._triggers);
-            _behaviours = new List<StateMachineBehaviour>();
-            foreach (StateMachineBehaviour behaviour in original._behaviours)
-            {
-                _behaviours.Add((StateMachineBehaviour)cloner.cloneScriptableObject(behaviour, true));
-            }
         }
     }
 

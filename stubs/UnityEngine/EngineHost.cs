@@ -1098,7 +1098,7 @@ namespace UnityEngine
             Animator animator = original as Animator;
             if (animator != null)
             {
-                ((Animator)copy).copyFrom(animator, this);
+                ((Animator)copy).copyFrom(animator);
                 return;
             }
             copyFields(original, copy, original.GetType());

@@ -18,12 +18,6 @@ namespace UnityEngine
             return mask;
         }
 
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer > 31) return "";
-            return EngineHost._layerNames[layer] ?? "";
-        }
-
         // -1 for a name no layer has.
         public static int NameToLayer(string layerName)
         {

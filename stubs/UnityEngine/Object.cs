@@ -134,11 +134,5 @@ namespace UnityEngine
         {
             return EngineHost.findObjectsOfType<T>();
         }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            T[] all = EngineHost.findObjectsOfType<T>();
-            return all.Length > 0 ? all[0] : null;
-        }
     }
 }

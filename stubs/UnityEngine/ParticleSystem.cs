@@ -7,9 +7,7 @@ namespace UnityEngine
 
         public float duration { get => _duration; set => _duration = value; }
 
-        public void Stop() { Stop(true); }
-
-        public void Stop(bool withChildren)
+        public void Stop(bool withChildren = true)
         {
         }
     }

@@ -1,5 +1,4 @@
 // Stand-in for Unity's engine: renderers, meshes and materials (data holders; nothing is drawn).
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -7,8 +6,6 @@ namespace UnityEngine
     {
         [SerializeField] private bool _enabled = true;
         [SerializeField] private Material[] _materials = new Material[0];
-        // The materials this renderer cloned for itself (via material/materials), as Unity.
-        [System.NonSerialized] private HashSet<Material> _instances;
 
         public bool enabled { get => _enabled; set => _enabled = value; }
 
@@ -28,27 +25,10 @@ namespace UnityEngine
             set => _materials = value == null ? new Material[0] : (Material[])value.Clone();
         }
 
-        // Reading clones the shared material for this renderer once, as Unity does.
+        // Stand-in: only set here, so no per-renderer copy is made.
         public Material material
         {
-            get
-            {
-                if (_materials.Length == 0) return null;
-                _materials[0] = instanceOf(_materials[0]);
-                return _materials[0];
-            }
             set => sharedMaterial = value;
-        }
-
-        private Material instanceOf(Material shared_)
-        {
-            if (shared_ == null) return null;
-            if (_instances == null) _instances = new HashSet<Material>();
-            if (_instances.Contains(shared_)) return shared_;
-            var instance = new Material(shared_);
-            instance.name = shared_.name + " (Instance)";
-            _instances.Add(instance);
-            return instance;
         }
     }
 
@@ -59,17 +39,13 @@ namespace UnityEngine
     public class SkinnedMeshRenderer : Renderer
     {
         [SerializeField] private Mesh _sharedMesh;
-        [SerializeField] private List<float> _blendShapeWeights = new List<float>();
 
         public Mesh sharedMesh { get => _sharedMesh; set => _sharedMesh = value; }
 
+        // Nothing is drawn, so a weight has nothing to bend.
         public void SetBlendShapeWeight(int index, float value)
         {
-            while (_blendShapeWeights.Count <= index) _blendShapeWeights.Add(0f);
-            _blendShapeWeights[index] = value;
         }
-
-        public float GetBlendShapeWeight(int index) => index < _blendShapeWeights.Count ? _blendShapeWeights[index] : 0f;
     }
 
     public class MeshFilter : Component
@@ -90,14 +66,6 @@ namespace UnityEngine
     public class Material : Object
     {
         public int renderQueue = 2000;
-        public Texture mainTexture;
-
-        public Material(Material source)
-        {
-            name = source.name;
-            renderQueue = source.renderQueue;
-            mainTexture = source.mainTexture;
-        }
 
         // Stand-in: Unity's string constructor took shader source; here the string is the name.
         public Material(string name_)

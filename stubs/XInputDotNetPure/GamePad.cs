@@ -1,5 +1,5 @@
 // Stand-in for XInputDotNetPure (XInput game pads): four pads, unplugged at start, whose state the player's commands
-// set through the stand-in setters; vibration is recorded, not felt.
+// set through the stand-in setters; there are no motors to vibrate.
 using System;
 using UnityEngine;
 
@@ -18,7 +18,7 @@ namespace XInputDotNetPure
 
     public struct GamePadButtons
     {
-        public ButtonState Start, Back, LeftStick, RightStick, LeftShoulder, RightShoulder, Guide, A, B, X, Y;
+        public ButtonState Start, Back, LeftStick, RightStick, LeftShoulder, RightShoulder, A, B, X, Y;
     }
 
     public struct GamePadDPad
@@ -53,17 +53,10 @@ namespace XInputDotNetPure
     public static class GamePad
     {
         private static readonly GamePadState[] _pads = new GamePadState[4];
-        private static readonly float[] _leftVibration = new float[4];
-        private static readonly float[] _rightVibration = new float[4];
 
         static GamePad()
         {
-            EngineHost.OnReset += () =>
-            {
-                Array.Clear(_pads);
-                Array.Clear(_leftVibration);
-                Array.Clear(_rightVibration);
-            };
+            EngineHost.OnReset += () => Array.Clear(_pads);
         }
 
         public static GamePadState GetState(PlayerIndex playerIndex)
@@ -73,8 +66,6 @@ namespace XInputDotNetPure
 
         public static void SetVibration(PlayerIndex playerIndex, float leftMotor, float rightMotor)
         {
-            _leftVibration[(int)playerIndex] = leftMotor;
-            _rightVibration[(int)playerIndex] = rightMotor;
         }
 
         // Stand-in controls, pad 0..3.
@@ -98,7 +89,6 @@ namespace XInputDotNetPure
                 case "RightShoulder": _pads[pad].Buttons.RightShoulder = state; break;
                 case "LeftStick": _pads[pad].Buttons.LeftStick = state; break;
                 case "RightStick": _pads[pad].Buttons.RightStick = state; break;
-                case "Guide": _pads[pad].Buttons.Guide = state; break;
                 case "DPadUp": _pads[pad].DPad.Up = state; break;
                 case "DPadDown": _pads[pad].DPad.Down = state; break;
                 case "DPadLeft": _pads[pad].DPad.Left = state; break;
@@ -120,16 +110,6 @@ namespace XInputDotNetPure
         public static void SetTriggers(int pad, float left, float right)
         {
             _pads[pad].Triggers = new GamePadTriggers { Left = left, Right = right };
-        }
-
-        public static float GetLeftVibration(int pad)
-        {
-            return _leftVibration[pad];
-        }
-
-        public static float GetRightVibration(int pad)
-        {
-            return _rightVibration[pad];
         }
     }
 }
