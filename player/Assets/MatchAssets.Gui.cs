@@ -34,7 +34,7 @@ namespace Player
 
             GameObject goal = Ui.Node("GoalAnimation", root.transform, 0, 250);
             goal.tag = "gamemodeUtility";
-            animator(goal, null, null, new[] { "Goal", "SelfGoal" });
+            animator(goal, null, null);
             Ui.Image(goal.transform, "GoalImage");
 
             for (int i = 0; i < 4; i++)
@@ -44,7 +44,7 @@ namespace Player
             teamScore(root.transform);
 
             TimerClass roundTimer = timer(root.transform, "RoundTimer", 0, 480, digits);
-            animator(roundTimer.gameObject, null, null, new[] { "TenSec" });
+            animator(roundTimer.gameObject, null, null);
             TimerClass gamemodeTimer = timer(root.transform, "GamemodeTimer", 0, 380, digits);
             gamemodeTimer.gameObject.tag = "Gamemode";
 
@@ -165,7 +165,7 @@ namespace Player
             }
             NumberHolderClass holder = Ui.Add<NumberHolderClass>(go);
             Fields.Set(holder, "_imageHolders", digits);
-            Fields.Set(holder, "_ani", animator(go, new[] { "Highlighted", "Normal" }, null, new[] { "ScoreShake" }));
+            Fields.Set(holder, "_ani", animator(go, new[] { "Highlighted", "Normal" }, null));
             return holder;
         }
 
@@ -218,7 +218,7 @@ namespace Player
 
             GameObject controlLayout = Ui.Node("ControlLayout", go.transform);
             Ui.Text(controlLayout.transform, "ControlLayoutText", "Controls (X: switch, A/B: back)");
-            Animator tips = animator(controlLayout, null, null, new[] { "Switch" });
+            Animator tips = animator(controlLayout, null, null);
             controlLayout.SetActive(false);
             DialogClass restartDialog = Ui.Dialog(go.transform, "RestartDialog");
 
@@ -298,7 +298,7 @@ namespace Player
         static void scoreColumn(Transform parent, int index, float x)
         {
             GameObject go = Ui.Node("Column" + index, parent, x, 0);
-            animator(go, null, null, new[] { "trigger0", "trigger1", "trigger2", "trigger3" });
+            animator(go, null, null);
             Image bar = Ui.Image(go.transform, "Bar");
             Image statsBar = Ui.Image(go.transform, "StatsBar");
             Image winPortrait = Ui.Image(go.transform, "WinPortrait", 0, 200);

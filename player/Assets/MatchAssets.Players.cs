@@ -47,8 +47,7 @@ namespace Player
             capsule.height = height;
             animator(go,
                 new[] { "isCharging", "isSucking", "grounded", "falling" },
-                new[] { "currentEnergy", "moveSpeed", "Aim", "Facing" },
-                new[] { "triggerFire", "triggerJump", "triggerUsePickup", "triggerTaunt1", "triggerTaunt2" });
+                new[] { "currentEnergy", "moveSpeed", "Aim", "Facing" });
 
             GameObject model = GameAssets.child(go, "Model");
             SkinnedMeshRenderer skin = model.AddComponent<SkinnedMeshRenderer>();

@@ -71,7 +71,7 @@ namespace Player
             go.AddComponent<Camera>();
             Rigidbody body = go.AddComponent<Rigidbody>();
             body.useGravity = false;
-            animator(go, null, new[] { "Screenshake" }, null);
+            animator(go, null, new[] { "Screenshake" });
             CameraController controller = Ui.Add<CameraController>(go);
             Fields.Set(controller, "_fPointPadding", 4f);
             Fields.Set(controller, "_levelInsidePadding", 2f);
@@ -211,7 +211,7 @@ namespace Player
         static GameObject flag()
         {
             GameObject go = new GameObject("KothFlag");
-            animator(go, null, new[] { "Taken" }, null);
+            animator(go, null, new[] { "Taken" });
             model(go, "Pole");
             model(go, "Cloth");
             GameObject spawn = GameAssets.child(go, "FireworkSpawn", new Vector3(0, 3, 0));
@@ -252,17 +252,13 @@ namespace Player
             return renderer;
         }
 
-        /// <summary>An Animator holding the given parameters (the controller's bools, floats and triggers).</summary>
-        static Animator animator(GameObject go, string[] bools, string[] floats, string[] triggers)
+        /// <summary>An Animator holding the given parameters (the controller's bools and floats; its triggers fire nothing).</summary>
+        static Animator animator(GameObject go, string[] bools, string[] floats)
         {
             Animator ani = Ui.Animator(go, bools ?? new string[0]);
             foreach (string f in floats ?? new string[0])
             {
                 ani.SetFloat(f, 0);
-            }
-            foreach (string t in triggers ?? new string[0])
-            {
-                ani.ResetTrigger(t);
             }
             return ani;
         }

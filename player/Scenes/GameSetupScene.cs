@@ -255,7 +255,6 @@ namespace Player.Scenes
             GameObject cards = Ui.Node("ControlsAndTips", go.transform, 0, 100);
             Fields.Set(Ui.Add<CardScrollSelectClass>(cards), "_sprites", new[] { GameAssets.sprite("ControllerLayout"), GameAssets.sprite("Tips") });
             Animator switcher = cards.AddComponent<Animator>();
-            switcher.ResetTrigger("Switch");
             Image startText = Ui.Image(go.transform, "StartText", 0, -400);
             Ui.Text(startText.transform, "Caption", "Press A to start");
 

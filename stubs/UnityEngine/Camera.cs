@@ -31,9 +31,6 @@ namespace UnityEngine
         // Width over height of the screen.
         public float aspect => (float)Screen.width / Screen.height;
 
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
-
         // Half the view's height and width at distance 1 in front of the camera.
         private float halfHeight => (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
         private float halfWidth => halfHeight * aspect;
@@ -56,6 +53,6 @@ namespace UnityEngine
             return transform.position + transform.rotation * local;
         }
 
-        public Vector3 ScreenToViewportPoint(Vector3 position) => new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z);
+        public Vector3 ScreenToViewportPoint(Vector3 position) => new Vector3(position.x / Screen.width, position.y / Screen.height, position.z);
     }
 }
