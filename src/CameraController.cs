@@ -343,8 +343,8 @@ public class CameraController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Never lets the camera get closer than the distance at which the inward-padded level fills
-    /// the view. It moves the camera further away only, because z is negative.
+    /// Never lets the camera get further away than the distance at which the inward-padded level
+    /// fills the view. It moves the camera closer only, because z is negative.
     /// </summary>
     private void clampZoom()
     {
@@ -353,7 +353,7 @@ public class CameraController : MonoBehaviour {
         // Uses whichever side of the level limits the fit at this aspect, expressed as a height.
         float longerSide = levelRatio > Camera.main.aspect ? levelRectPadded.width / Camera.main.aspect : levelRectPadded.height;
         float maxDistance = longerSide * 0.5f / Mathf.Tan(Camera.main.fieldOfView * 0.5f * Mathf.Deg2Rad);
-        float newZ = Mathf.Min(_body.position.z, -maxDistance);
+        float newZ = Mathf.Max(_body.position.z, -maxDistance);
         transform.position = new Vector3(transform.position.x, transform.position.y, newZ);
     }
 }

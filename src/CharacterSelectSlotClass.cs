@@ -82,6 +82,7 @@ public class CharacterSelectSlotClass : MonoBehaviour
         occupied = false;
         enabled = false;
         hideStatsPlane();
+        setJoinPrompt(null);
         AudioManager.instance.playSound(UISoundPlayer.backSound);
         // Ability data is cleared before the object is destroyed, the same as in
         // InstantiateCharacter.

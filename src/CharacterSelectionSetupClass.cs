@@ -226,6 +226,7 @@ public class CharacterSelectionSetupClass : BaseSetupMenuClass
             {
                 AudioManager.instance.playSound(UISoundPlayer.submitSound);
                 origin.goToNextMenu();
+                break;
             }
         }
     }

@@ -163,7 +163,7 @@ public class GameoverControllerClass : MonoBehaviour
     {
         if (_grayFader != null)
         {
-                _grayFader.saturation = 0.6f;
+                _grayFader.saturation = 1.0f;
             _grayFader.enabled = false;
         }
     }

@@ -76,6 +76,7 @@ public class LevelClass : MonoBehaviour
         }
         private set {
             CURRENT_LEVEL_INSTANCE = value;
+            ON_LEVEL_INSTANCE_UPDATED.Invoke();
         }
     }
 
@@ -239,7 +240,7 @@ public class LevelClass : MonoBehaviour
 			Debug.Log("did not load texture for level " + name + " at path: \"" + screenShotPath + "\"" + (isCustom?"(Custom Level)":"(Standard Level)"));
 			return;
 		}
-		_screenShot = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(texture.width, texture.height));
+		_screenShot = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 	}
 
 	public bool isDirty {get; set;}

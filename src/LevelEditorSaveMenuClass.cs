@@ -341,9 +341,6 @@ public class LevelEditorSaveMenuClass : MonoBehaviour, Enterable
 
         //set it in level
         level.name = newName;
-
-        // Naming the level counts as saved here, even when saving is later refused or cancelled.
-        level.isDirty = false;
     }
 
     public void doSaveLevel()
@@ -369,6 +366,8 @@ public class LevelEditorSaveMenuClass : MonoBehaviour, Enterable
 
         //fetch level code
         string levelCodeString = LevelPoolClass.Instance.SaveLevel(level);
+        // Only a level really written counts as saved; a refused or cancelled save keeps it dirty.
+        level.isDirty = false;
 
         level.enabled = false;
 

@@ -243,8 +243,8 @@ public class MainMenuClass : MonoBehaviour
             firstcamera.gameObject.SetActive(true);
         }
 
-        // If levels are still loading, startGame is deferred to the loaded event and is never
-        // removed as a listener.
+        // If levels are still loading, startGame is deferred to the loaded event; a listener left
+        // by an earlier press is removed first, so it runs once.
         if(LevelPoolClass.Instance.levelsReady)
         {
             startGame();
@@ -252,6 +252,7 @@ public class MainMenuClass : MonoBehaviour
         else
         {
             Debug.Log("wait a bit!");
+            LevelPoolClass.Instance.OnLevelsLoaded.RemoveListener(startGame);
             LevelPoolClass.Instance.OnLevelsLoaded.AddListener(startGame);
         }
     }

@@ -222,14 +222,13 @@ public class OptionsMenuClass : MonoBehaviour, Enterable
     // Update is called once per frame
     void Update()
     {
-        // Worked out once per frame; the up/down branches below can change the selection partway
-        // through the loop.
-        bool isSlider = _options[_currentlySelectedSlider] is SliderClass;
-
         // Every player's input is handled, so two pads pressing in the same frame each get
         // applied.
         foreach (InputClass inputInstance in _inputInstances)
         {
+            // Worked out for each pad, since the up/down branches below can change the selection
+            // partway through the loop.
+            bool isSlider = _options[_currentlySelectedSlider] is SliderClass;
             if (inputInstance.WasButtonPressed(Action.MOVE_DOWN) || inputInstance.WasButtonPressed(Button.DPAD_DOWN))
             {
                 selectSlider(_currentlySelectedSlider + 1);
@@ -274,6 +273,7 @@ public class OptionsMenuClass : MonoBehaviour, Enterable
             if (inputInstance.WasButtonPressed(Action.CANCEL))
             {
                 Exit();
+                return;
             }
         }
     }

@@ -117,6 +117,10 @@ public class PlayerFollowingUIController : MonoBehaviour {
         {
             doShake();
         }
+        else
+        {
+            _normalArrow.transform.parent.localPosition = _startPos;
+        }
         
 
         float dt = Time.deltaTime;

@@ -140,7 +140,7 @@ public class PostGameMenuClass : MonoBehaviour
             }
             else if(_level.gameData.winCondition == WinCondition.LIVES)
             {
-                placement = wasLastStanding?1:2;
+                placement = wasLastStanding?0:1;
             }
             
             // A leader whose score equals another player's is moved to placement 1, so a draw

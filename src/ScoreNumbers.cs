@@ -71,8 +71,7 @@ public class ScoreNumbers : MonoBehaviour
         if (_infiniteImage != null)
         {
             // With _zeroIsInfinite set, a value of zero hides every digit and shows the infinite
-            // image instead. The digit code below still runs afterwards and shows the ones digit
-            // again.
+            // image instead; any other value shows the ones digit again.
             if (value == 0 && _zeroIsInfinite)
             {
                 for (int i = 0; i < digitImages.Length; i++)
@@ -85,6 +84,7 @@ public class ScoreNumbers : MonoBehaviour
             else
             {
                 hideImage(_infiniteImage, true);
+                hideImage(digitImages[2], false);
             }
         }
 

@@ -38,8 +38,11 @@ public class SpringyBlockClass : BaseBlockClass {
         if(b == null) {
             return;
         }
-        parent.constraints = b.parent.constraints;
-        parent.normalizedForce = b.parent.normalizedForce;
+        // A block not (yet) under a springy island has no island settings to give or take.
+        if(parent != null && b.parent != null) {
+            parent.constraints = b.parent.constraints;
+            parent.normalizedForce = b.parent.normalizedForce;
+        }
         base.set(block_);
     }
 

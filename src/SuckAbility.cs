@@ -181,6 +181,10 @@ public class SuckAbility : BaseAbilityClass {
     }
 
     private void handleSucked(CollisionMessageDispatcher messageOrigin_, GameObject hitObject_) {
+        // A shield that already caught something this step is gone, though its destroy waits.
+        if (!IsActive) {
+            return;
+        }
         bool successfullAction = false;
 
         if (hitObject_.tag == "airBurst") {

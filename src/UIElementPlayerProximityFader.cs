@@ -28,8 +28,8 @@ public class UIElementPlayerProximityFader : MonoBehaviour
 	
 	void Update () {  
 
-        // With several players, each one overwrites the alpha in turn, so the last player in the
-        // list decides the final transparency.
+        // With several players, the nearest one decides the transparency.
+        float alpha = 1;
         foreach (PlayerClass player in LevelClass.Instance.activePlayers) //look through every player
         {
             Vector2 playerPosOnScreen = Camera.main.WorldToViewportPoint(player.centerOfWeight); //convert playerposition to screen position
@@ -49,13 +49,10 @@ public class UIElementPlayerProximityFader : MonoBehaviour
                     print(distance);
                 }
 
-                updateTransparency(Mathf.Max(_minimumOpacity, distance)); //adjust a transparency to the given distance
-            }
-            else //not near
-            {
-                updateTransparency(1); //make object fully opaque again
+                alpha = Mathf.Min(alpha, Mathf.Max(_minimumOpacity, distance)); //adjust a transparency to the given distance
             }
         }
+        updateTransparency(alpha); //fully opaque again when no player is near
 	}
 
     /// <summary>

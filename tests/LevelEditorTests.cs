@@ -330,6 +330,14 @@ public class LevelEditorTests : PlayerSession
         Assert.Null(at(4, 1));
         run("pad 1 B");                         // B above a spawn point removes it
         Assert.Null(at(4, 0));
+        // a block removed under another leaves no room for a spawn point
+        place(7, 1, BlockType.BASE_BLOCK);
+        place(7, 0, BlockType.BASE_BLOCK);
+        choose(BlockType.SPAWN_POINT);
+        run("pad 1 B");
+        Assert.False(marker.getCanPlace());
+        run("pad 1 A");
+        Assert.Null(at(7, 0));
 
         // the second goal post must be in line with the first and leave the goal's room free
         place(-5, -2, BlockType.GOAL_POST);
@@ -394,9 +402,11 @@ public class LevelEditorTests : PlayerSession
         // a standard level's name is refused, an existing custom level's is asked about
         save("Plateau");
         Assert.Equal("dialog SpawnPointDialog: \"level already exists as standard level and cannot be overwritten\"", dialog(run("pad 1 A", "show")));
+        Assert.True(editor.isDirty);        // nothing was saved
         run("pad 1 A", "pad 1 DPAD_UP");
         saveAs("Goals");
         Assert.Equal("dialog SpawnPointDialog: \"save successful!\"", dialog(run("pad 1 A", "show")));
+        Assert.False(editor.isDirty);
         run("pad 1 A", "pad 1 A", "pad 1 A");
         Assert.Equal("dialog SpawnPointDialog: \"level already exists. overwrite?\"", dialog(run("show")));
         File.Delete("CustomLevels/Goals/levelData.txt");

@@ -90,8 +90,30 @@ public class MatchTests : PlayerSession
         run("wait 2");
         Assert.True(p.transform.position.x > x + 1);
         Assert.NotEqual("timer 3:00", line("timer"));
+        // the camera closes in on the lone player, and draws back for one who joins far off
+        float near = Camera.main.transform.position.z;
+        run("pad 1 A", "wait 0.2");
+        level.activePlayers.First(o => o != p).transform.position = new Vector3(-8, 2, 0);
+        run("wait 2");
+        Assert.True(Camera.main.transform.position.z < near - 1);
         // the level is taken: the pool, which lives on into the menu and the editor, is unfiltered
         Assert.False(LevelPoolClass.Instance.UseFilter);
+        Assert.Equal(0, EngineHost.ErrorCount);
+    }
+
+    [Fact]
+    public void QuickStartPressedAgainWhileTheLevelsLoadStartsOneMatch()
+    {
+        string[] plateau = System.IO.File.ReadAllLines(System.IO.Path.Combine(AppContext.BaseDirectory, "Data", "Levels", "Plateau.txt"));
+        for (int i = 0; i < 12; i++)
+        {
+            customLevel("Copy" + i, plateau.Select(l => l.Replace("Plateau", "Copy" + i)));
+        }
+        PlayerHost.Setup();
+        run("pad 1 DPAD_DOWN", "pad 1 A", "pad 1 A");
+        Assert.False(LevelPoolClass.Instance.levelsReady);
+        until(() => level != null && level.Status == GameStatus.RUNNING);
+        Assert.Single(Object.FindObjectsOfType<LevelClass>());
         Assert.Equal(0, EngineHost.ErrorCount);
     }
 

@@ -36,6 +36,15 @@ public class PlacedBehaviourTests : PlayerSession
         player.playerGUI.transform.position = new Vector3(seen.x * UnityEngine.Screen.width, seen.y * UnityEngine.Screen.height, 0);
         run("wait 0.1");
         Assert.InRange(background.color.a, 0.3f, 0.6f);
+
+        // a second player far off leaves it faded
+        run("pad 2 A", "wait 0.5");
+        LevelClass.Instance.activePlayers.Last().transform.position = new Vector3(8, 2, 0);
+        run("wait 2");
+        seen = Camera.main.WorldToViewportPoint(player.centerOfWeight);
+        player.playerGUI.transform.position = new Vector3(seen.x * UnityEngine.Screen.width, seen.y * UnityEngine.Screen.height, 0);
+        run("wait 0.1");
+        Assert.InRange(background.color.a, 0.3f, 0.6f);
         Assert.Equal(0, EngineHost.ErrorCount);
     }
 

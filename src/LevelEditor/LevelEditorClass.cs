@@ -508,7 +508,7 @@ namespace LevelEditor
             
             if (blockRemoved)
             {
-                _marker.setCanPlace(true); // since we are above a removed block we can place a block
+                updateCanPlace(); // the tile is free now, but the placing rules still hold
                 if (!isDirty) { isDirty = true; }
             }
         }
@@ -619,7 +619,7 @@ namespace LevelEditor
             Vector3 blockSize = GlobalVariables.instance.blockSize;
             // Inverse of the distance formula, used to set the zoom from the level's initial
             // camera offset.
-            return 2.0f * (-_level.initialCameraOffset.z) * Mathf.Tan(cam.fieldOfView * 0.5f * Mathf.Deg2Rad) * cam.aspect / blockSize.z;
+            return 2.0f * (-_level.initialCameraOffset.z) * Mathf.Tan(cam.fieldOfView * 0.5f * Mathf.Deg2Rad) * cam.aspect / blockSize.x;
         }
 
         private void OnMenuExit(Enterable menuExited_)

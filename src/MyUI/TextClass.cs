@@ -235,13 +235,14 @@ namespace MyUI
         }
 
         /// <summary>
-        /// Overwrites the alpha of both layers and outlines, so a later Select or DeSelect resets
-        /// the text colours to their fixed values.
+        /// Overwrites the alpha of both layers and outlines (the shadow layer's only while selected,
+        /// so it stays hidden otherwise); a later Select or DeSelect resets the text colours to
+        /// their fixed values.
         /// </summary>
         public void setAlpha(float alpha_)
         {
             normalText.color = new Color(normalText.color.r, normalText.color.g, normalText.color.b, alpha_);
-            markedText.color = new Color(markedText.color.r, markedText.color.g, markedText.color.b, alpha_);
+            markedText.color = new Color(markedText.color.r, markedText.color.g, markedText.color.b, isSelected ? alpha_ : 0f);
 
 
             _normalTextOutline.effectColor = new Color(_normalTextOutline.effectColor.r, _normalTextOutline.effectColor.g, _normalTextOutline.effectColor.b, alpha_);

@@ -37,7 +37,7 @@ namespace MyUI.CardScrollSelect
             }
 
             GameObject cardholder = new GameObject("CardHolder");
-            cardholder.transform.SetParent(this.transform);
+            cardholder.transform.SetParent(this.transform, false);
             RectTransform cardRT = cardholder.AddComponent<RectTransform>();
             cardRT.anchorMin = Vector2.zero;
             cardRT.anchorMax = Vector2.one;
@@ -58,7 +58,7 @@ namespace MyUI.CardScrollSelect
                 //1. object is to be constructed
                 GameObject go = new GameObject("card " + (i + 1));
                 RectTransform goRT = go.AddComponent<RectTransform>();
-                goRT.transform.SetParent(cardRT);
+                goRT.transform.SetParent(cardRT, false);
 
                 float posInScaling = productPerUnit * i + 0.1f;
                 

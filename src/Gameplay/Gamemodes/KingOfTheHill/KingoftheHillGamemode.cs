@@ -50,7 +50,7 @@ namespace Gameplay.Gamemodes.KingOfTheHill
         BaseIslandClass _currentHill;
         BaseIslandClass _nextHill;
         List<SpawnBlockClass> _spawnPointsAboveCurrentHill = new List<SpawnBlockClass>();
-        LayerMask _playerSupportingLayers = (LayerMask)LayerMask.GetMask(new[] { "Tile" });
+        LayerMask _playerSupportingLayers;
 
         public override GamemodeType Type
         {
@@ -64,6 +64,9 @@ namespace Gameplay.Gamemodes.KingOfTheHill
         protected override void OnStart()
         {
             base.OnStart();
+            // Layers may not be looked up while the component is constructed, so not in the field's
+            // initialiser.
+            _playerSupportingLayers = (LayerMask)LayerMask.GetMask(new[] { "Tile" });
         }
         protected override void OnUpdate()
         {
