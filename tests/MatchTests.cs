@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Gameplay;
 using Gameplay.Gamemodes;
@@ -104,7 +105,7 @@ public class MatchTests : PlayerSession
     [Fact]
     public void QuickStartPressedAgainWhileTheLevelsLoadStartsOneMatch()
     {
-        string[] plateau = System.IO.File.ReadAllLines(System.IO.Path.Combine(AppContext.BaseDirectory, "Data", "Levels", "Plateau.txt"));
+        string[] plateau = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Data", "Levels", "Plateau.txt"));
         for (int i = 0; i < 12; i++)
         {
             customLevel("Copy" + i, plateau.Select(l => l.Replace("Plateau", "Copy" + i)));
