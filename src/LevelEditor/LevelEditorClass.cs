@@ -125,7 +125,7 @@ namespace LevelEditor
             if(_marker != null) { Destroy(_marker.gameObject); }
             // Spawned at the tile index rather than the scaled world position;
             // updateMarkerPosition fixes this on the first tile change.
-            _marker = (Instantiate(_placeMarkerPrefab, currentTile, Quaternion.identity) as GameObject).GetComponent<LevelEditorMarkerClass>();
+            _marker = Instantiate(_placeMarkerPrefab, currentTile, Quaternion.identity).GetComponent<LevelEditorMarkerClass>();
             _marker.name = "preview block";
             _marker.gameObject.setLayerRecursively(LayerMask.NameToLayer("Default"));
         }
@@ -643,7 +643,7 @@ namespace LevelEditor
 
             // The level is built in place from the empty prefab; Awake is called by hand right
             // after so it initialises before its islands load.
-            _level = (Instantiate(emptyLevelPrefab.gameObject, Vector3.zero, Quaternion.identity) as GameObject).GetComponent<LevelClass>();
+            _level = Instantiate(emptyLevelPrefab.gameObject, Vector3.zero, Quaternion.identity).GetComponent<LevelClass>();
             _level.name = emptyLevelPrefab.name;
             
             _frustumBlockWidth = Mathf.RoundToInt(calculateViewFrustumBlockWidth());

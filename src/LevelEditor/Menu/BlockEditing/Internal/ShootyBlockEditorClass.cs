@@ -65,8 +65,8 @@ namespace LevelEditor.Menu.BlockEditing.Internal
         {
             base.OnEnter();
             int currentTriggerType = (int)_block.triggerType;
-            print("trying to select triggertype " + (int)currentTriggerType);
-            _triggerTypeSettings.selectData((int)currentTriggerType, true);
+            print("trying to select triggertype " + currentTriggerType);
+            _triggerTypeSettings.selectData(currentTriggerType, true);
             // Rounding makes this lossy: with a multiplier of 2.5, a force of 6 shows as 2 and is
             // saved back as 5.
             _powerCounter.setValue(Mathf.RoundToInt(_block.ShotForce / _forceMultiplier));
