@@ -217,19 +217,19 @@ public class GoalIslandClass : BaseIslandClass
         IEnumerable<BaseBlockClass> blocks = level_.getLevelBlocks();
         // Capacity covers every block plus one extra slot for each spawn point, matching the
         // entries added in the loop below.
-        var freeIndexes = new List<Vector3>(blocks.Count() + blocks.Count(x => x.typeOfBlock == BlockType.SPAWN_POINT || x.typeOfBlock == BlockType.PICKUP_SPAWN_POINT));
+        var occupiedIndexes = new List<Vector3>(blocks.Count() + blocks.Count(x => x.typeOfBlock == BlockType.SPAWN_POINT || x.typeOfBlock == BlockType.PICKUP_SPAWN_POINT));
         // The first post's own cell is left out so it does not count as blocking the goal that
         // starts there.
         blocks = blocks.Where(x => x.indexInLevel != firstPostIndex_);
         //taking into account blocks and their upper layers, if it is spawn point
         foreach (var bl in blocks)
         {
-            freeIndexes.Add(bl.indexInLevel);
+            occupiedIndexes.Add(bl.indexInLevel);
             if (bl.typeOfBlock == BlockType.PICKUP_SPAWN_POINT || bl.typeOfBlock == BlockType.SPAWN_POINT)
             {
                 // The cell above a spawn point is also treated as occupied, so a goal cannot cover
                 // the space something spawns into.
-                freeIndexes.Add(bl.indexInLevel + Vector3.up);
+                occupiedIndexes.Add(bl.indexInLevel + Vector3.up);
             }
         }
         //determining goal block
@@ -241,7 +241,7 @@ public class GoalIslandClass : BaseIslandClass
         // and point2 the max corner.
         var point1 = new Vector3(goalRect.x + (negativeWidth ? goalRect.width : 0), goalRect.y + (negativeHeight ? goalRect.height : 0));
         var point2 = new Vector2(point1.x + goalRect.width * (negativeWidth ? -1 : 1), point1.y + goalRect.height * (negativeHeight ? -1 : 1));
-        foreach (var index in freeIndexes)
+        foreach (var index in occupiedIndexes)
         {
             // Bounds are inclusive on both ends, so cells on the rect's edges count as
             // intersecting.

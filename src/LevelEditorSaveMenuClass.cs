@@ -114,13 +114,12 @@ public class LevelEditorSaveMenuClass : MonoBehaviour, Enterable
 
     void handleNavigation(InputClass inputInstance_)
     {
-        // Despite its name, this flag means a move succeeded and plays the navigation sound.
-        bool denyFlag = false;
+        bool moved = false;
 
         //down
         if ((inputInstance_.WasButtonPressed(Action.MOVE_DOWN) || inputInstance_.WasButtonPressed(Button.DPAD_DOWN)) && _currentlySelected.down != null)
         {
-            denyFlag = true;
+            moved = true;
 
             _currentlySelected.DeSelect();
             _currentlySelected = _currentlySelected.down;
@@ -129,7 +128,7 @@ public class LevelEditorSaveMenuClass : MonoBehaviour, Enterable
         //right
         else if ((inputInstance_.WasButtonPressed(Action.MOVE_RIGHT) || inputInstance_.WasButtonPressed(Button.DPAD_RIGHT)) && _currentlySelected.right != null)
         {
-            denyFlag = true;
+            moved = true;
 
             _currentlySelected.DeSelect();
             _currentlySelected = _currentlySelected.right;
@@ -138,7 +137,7 @@ public class LevelEditorSaveMenuClass : MonoBehaviour, Enterable
         //up
         else if ((inputInstance_.WasButtonPressed(Action.MOVE_UP) || inputInstance_.WasButtonPressed(Button.DPAD_UP)) && _currentlySelected.up != null)
         {
-            denyFlag = true;
+            moved = true;
 
             _currentlySelected.DeSelect();
             _currentlySelected = _currentlySelected.up;
@@ -147,7 +146,7 @@ public class LevelEditorSaveMenuClass : MonoBehaviour, Enterable
         //left
         else if ((inputInstance_.WasButtonPressed(Action.MOVE_LEFT) || inputInstance_.WasButtonPressed(Button.DPAD_LEFT)) && _currentlySelected.left != null)
         {
-            denyFlag = true;
+            moved = true;
 
             _currentlySelected.DeSelect();
             _currentlySelected = _currentlySelected.left;
@@ -161,7 +160,7 @@ public class LevelEditorSaveMenuClass : MonoBehaviour, Enterable
             AudioManager.instance.playSound(UISoundPlayer.deniedSound, transform.position); //denied sfx
         }
 
-        if (denyFlag)
+        if (moved)
             AudioManager.instance.playSound(UISoundPlayer.navigationSound, transform.position); //navigate sfx
 
     }

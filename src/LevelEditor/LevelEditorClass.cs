@@ -232,7 +232,7 @@ namespace LevelEditor
         {
             // Snapshot of the rounded tile before moving, used to detect when the cursor enters a
             // new tile.
-            Vector2 _currentTile = currentTile;
+            Vector2 tileBeforeMove = currentTile;
 
             // we need to do the pressed calls earlier than the y /x  calls others wise we will move 2x speed on move delay
             if (_inputInstances[i_].WasButtonPressed(Action.MOVE_DOWN))
@@ -286,7 +286,7 @@ namespace LevelEditor
                 );
 
             // if we have moved between tiles then we update the selected block position
-            if (_currentTile != currentTile)
+            if (tileBeforeMove != currentTile)
             {
                 updateMarkerPosition();
                 // check if the new tile lets us place the block
