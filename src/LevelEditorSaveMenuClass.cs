@@ -85,11 +85,11 @@ public class LevelEditorSaveMenuClass : MonoBehaviour, Enterable
 
                         //enter
                         Enterable enterable = _currentlySelected as Enterable;
-                        // An enterable element takes over input until it exits, and OnObjExit
+                        // An enterable element takes over input until it exits, and OnElementExit
                         // hands control back.
                         enterable.Enter(_inputInstances);
 
-                        enterable.registerForExit(OnObjExit);
+                        enterable.registerForExit(OnElementExit);
 
                         // The return stops the loop so the remaining controllers don't act on this
                         // frame.
@@ -165,11 +165,11 @@ public class LevelEditorSaveMenuClass : MonoBehaviour, Enterable
 
     }
 
-    void OnObjExit(Enterable obj_)
+    void OnElementExit(Enterable element_)
     {
         // Makes Update wait one frame after returning.
         _shouldUpdate = false;
-        obj_.unRegisterForExit(OnObjExit);
+        element_.unRegisterForExit(OnElementExit);
         this.enabled = true;
     }
 

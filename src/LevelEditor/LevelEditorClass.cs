@@ -397,11 +397,11 @@ namespace LevelEditor
                         GoalIslandClass.generateGoal(_level, _incompleteGoal, newBlock as GoalPostBlockClass);
                         GoalIslandClass[] goals = _level.Islands.Where(x => x.type == IslandType.GOAL_ISLAND).Select(x => (x as GoalIslandClass)).ToArray();
                         // The new goal is already counted, hence the -1. With blue goals 2 (so 1
-                        // after -1) and red goals 1, teamCount is not below teamCount2, so the
+                        // after -1) and red goals 1, blueGoalCount is not below redGoalCount, so the
                         // goal gets team 0.
-                        int teamCount = (goals.Count(x => x.teamTag == Gameplay.Team.BLUE_TEAM)) - 1;
-                        int teamCount2 = (goals.Count(x => x.teamTag == Gameplay.Team.RED_TEAM));
-                        _incompleteGoal.parent.setTeam((Gameplay.Team)(teamCount < teamCount2 ? 1 : 0));
+                        int blueGoalCount = (goals.Count(x => x.teamTag == Gameplay.Team.BLUE_TEAM)) - 1;
+                        int redGoalCount = (goals.Count(x => x.teamTag == Gameplay.Team.RED_TEAM));
+                        _incompleteGoal.parent.setTeam((Gameplay.Team)(blueGoalCount < redGoalCount ? 1 : 0));
                         _incompleteGoal = null;
                     }
                 }

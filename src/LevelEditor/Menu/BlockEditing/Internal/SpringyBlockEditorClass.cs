@@ -41,7 +41,7 @@ namespace LevelEditor.Menu.BlockEditing.Internal
             // The menu entries follow the order of stringifiedConstraints, so a menu index is also
             // an index into that array in OnEnter and setValues.
             _constraintsMenu.set(
-                SpringyIslandClass.stringifiedConstraints.Select((RigidbodyConstraint) => RigidbodyConstraint.first).ToArray()
+                SpringyIslandClass.stringifiedConstraints.Select(entry => entry.first).ToArray()
                 );
         }
         protected override void OnStart()
