@@ -398,10 +398,10 @@ namespace LevelEditor
                         GoalIslandClass[] goals = _level.Islands.Where(x => x.type == IslandType.GOAL_ISLAND).Select(x => (x as GoalIslandClass)).ToArray();
                         // The new goal is already counted, hence the -1. With blue goals 2 (so 1
                         // after -1) and red goals 1, blueGoalCount is not below redGoalCount, so the
-                        // goal gets team 0.
+                        // goal gets the red team.
                         int blueGoalCount = (goals.Count(x => x.teamTag == Gameplay.Team.BLUE_TEAM)) - 1;
                         int redGoalCount = (goals.Count(x => x.teamTag == Gameplay.Team.RED_TEAM));
-                        _incompleteGoal.parent.setTeam((Gameplay.Team)(blueGoalCount < redGoalCount ? 1 : 0));
+                        _incompleteGoal.parent.setTeam(blueGoalCount < redGoalCount ? Gameplay.Team.BLUE_TEAM : Gameplay.Team.RED_TEAM);
                         _incompleteGoal = null;
                     }
                 }
