@@ -78,8 +78,8 @@ public class GoalIslandClass : BaseIslandClass
         base.OnRefreshBlocks();
     }
 
-    // Mend: team and direction are written to a level file and read back ("TEAM x y"); they were
-    // lost, so a goal read from its file had neither.
+    // Team and direction are written to the level file and read back ("TEAM x y"), so a goal
+    // read from its file keeps both.
     public override string parseIsland()
     {
         return base.parseIsland() + " " + _teamTag + " " + _direction.x + " " + _direction.y;

@@ -670,8 +670,8 @@ namespace LevelEditor
             _frustumBlockWidth = Mathf.RoundToInt(calculateViewFrustumBlockWidth());
             updateCameraDistance();
             _level.name = level_.name; // give it the loaded levels name
-            // Mend: the loaded level's theme is the current one now; the environment buttons went on
-            // from the theme before, so a press could give the loaded theme again.
+            // The loaded level's theme becomes the current one, so the environment buttons go on
+            // from it and a press does not give the loaded theme again.
             _currentEnvIndex = System.Array.IndexOf(_availableEnvironments, _level.EnvironmentData);
             
             _level.loadIslandsInLevel(); // generates islands and connects them with the blocks

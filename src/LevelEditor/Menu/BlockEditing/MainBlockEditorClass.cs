@@ -170,8 +170,8 @@ namespace LevelEditor.Menu.BlockEditing
             _currentEditor = _editors.FirstOrDefault(x => x.canEditBlock(blockToEdit_));
             _currentEditor.gameObject.SetActive(true);
             _currentEditor.set(this, blockToEdit_);
-            // Mend: this editor is still inactive here (Enter activates it), so Apply and Cancel
-            // were not found and could never be selected; inactive ones count.
+            // This editor is still inactive here (Enter activates it), so inactive elements count;
+            // otherwise Apply and Cancel would not be found and could never be selected.
             _uiElements = _mainBlockEditorButtonHolder.GetComponentsInChildren<BaseUIElementClass>(true);
             // Only editor elements one level down are added. Each element receives the full array
             // to link up its neighbours.
