@@ -272,7 +272,7 @@ public class MainMenuClass : MonoBehaviour
 
         if (LevelPoolClass.Instance.getLevelAt(randomLevel) != null)
         {
-            GameObject usedGui = GameObject.Instantiate(GlobalVariables.instance.InGameGuiPrefab) as GameObject;
+            GameObject usedGui = GameObject.Instantiate(GlobalVariables.instance.InGameGuiPrefab);
             usedGui.name = "Gui";
 
             LevelClass usedLevel = LevelPoolClass.Instance.LoadLevel(randomLevel);
