@@ -57,8 +57,7 @@ public class MenuBackgroundController : MonoBehaviour
             Destroy(_background);
         }
 
-        GameObject backgroundPRF = theme_.BackgroundPrefab;
-        _background = Instantiate(backgroundPRF);
+        _background = Instantiate(theme_.BackgroundPrefab);
         _background.transform.SetParent(this.transform);
         _background.transform.localPosition = Vector3.zero;
         _background.transform.localRotation = Quaternion.identity;

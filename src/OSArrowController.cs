@@ -188,8 +188,7 @@ public class OSArrowController : MonoBehaviour {
     {
         // The viewport depth is dropped, so only x and y decide whether an object is off screen.
         pos_ = (Vector2)Camera.main.WorldToViewportPoint(getPos_());
-        bool isVisible = pos_.x < 0 || pos_.x > 1 || pos_.y < 0 || pos_.y > 1;
-        return isVisible;
+        return pos_.x < 0 || pos_.x > 1 || pos_.y < 0 || pos_.y > 1;
     }
 
     
