@@ -60,15 +60,15 @@ public class GuiSpacingScript : MonoBehaviour
         // Width depends on the total panel count, not on how many are shown, so panels never
         // resize. With 4 panels and 3 shown, the width is 0.25, centres fall at 0.25, 0.5 and
         // 0.75, and the first panel anchors at 0.125 to 0.375. The height is 15% of the screen.
-        Vector2 maxWidth = new Vector2(1.0f / _allGUIs.Length, 0.15f);
-        float halfWidth = maxWidth.x * 0.5f;
+        Vector2 panelSize = new Vector2(1.0f / _allGUIs.Length, 0.15f);
+        float halfWidth = panelSize.x * 0.5f;
         float spacing = (1.0f / (guis.Length + 1));
         for (int i = 0; i < guis.Length; i++)
         {
             RectTransform rect = guis[i].GetComponent<RectTransform>();
             float thisPos = spacing * (i + 1);
             rect.anchorMin = new Vector2(thisPos - halfWidth, 0.0f);
-            rect.anchorMax = new Vector2(thisPos + halfWidth, maxWidth.y);
+            rect.anchorMax = new Vector2(thisPos + halfWidth, panelSize.y);
         }
     }
 

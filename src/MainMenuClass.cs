@@ -280,13 +280,11 @@ public class MainMenuClass : MonoBehaviour
             PlayerData[] pData_ = new PlayerData[GlobalVariables.instance.maxPlayerCount];
 
             int used_character_index = UnityEngine.Random.Range(0, GlobalVariables.instance.playerPrefabs.Length);
-            // This holds a skin count, not an index, and is used as the exclusive upper bound of
-            // the random skin choice.
-            int used_skin_index = GlobalVariables.instance.getCharacterData(used_character_index).skinNames.Length;
+            int used_skin_count = GlobalVariables.instance.getCharacterData(used_character_index).skinNames.Length;
 
             // Only slot 0 is filled, so quick start plays with one player on the pressing
             // controller; the other slots stay null.
-            pData_[0] = new PlayerData(used_character_index, 1, _quickStartButtonPresser, UnityEngine.Random.Range(0,used_skin_index), Team.NO_TEAM);
+            pData_[0] = new PlayerData(used_character_index, 1, _quickStartButtonPresser, UnityEngine.Random.Range(0,used_skin_count), Team.NO_TEAM);
 
             usedLevel.set(new GameData(LevelPoolClass.Instance.getLevelAt(randomLevel).gameObject, pData_, 1, _gamemode, WinCondition.SCORE, false, _quickstartStartingLives, _quickstartStartingtime, _quickstartTargetScore), usedGui);
 

@@ -132,13 +132,11 @@ public class OSArrowController : MonoBehaviour {
 
 
             Vector2 viewSpace;
-            // isVisible is true when the object is off screen, which is when its arrow should
-            // show.
-            bool isVisible = isOffScreen(_trackedObjects[i], out viewSpace);
+            bool offScreen = isOffScreen(_trackedObjects[i], out viewSpace);
 
-            _arrows[i].transform.parent.gameObject.SetActive(isVisible);
+            _arrows[i].transform.parent.gameObject.SetActive(offScreen);
 
-            if (isVisible)
+            if (offScreen)
             {
                 
 

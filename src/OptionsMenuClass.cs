@@ -53,14 +53,14 @@ public class OptionsMenuClass : MonoBehaviour, Enterable
 
     #region OPTIONS_MENU_INTERFACE
 
-    public void registerForExit(UnityAction<Enterable> enterable_)
+    public void registerForExit(UnityAction<Enterable> listener_)
     {
-        _onExit.AddListener(enterable_);
+        _onExit.AddListener(listener_);
     }
 
-    public void unRegisterForExit(UnityAction<Enterable> enterable_)
+    public void unRegisterForExit(UnityAction<Enterable> listener_)
     {
-        _onExit.RemoveListener(enterable_);
+        _onExit.RemoveListener(listener_);
     }
 
     #endregion
