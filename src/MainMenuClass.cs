@@ -236,11 +236,11 @@ public class MainMenuClass : MonoBehaviour
         }
 
         // Toggling the background camera off and on restarts it before the scene changes.
-        Camera firstcamera = Camera.main.GetComponentsInChildren<Camera>().FirstOrDefault(x => x.cullingMask == LayerMask.GetMask("Background Objects"));
-        if (firstcamera != null)
+        Camera backgroundCamera = Camera.main.GetComponentsInChildren<Camera>().FirstOrDefault(x => x.cullingMask == LayerMask.GetMask("Background Objects"));
+        if (backgroundCamera != null)
         {
-            firstcamera.gameObject.SetActive(false);
-            firstcamera.gameObject.SetActive(true);
+            backgroundCamera.gameObject.SetActive(false);
+            backgroundCamera.gameObject.SetActive(true);
         }
 
         // If levels are still loading, startGame is deferred to the loaded event; a listener left

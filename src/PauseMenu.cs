@@ -61,11 +61,11 @@ public class PauseMenuClass : MonoBehaviour
         // anchors, and the list is rebuilt so that indices skip the hidden one.
         if(LevelClass.Instance.gameData.gameModeType != Gameplay.Gamemodes.GamemodeType.NOOTBALL)
         {
-            var proto = _menuButtons.First(x=>x.CompareTag("gamemodeUtility")).GetComponent<RectTransform>();
-            var _anch = _menuButtons[0].GetComponent<RectTransform>();
-            _anch.anchorMin = proto.anchorMin;
-            _anch.anchorMax = proto.anchorMax;
-            proto.gameObject.SetActive(false);
+            var gamemodeButtonRect = _menuButtons.First(x=>x.CompareTag("gamemodeUtility")).GetComponent<RectTransform>();
+            var firstButtonRect = _menuButtons[0].GetComponent<RectTransform>();
+            firstButtonRect.anchorMin = gamemodeButtonRect.anchorMin;
+            firstButtonRect.anchorMax = gamemodeButtonRect.anchorMax;
+            gamemodeButtonRect.gameObject.SetActive(false);
             // Rebuilding after SetActive(false) leaves out the hidden button, because
             // GetComponentsInChildren skips inactive objects by default.
             _menuButtons = buttonHolder.GetComponentsInChildren<BaseButtonClass>();

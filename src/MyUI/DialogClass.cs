@@ -81,16 +81,16 @@ namespace MyUI
             _answerMessage.AddListener(onAnswer_);
             _queryText.textValue = queryText_;
             _confirmButton.TextValue = okText_;
-            BaseUIElementClass[] badata = GetComponentsInChildren<BaseUIElementClass>();
-            foreach(BaseUIElementClass bc in badata)
+            BaseUIElementClass[] elements = GetComponentsInChildren<BaseUIElementClass>();
+            foreach(BaseUIElementClass bc in elements)
             {
                 // Each element gets the whole array, which presumably links it to its left and
                 // right neighbours for navigation.
-                bc.set(badata);
+                bc.set(elements);
             }
             // Assumes the dialog has at least one element under it. The first one found starts out
             // selected.
-            _currentlySelected = badata[0];
+            _currentlySelected = elements[0];
             _currentlySelected.Select();
         }
 
