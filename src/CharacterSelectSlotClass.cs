@@ -159,7 +159,7 @@ public class CharacterSelectSlotClass : MonoBehaviour
             Destroy(_player.gameObject);
         }
         // instantiate new character
-        GameObject playerGO = (GameObject)Instantiate(GlobalVariables.instance.playerPrefabs[data.characterIndex], _spawn.transform.position, Quaternion.AngleAxis(data.playerIndex > 2 ? -140 : 140, Vector3.up));
+        GameObject playerGO = Instantiate(GlobalVariables.instance.playerPrefabs[data.characterIndex], _spawn.transform.position, Quaternion.AngleAxis(data.playerIndex > 2 ? -140 : 140, Vector3.up));
         // correct the scale of the player
         playerGO.transform.localScale = new Vector3(2.5f, 2.5f, 2.5f);
         // set player script data

@@ -134,7 +134,7 @@ public class CharacterSelectionSetupClass : BaseSetupMenuClass
     protected override void OnAwake()
     {
         base.OnAwake();
-        _characterSelectObject = Instantiate(_characterSelectPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+        _characterSelectObject = Instantiate(_characterSelectPrefab, Vector3.zero, Quaternion.identity);
         // Hidden after the slots and spawns are looked up: the lookup finds nothing on an inactive object.
         addPlayerPreviews();
         _characterSelectObject.gameObject.SetActive(false);

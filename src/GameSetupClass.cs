@@ -114,7 +114,7 @@ public class GameSetupClass : MonoBehaviour {
         }
         GameObject Gui = Instantiate(GlobalVariables.instance.InGameGuiPrefab);
         Gui.name = "Gui";
-        GameObject lvl = Instantiate(data.levelPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject lvl = Instantiate(data.levelPrefab, Vector3.zero, Quaternion.identity);
         lvl.gameObject.SetActive(true);
         lvl.name = data.levelPrefab.name;
         lvl.GetComponent<LevelClass>().set(data, Gui);
