@@ -241,8 +241,7 @@ public class CharacterSelectionSetupClass : BaseSetupMenuClass
 
     private CharacterSelectSlotClass [] getCharacterSelectSlots()
     {
-        CharacterSelectSlotClass[] result = _characterSelectObject.GetComponentsInChildren<CharacterSelectSlotClass>();
-        return result;
+        return _characterSelectObject.GetComponentsInChildren<CharacterSelectSlotClass>();
     }
 
     void addPlayerPreviews()

@@ -97,9 +97,8 @@ public class GameSetupClass : MonoBehaviour {
         int targetScore = _gamemodeSettingsMenu.getTargetScore();
  
 
-        Gameplay.GameData data = new Gameplay.GameData(getSelectedLevel().gameObject, _characterMenu.getCharacterData(), _characterMenu.playerCount, mode,
-                                                        con, isTeamGame, livesCount, clockTime, targetScore);
-        return data;
+        return new Gameplay.GameData(getSelectedLevel().gameObject, _characterMenu.getCharacterData(), _characterMenu.playerCount, mode,
+                                     con, isTeamGame, livesCount, clockTime, targetScore);
     }
 
 
