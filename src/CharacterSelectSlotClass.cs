@@ -64,8 +64,8 @@ public class CharacterSelectSlotClass : MonoBehaviour
         hideStatsPlane(false);
         _isTeamGame = isTeamGame_;
         // In a team game, players with index 0–2 get team 0 and 3–5 get team 1, going by integer
-        // division. Otherwise the slot uses enum value 2.
-        data.team = (Team)(_isTeamGame ? index / 3 : 2);
+        // division. Otherwise the slot gets NO_TEAM.
+        data.team = (Team)(_isTeamGame ? index / 3 : (int)Team.NO_TEAM);
         data.characterIndex = 0;
         data.skinIndex = 0;
         InstantiateCharacter();

@@ -138,7 +138,7 @@ public class ScoreNumbers : MonoBehaviour
     {
         // Hiding only sets alpha to zero and keeps the object active; showing resets the tint to
         // white.
-        img_.color = hide_ ? new Color(0, 0, 0, 0) : Color.white;
+        img_.color = hide_ ? transparent : Color.white;
     }
 
     /// <summary>
