@@ -34,7 +34,7 @@ public class ScoreScreenColumnController : MonoBehaviour
 
     public bool ready { get; private set; }
 
-    public void set(int placement_, PlayerStatistics stats_, Sprite goldenBar_, Gameplay.GameData.PlayerData pData_)
+    public void set(int placement_, PlayerStatistics stats_, Sprite barSprite_, Gameplay.GameData.PlayerData pData_)
     {
         playerData = pData_;
 
@@ -54,16 +54,16 @@ public class ScoreScreenColumnController : MonoBehaviour
         scoreShowers[3].setvalue((stats_.getAbilityData(BaseAbilityClass.AbilityType.SUCK) as SuckAbility.SuckAbilityData).getBlockTimes());
         scoreShowers[4].setvalue((stats_.getAbilityData(BaseAbilityClass.AbilityType.USE_PICKUP) as UsePickupAbility.UsePickupAbilityData).getUseTimes());
 
-        // Placement 0 is the winner. Only the winner keeps the win portrait and gets the golden
-        // bars.
+        // Placement 0 is the winner. Only the winner keeps the win portrait and gets the bar
+        // sprite passed in (the golden one outside team games).
         if(placement_ == 0)   //zero being the index of the winner
         {
             // Color takes components from 0 to 1, so 255 is clamped and this gives opaque white.
             characterWinPortrait.color = new Color(255,255,255,255);
             characterLoosePortrait.sprite = GlobalVariables.instance.getCharacterData(pData_.characterIndex).skins[pData_.skinIndex].defaultPortraits[pData_.playerIndex-1];    //to get the non-bleached one
 
-            bar.sprite = goldenBar_;
-            statsBar.sprite = goldenBar_;
+            bar.sprite = barSprite_;
+            statsBar.sprite = barSprite_;
         }
         else
         {
@@ -71,11 +71,12 @@ public class ScoreScreenColumnController : MonoBehaviour
             characterWinPortrait.gameObject.SetActive(false);
         }
 
-        // Every player in a team also gets the golden bars, whatever their placement.
+        // Every player in a team also gets the bar sprite, their team's colour, whatever their
+        // placement.
         if (pData_.team != Gameplay.Team.NO_TEAM)
         {
-            bar.sprite = goldenBar_;
-            statsBar.sprite = goldenBar_;
+            bar.sprite = barSprite_;
+            statsBar.sprite = barSprite_;
         }
 
         readyText.color = new Color(0, 0, 0, 0);
