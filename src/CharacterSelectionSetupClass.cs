@@ -163,9 +163,9 @@ public class CharacterSelectionSetupClass : BaseSetupMenuClass
     protected override void OnUpdate()
     {
         iterationCounter++;
-        foreach (var a in reusableControllers)
+        foreach (var controller in reusableControllers)
         {
-            unClaimedControllers.Add(a);
+            unClaimedControllers.Add(controller);
         }
         reusableControllers.Clear();
         base.OnUpdate();

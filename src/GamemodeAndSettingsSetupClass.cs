@@ -212,9 +212,9 @@ public class GamemodeAndSettingsSetupClass : BaseSetupMenuClass {
     void updateGMPreview()
     {
         // Relies on the gamemode button order matching the GamemodeType enum order.
-        GamemodeType currently = (GamemodeType)_currentlySelectedGamemode;
-        _gamemodePreview.sprite = Gameplay.Gamemodes.Gamemode.getPreviewImage(currently);
-        _gamemodeDescription.textValue = Gameplay.Gamemodes.Gamemode.getDescription(currently);
+        GamemodeType selectedGamemode = (GamemodeType)_currentlySelectedGamemode;
+        _gamemodePreview.sprite = Gameplay.Gamemodes.Gamemode.getPreviewImage(selectedGamemode);
+        _gamemodeDescription.textValue = Gameplay.Gamemodes.Gamemode.getDescription(selectedGamemode);
     }
 
     /// <summary>
