@@ -29,7 +29,7 @@ public class PlayerFollowingUIController : MonoBehaviour {
     /// Timed shakes are stored as (seconds left, intensity). Keyed shakes last until stopShake is
     /// called with their key.
     /// </summary>
-    private List<Pair<float, float>> _durableShakeValues = new List<Pair<float, float>>();
+    private List<Pair<float, float>> _timedShakeValues = new List<Pair<float, float>>();
     private SortedList<string, float> _permanentShakeValues = new SortedList<string, float>();
 
     private Vector3 _startPos = Vector3.zero;
@@ -38,7 +38,7 @@ public class PlayerFollowingUIController : MonoBehaviour {
     {
         get
         {
-            return (_durableShakeValues.Count + _permanentShakeValues.Count > 0) ;
+            return (_timedShakeValues.Count + _permanentShakeValues.Count > 0) ;
         }
     }
 
@@ -62,7 +62,7 @@ public class PlayerFollowingUIController : MonoBehaviour {
         {
             Debug.LogError("cannot shake arrow for 0 seconds. Use the other function");
         }
-        _durableShakeValues.Add(new Pair<float, float>(duration_, intensity_));
+        _timedShakeValues.Add(new Pair<float, float>(duration_, intensity_));
     }
 
     /// <summary>
@@ -125,12 +125,12 @@ public class PlayerFollowingUIController : MonoBehaviour {
 
         float dt = Time.deltaTime;
         //shake tick
-        for (int i = 0; i < _durableShakeValues.Count; i++)
+        for (int i = 0; i < _timedShakeValues.Count; i++)
         {
-            _durableShakeValues[i].first -= dt;
-            if (_durableShakeValues[i].first <= 0f)
+            _timedShakeValues[i].first -= dt;
+            if (_timedShakeValues[i].first <= 0f)
             {
-                _durableShakeValues.RemoveAt(i);
+                _timedShakeValues.RemoveAt(i);
                 i--;
             }
         }
@@ -154,9 +154,9 @@ public class PlayerFollowingUIController : MonoBehaviour {
     {
         // Intensities add up, and the offset length is random up to the total. Shakes of 2 and 3
         // give up to 5 units.
-        float durableSumShake = _durableShakeValues.Select(x => x.second).Sum();
+        float timedSumShake = _timedShakeValues.Select(x => x.second).Sum();
         float permanentSumShake = _permanentShakeValues.Select(x => x.Value).Sum();
-        float sumShake = durableSumShake + permanentSumShake;
+        float sumShake = timedSumShake + permanentSumShake;
         _normalArrow.transform.parent.localPosition = _startPos;
         
         Transform normalTrans = _normalArrow.transform.parent;
