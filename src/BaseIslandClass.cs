@@ -377,7 +377,7 @@ public class BaseIslandClass : MonoBehaviour {
 
 
 		for (int i = 0; i < oldBlockCollection.Count; i++) {
-			DestroyImmediate((oldBlockCollection[i] as Component).gameObject);
+			DestroyImmediate(oldBlockCollection[i].gameObject);
 		}
 
 

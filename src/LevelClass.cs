@@ -150,7 +150,7 @@ public class LevelClass : MonoBehaviour
         if (_environmentInstance != null) {
             Destroy(_environmentInstance);
         }
-        _environmentInstance = Instantiate(_environmentData.BackgroundPrefab) as GameObject;
+        _environmentInstance = Instantiate(_environmentData.BackgroundPrefab);
         _environmentInstance.transform.SetParent(transform);
         _environmentInstance.transform.localPosition = Vector3.zero;
 		_environmentInstance.transform.localRotation = Quaternion.identity;
@@ -847,7 +847,7 @@ public class LevelClass : MonoBehaviour
 				Destroy(player_.gameObject);
 				Vector3 screenMiddle = Camera.main.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, -Camera.main.transform.position.z));
 				// create spawn arrow
-				GameObject spawnArrowObj = Instantiate(GlobalVariables.instance.spawnArrowPrefab, screenMiddle, GlobalVariables.instance.spawnArrowPrefab.transform.rotation) as GameObject;
+				GameObject spawnArrowObj = Instantiate(GlobalVariables.instance.spawnArrowPrefab, screenMiddle, GlobalVariables.instance.spawnArrowPrefab.transform.rotation);
 				SpawnArrowController spawnArrow = spawnArrowObj.GetComponent<SpawnArrowController>();
 				newPlayerClass.setSpawnArrow(spawnArrow);
 			}
@@ -866,7 +866,7 @@ public class LevelClass : MonoBehaviour
 	{
 		GameObject prefabToInstantiate = GlobalVariables.instance.playerPrefabs[data_.characterIndex];
 
-		GameObject spawnedPlayer = GameObject.Instantiate(prefabToInstantiate) as GameObject;
+		GameObject spawnedPlayer = GameObject.Instantiate(prefabToInstantiate);
 		spawnedPlayer.SetActive(active_);
 		spawnedPlayer.name = "player " + data_.playerIndex + " (" + prefabToInstantiate.name + ")";
 		spawnedPlayer.setLayerRecursively(LayerMask.NameToLayer("Player" + data_.playerIndex));
@@ -1316,7 +1316,7 @@ public class LevelClass : MonoBehaviour
 			// belongs to Level prefab! set that one and not this one!
 			Vector3 position = Vector3.Scale(new Vector3(x_, y_, z_), blockSize);
 
-			GameObject newBlock = GameObject.Instantiate(blockPrefab) as GameObject;
+			GameObject newBlock = GameObject.Instantiate(blockPrefab);
 
 			newBlock.setLayerRecursively(LayerMask.NameToLayer((type_ == BlockType.SPAWN_POINT || type_ == BlockType.PICKUP_SPAWN_POINT) ? "Spawn" : "Tile"));
 

@@ -188,7 +188,7 @@ public class LevelParserClass
 		// editor was named so, and the save menu no longer blanked the default "EmptyLevel" name
 		// for typing (a typed name was appended to it).
 
-		LevelClass level = (UnityEngine.Object.Instantiate(prefedLevel.gameObject) as GameObject).GetComponent<LevelClass>();
+		LevelClass level = UnityEngine.Object.Instantiate(prefedLevel.gameObject).GetComponent<LevelClass>();
         // Awake is called by hand because the copy is deactivated before the handlers need its
         // setup.
         level.Awake();

@@ -492,7 +492,7 @@ public class ShootyBlockClass : BaseBlockClass {
 		// then keeps passing every frame.
 		if(_shotPrefab != null) {
 			// The shot's forward axis is the target direction.
-			var go = Instantiate(_shotPrefab, transform.position, Quaternion.LookRotation(targetDirection, Vector3.right)) as GameObject;
+			var go = Instantiate(_shotPrefab, transform.position, Quaternion.LookRotation(targetDirection, Vector3.right));
 			var airburst = go.getOrAddComponent<EnvironmentAirburstClass>();
 			airburst.set(this, Range, _shotSpeed);
 			if(_ani != null) {
