@@ -151,7 +151,7 @@ public class BaseBlockClass : MonoBehaviour {
   }
 
   /// <summary>
-  /// Expects neighbours in the order left, right, top, bottom, exactly four entries.
+  /// Expects neighbours in the order top, right, bottom, left, exactly four entries.
   /// </summary>
   public virtual void setMesh(BaseBlockClass[] neighbours_) {
     if (_debug) {
@@ -179,40 +179,38 @@ public class BaseBlockClass : MonoBehaviour {
       loadMeshes();
     }
 
-    var isLeftFree   = neighbours_[0] == null || !canConnect(this, neighbours_[0]);
+    var isTopFree    = neighbours_[0] == null || !canConnect(this, neighbours_[0]);
     var isRightFree  = neighbours_[1] == null || !canConnect(this, neighbours_[1]);
-    var isTopFree    = neighbours_[2] == null || !canConnect(this, neighbours_[2]);
-    var isBottomFree = neighbours_[3] == null || !canConnect(this, neighbours_[3]);
+    var isBottomFree = neighbours_[2] == null || !canConnect(this, neighbours_[2]);
+    var isLeftFree   = neighbours_[3] == null || !canConnect(this, neighbours_[3]);
 
 
     var newMesh = BottomSingle;
 
-    // "bottomIsFree" and "topIsFree" hold combinations of the side flags, not the top and bottom
-    // side alone; the branches below read them in that sense.
-    var bottomIsFree = isLeftFree && isTopFree;
-    var topIsFree    = isBottomFree && isRightFree;
+    var topAndBottomFree = isTopFree && isBottomFree;
+    var sidesFree        = isLeftFree && isRightFree;
 
-    // No bottom or right connection gives a single piece; the top flag only chooses between the
-    // Bottom and Middle variants, e.g. top free gives BottomSingle.
-    if (topIsFree) {
-      if (isTopFree)
+    // No left or right connection gives a single piece; the bottom flag only chooses between the
+    // Bottom and Middle variants, e.g. bottom free gives BottomSingle.
+    if (sidesFree) {
+      if (isBottomFree)
         newMesh = BottomSingle;
       else
         newMesh = MiddleSingle;
     }
-    else if (isBottomFree) {
-      if (isTopFree)
+    else if (isLeftFree) {
+      if (isBottomFree)
         newMesh = BottomLeft;
       else
         newMesh = MiddleLeft;
     }
     else if (isRightFree) {
-      if (isTopFree)
+      if (isBottomFree)
         newMesh = BottomRight;
       else
         newMesh = MiddleRight;
     }
-    else if (isTopFree) {
+    else if (isBottomFree) {
       newMesh = BottomMiddle;
     }
     else {
@@ -243,7 +241,7 @@ public class BaseBlockClass : MonoBehaviour {
 
   public void attachNearbyIslands() {
     var neighbours = parent.parentLevel.blockNeighbours(indexInLevel);
-    // Steps by two, so only indices 0 and 2, the left and top neighbours, are checked.
+    // Steps by two, so only indices 0 and 2, the top and bottom neighbours, are checked.
     for (int i = 0; i < neighbours.Length; i += 2) {
       if (neighbours[i] != null && canConnect(this, neighbours[i])) {
         parent.mergeIslandInto(neighbours[i].parent);
