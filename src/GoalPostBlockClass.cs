@@ -28,14 +28,14 @@ public class GoalPostBlockClass : BaseBlockClass {
   /// Joins only goal walls and goal posts; a post is taken only while the island has fewer than
   /// four posts or already holds it, and an immutable island admits only its own blocks.
   /// </summary>
-  protected override bool canConnectTo(BaseBlockClass type_) {
+  protected override bool canConnectTo(BaseBlockClass block_) {
     var posts            = parent.getAllPosts();
-    var baseImmutability = base.canConnectTo(type_);
-    var isGoalWall       = type_.typeOfBlock == BlockType.GOAL_WALL;
-    var isGoalPost       = type_.typeOfBlock == BlockType.GOAL_POST;
+    var baseCanConnect   = base.canConnectTo(block_);
+    var isGoalWall       = block_.typeOfBlock == BlockType.GOAL_WALL;
+    var isGoalPost       = block_.typeOfBlock == BlockType.GOAL_POST;
 
-    return baseImmutability && (!parent.immutable || parent.blocks.Contains(type_)) &&
-           (isGoalWall || (isGoalPost && (posts.Length < 4 || posts.Contains(type_))));
+    return baseCanConnect && (!parent.immutable || parent.blocks.Contains(block_)) &&
+           (isGoalWall || (isGoalPost && (posts.Length < 4 || posts.Contains(block_))));
   }
 
   /// <summary>

@@ -20,14 +20,14 @@ public class GoalWallBlockClass : BaseBlockClass {
   /// Same rule as on goal posts: only goal walls and posts connect, with at most four posts and,
   /// for immutable islands, members only.
   /// </summary>
-  protected override bool canConnectTo(BaseBlockClass type_) {
+  protected override bool canConnectTo(BaseBlockClass block_) {
     var posts = parent.getAllPosts();
-    var baseImmutability = base.canConnectTo(type_);
-    var isGoalWall = type_.typeOfBlock == BlockType.GOAL_WALL;
-    var isGoalPost = type_.typeOfBlock == BlockType.GOAL_POST;
+    var baseCanConnect = base.canConnectTo(block_);
+    var isGoalWall = block_.typeOfBlock == BlockType.GOAL_WALL;
+    var isGoalPost = block_.typeOfBlock == BlockType.GOAL_POST;
 
-    return baseImmutability && (!parent.immutable || parent.blocks.Contains(type_))
-           && (isGoalWall || (isGoalPost && (posts.Length < 4 || posts.Contains(type_))));
+    return baseCanConnect && (!parent.immutable || parent.blocks.Contains(block_))
+           && (isGoalWall || (isGoalPost && (posts.Length < 4 || posts.Contains(block_))));
   }
 
   public override void set(BaseBlockClass block_) {

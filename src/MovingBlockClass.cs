@@ -16,8 +16,8 @@ public class MovingBlockClass : BaseBlockClass {
   /// <summary>
   /// Only connects to other moving blocks, and only when the base rule also allows it.
   /// </summary>
-  protected override bool canConnectTo(BaseBlockClass type_) {
-    return type_.typeOfBlock == BlockType.MOVING_BLOCK && base.canConnectTo(type_);
+  protected override bool canConnectTo(BaseBlockClass block_) {
+    return block_.typeOfBlock == BlockType.MOVING_BLOCK && base.canConnectTo(block_);
   }
 
   /// <summary>

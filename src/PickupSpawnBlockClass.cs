@@ -8,7 +8,7 @@ public class PickupSpawnBlockClass : BaseBlockClass {
   /// <summary>
   /// Never connects, so spawn points keep single meshes and never merge islands.
   /// </summary>
-  protected override bool canConnectTo(BaseBlockClass type_) {
+  protected override bool canConnectTo(BaseBlockClass block_) {
     return false;
   }
 

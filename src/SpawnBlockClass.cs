@@ -51,9 +51,9 @@ public class SpawnBlockClass : BaseBlockClass {
 	}
 
 	// 스폰 블록끼리만 연결 가능한지 체크
-    protected override bool canConnectTo(BaseBlockClass type_) {
+    protected override bool canConnectTo(BaseBlockClass block_) {
 		// Spawn blocks only join other spawn points, and only when the base rule also allows it.
-		return base.canConnectTo(type_) && type_.typeOfBlock == BlockType.SPAWN_POINT;
+		return base.canConnectTo(block_) && block_.typeOfBlock == BlockType.SPAWN_POINT;
     }
 
 	public override void setMesh(BaseBlockClass[] neighbours_) {

@@ -29,8 +29,8 @@ public class SpringyBlockClass : BaseBlockClass {
     #endregion
     #region method
 
-    protected override bool canConnectTo(BaseBlockClass type_) {
-        return (type_.typeOfBlock == BlockType.SPRINGY_BLOCK);
+    protected override bool canConnectTo(BaseBlockClass block_) {
+        return (block_.typeOfBlock == BlockType.SPRINGY_BLOCK);
     }
 
     public override void set(BaseBlockClass block_) {
