@@ -44,7 +44,7 @@ public class GoalPostBlockClass : BaseBlockClass {
   /// </summary>
   public override void set(BaseBlockClass block_) {
     base.set(block_);
-    var @goalblock = block_ as GoalPostBlockClass;
+    var goalblock = block_ as GoalPostBlockClass;
     if (goalblock == null) {
       return;
     }

@@ -24,8 +24,8 @@ public class MovingBlockClass : BaseBlockClass {
   /// Any other block type is refused before base.set, so neither index nor debug is copied.
   /// </summary>
   public override void set(BaseBlockClass block_) {
-    var goalblock = block_ as MovingBlockClass;
-    if (goalblock == null) {
+    var movingBlock = block_ as MovingBlockClass;
+    if (movingBlock == null) {
       Debug.Log("tried to set movingblock with null or not moving block");
       return;
     }

@@ -114,17 +114,17 @@ public class ShootyBlockClass : BaseBlockClass {
 
 	public override void set(BaseBlockClass block_) {
 		base.set(block_);
-		var b = block_ as ShootyBlockClass;
-		if(b == null) {
+		var shootyBlock = block_ as ShootyBlockClass;
+		if(shootyBlock == null) {
 			return;
 		}
-		setTargetDirection(b.targetDirection);
-		Range = b.Range;
-		Cooldown = b.Cooldown;
-		TriggerRange = b.TriggerRange;
-		triggerType = b.triggerType;
-		ShotForce = b.ShotForce;
-		_shotEnergyValue = b.EnergyValue;
+		setTargetDirection(shootyBlock.targetDirection);
+		Range = shootyBlock.Range;
+		Cooldown = shootyBlock.Cooldown;
+		TriggerRange = shootyBlock.TriggerRange;
+		triggerType = shootyBlock.triggerType;
+		ShotForce = shootyBlock.ShotForce;
+		_shotEnergyValue = shootyBlock.EnergyValue;
 	}
 
 	/// <summary>

@@ -83,11 +83,11 @@ public class SpawnBlockClass : BaseBlockClass {
 
 	public override void set(BaseBlockClass block_) {
 		base.set(block_);
-		var b = block_ as SpawnBlockClass;
-		if(b == null) {
+		var spawnBlock = block_ as SpawnBlockClass;
+		if(spawnBlock == null) {
 			return;
 		}
-		_teamTag = b.TeamTag;
+		_teamTag = spawnBlock.TeamTag;
 	}
 
 	public override void setMaterial(Material mat_) {

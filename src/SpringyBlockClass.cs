@@ -34,14 +34,14 @@ public class SpringyBlockClass : BaseBlockClass {
     }
 
     public override void set(BaseBlockClass block_) {
-        var b = block_ as SpringyBlockClass;
-        if(b == null) {
+        var springyBlock = block_ as SpringyBlockClass;
+        if(springyBlock == null) {
             return;
         }
         // A block not (yet) under a springy island has no island settings to give or take.
-        if(parent != null && b.parent != null) {
-            parent.constraints = b.parent.constraints;
-            parent.normalizedForce = b.parent.normalizedForce;
+        if(parent != null && springyBlock.parent != null) {
+            parent.constraints = springyBlock.parent.constraints;
+            parent.normalizedForce = springyBlock.parent.normalizedForce;
         }
         base.set(block_);
     }
