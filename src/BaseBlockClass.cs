@@ -234,7 +234,7 @@ public class BaseBlockClass : MonoBehaviour {
     var neighbours = parent.parentLevel.blockNeighbours(indexInLevel).Where(x=> x!= null).OrderBy(x=> x.parent.blocks.Count);
     foreach (var blockNeighbor in neighbours) {
       if (canConnect(blockNeighbor, this)) {
-        blockNeighbor.parent.mergeIslandInto(parent);
+        blockNeighbor.parent.absorbIsland(parent);
       }
     }
   }
@@ -244,7 +244,7 @@ public class BaseBlockClass : MonoBehaviour {
     // Steps by two, so only indices 0 and 2, the top and bottom neighbours, are checked.
     for (int i = 0; i < neighbours.Length; i += 2) {
       if (neighbours[i] != null && canConnect(this, neighbours[i])) {
-        parent.mergeIslandInto(neighbours[i].parent);
+        parent.absorbIsland(neighbours[i].parent);
       }
     }
   }

@@ -387,7 +387,7 @@ public class BaseIslandClass : MonoBehaviour {
 	protected virtual void OnRefreshBlocks() {}
 	//+++++++++++++++++++++++++++
 
-	public void mergeIslandInto(BaseIslandClass other_) {
+	public void absorbIsland(BaseIslandClass other_) {
 		// Merging an island into itself would destroy it.
 		if (this == other_) {
 			return;

@@ -1475,7 +1475,7 @@ public class LevelClass : MonoBehaviour
 		{
 			if (neighbours[i] != null)
 			{
-                block_.parent.mergeIslandInto(neighbours[i].parent);
+                block_.parent.absorbIsland(neighbours[i].parent);
 			}
 		}
 	}
