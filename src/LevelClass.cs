@@ -185,7 +185,7 @@ public class LevelClass : MonoBehaviour
 	#region level size & dimension methods
 	/// <summary>
 	/// Turns the extreme block indices into world units and pads the rectangle by the configured
-	/// killbox borders. The extreme blocks come from setLowerBorderLevel, which must run before the
+	/// killbox borders. The extreme blocks come from setExtremeBlocks, which must run before the
 	/// first call. For example, with block size 2, a leftmost x index of -5 and a horizontal border
 	/// of 3, minX is -10 - 3 = -13.
 	/// </summary>
@@ -627,7 +627,7 @@ public class LevelClass : MonoBehaviour
 		// This must run before the InvokeRepeating calls below, because both kill checks read the
 		// extreme blocks it sets. It indexes _allLevelBlocks[0], so a level with no blocks throws
 		// here.
-		setLowerBorderLevel();
+		setExtremeBlocks();
 
 		InvokeRepeating("killFallenPlayers", 1f, 0.2f);
 		InvokeRepeating("killFallenObjects", 1f, 0.2f);
@@ -771,7 +771,7 @@ public class LevelClass : MonoBehaviour
 	/// Extremes are compared by transform position but later used through indexInLevel, so the two
 	/// are expected to agree.
 	/// </summary>
-	void setLowerBorderLevel()
+	void setExtremeBlocks()
 	{
 		lowestBlock = _allLevelBlocks[0];
 		higestBlock = _allLevelBlocks[0];
@@ -815,12 +815,12 @@ public class LevelClass : MonoBehaviour
 	#region player spawn / death
 	void killFallenPlayers()
 	{
-		Rect lowerBorder = getWorldKillBorder();
+		Rect killBorder = getWorldKillBorder();
 
 		foreach (PlayerClass player in activePlayers)
 		{
 			if (player.gameObject.activeSelf) {
-				if (!lowerBorder.Contains(player.transform.position)) {
+				if (!killBorder.Contains(player.transform.position)) {
 					killPlayer(player);
 				}
 			}
@@ -1487,9 +1487,9 @@ public class LevelClass : MonoBehaviour
 
 	public Vector3 supposedIndexOfBlock(BaseBlockClass block_)
 	{
-		Vector3 snappedPosition = block_.transform.position;
+		Vector3 blockPosition = block_.transform.position;
 		Vector3 blockSize = GlobalVariables.instance.blockSize;
-		Vector3 resultIndex = new Vector3(snappedPosition.x / blockSize.x, snappedPosition.y / blockSize.y, snappedPosition.z / blockSize.z);
+		Vector3 resultIndex = new Vector3(blockPosition.x / blockSize.x, blockPosition.y / blockSize.y, blockPosition.z / blockSize.z);
 		// Rounds the world position divided by block size to the nearest whole cell index.
 		resultIndex = new Vector3((int)Mathf.Round(resultIndex.x), (int)Mathf.Round(resultIndex.y), (int)Mathf.Round(resultIndex.z));
 		return resultIndex;
