@@ -194,10 +194,10 @@ public class MovingIslandClass : BaseIslandClass
 	public float totalStoppingDistance()
 	{
 		float stoppingDistance = 0;
-		float currentStoppingDistanceComponent = _body.velocity.magnitude;
+		float currentSpeed = _body.velocity.magnitude;
 
-		float breakTime = currentStoppingDistanceComponent / acceleration;
-		stoppingDistance = breakTime * currentStoppingDistanceComponent / 2;
+		float breakTime = currentSpeed / acceleration;
+		stoppingDistance = breakTime * currentSpeed / 2;
 
 		return stoppingDistance;
 	}
