@@ -77,7 +77,7 @@ public class GoalPostBlockClass : BaseBlockClass {
     _siren.gameObject.SetActive(active_);
   }
 
-  // Mend: a post read back from a level file gets its siren as written, and its goal's direction
+  // A post read back from a level file gets its siren as written, and its goal's direction
   // and team material, which the goal island's line read before the post existed.
   public override void set(string[] args) {
     setSiren(bool.Parse(args[0]));

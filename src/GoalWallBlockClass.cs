@@ -91,7 +91,7 @@ public class GoalWallBlockClass : BaseBlockClass {
     gameObject.SetActive(enabled_);
   }
 
-  // Mend: a wall read back from a level file keeps its enabled state (else the goal's open side
+  // A wall read back from a level file keeps its enabled state (else the goal's open side
   // comes back walled up), and gets its goal's direction and team material.
   public override void set(string[] args) {
     setEnabled(bool.Parse(args[0]));

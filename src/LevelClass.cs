@@ -297,8 +297,8 @@ public class LevelClass : MonoBehaviour
 
 	public IEnumerable<PlayerClass> getPlayersOrderedByPlacement()
 	{
-		// With limited lives, players who died later rank higher. (Mend: players still alive, all
-		// alike by time of death, were left in slot order, so slot 1 placed first on any score.)
+		// With limited lives, players who died later rank higher. Players alike by time of death,
+		// such as all those still alive, are ranked by points and not left in slot order.
 		if (gameData.startingLives > 0)
 		{
 			return activePlayers.OrderByDescending(x => x.statistics.getTimeOfDeath()).ThenByDescending(x => x.statistics.Points);
@@ -537,7 +537,7 @@ public class LevelClass : MonoBehaviour
 			player.playerGUI.set(gameData.startingLives, data, gameData.winCondition);
 			// Each player takes the first team spawn not yet used this round. The list falls back
 			// to NO_TEAM spawns and then to all spawns; once every candidate is used, any free
-			// spawn (mend: First threw there, e.g. in a free-for-all on a level with team spawns).
+			// spawn (First alone would throw, e.g. in a free-for-all on a level with team spawns).
 			SpawnBlockClass spawnPointToUse = getSpawnPointsEnsureNotEmpty(data.team)
 												.Except(usedSpawnPoints)
 													.FirstOrDefault() ?? getAllSpawns().Except(usedSpawnPoints).First();
@@ -1039,7 +1039,7 @@ public class LevelClass : MonoBehaviour
 			SpawnBlockClass spawnPointToUse =
 				getSpawnPointsEnsureNotEmpty(dataIt.team)
 					.Except(usedSpawnPoints)
-							.FirstOrDefault() ?? getAllSpawns().Except(usedSpawnPoints).First(); // Mend: as in Start
+							.FirstOrDefault() ?? getAllSpawns().Except(usedSpawnPoints).First(); // as in Start
 
 			PlayerClass player = SpawnPlayer(dataIt, playerUIs[dataIt.playerIndex-1], null, false);
 			player.transform.position = spawnPointToUse.transform.position;
@@ -1265,8 +1265,8 @@ public class LevelClass : MonoBehaviour
 		// After any rebuild, the island list is read again from the hierarchy, so it matches the
 		// children that really exist.
 		Islands.Clear();
-		// Mend: inactive islands count too, since a level read from a file is stored inactive and
-		// had none (so it was offered for Deathmatch only).
+		// Inactive islands count too, since a level read from a file is stored inactive and would
+		// have none (so it would be offered for Deathmatch only).
 		Islands = GetComponentsInChildren<BaseIslandClass>(true).ToList();
 		foreach (BaseIslandClass islandit in Islands) {
 			islandit.set(this);

@@ -75,7 +75,7 @@ public class LevelParserClass
             case IslandType.MOVING_ISLAND:
                 island = level_.createNewIsland<MovingIslandClass>();
 				break;
-            // Mend: goals are read back as goal islands (with their team and direction, setData).
+            // Goals are read back as goal islands (with their team and direction, setData).
             case IslandType.GOAL_ISLAND:
                 island = level_.createNewIsland<GoalIslandClass>();
                 break;
@@ -122,7 +122,7 @@ public class LevelParserClass
 
 			Material blockMaterial = null;
 			// The name lies between ')' and ';'; an empty name has length zero and no material is
-			// looked up. (Mend: it was taken from the ')' on and one short, so never found.)
+			// looked up. (Taken from the ')' on and one short, it would never be found.)
 			string materialNameStr = str_.Substring(endIndex + 1, materialStartIndex - endIndex - 1);
 
             if (materialNameStr.Length > 0)
@@ -184,9 +184,9 @@ public class LevelParserClass
         }
 
         LevelClass prefedLevel = Resources.Load<LevelClass>("World/Levels/EmptyLevel");
-		// Mend: the prefab asset itself was renamed "emptyLevel" here, so every new level in the
-		// editor was named so, and the save menu no longer blanked the default "EmptyLevel" name
-		// for typing (a typed name was appended to it).
+		// The prefab asset itself is not renamed "emptyLevel" here: every new level in the editor
+		// would be named so, and the save menu would no longer blank the default "EmptyLevel" name
+		// for typing (a typed name would be appended to it).
 
 		LevelClass level = UnityEngine.Object.Instantiate(prefedLevel.gameObject).GetComponent<LevelClass>();
         // Awake is called by hand because the copy is deactivated before the handlers need its
@@ -241,7 +241,7 @@ public class LevelParserClass
                 return BlockType.SPAWN_POINT;
 			case "SPRINGY_BLOCK":
 				return BlockType.SPRINGY_BLOCK;
-			// Mend: goal blocks are written, so they are read back too.
+			// Goal blocks are written, so they are read back too.
 			case "GOAL_POST":
 				return BlockType.GOAL_POST;
 			case "GOAL_WALL":
@@ -259,7 +259,7 @@ public class LevelParserClass
                 return IslandType.MOVING_ISLAND;
             case "SPRINGY_ISLAND":
                 return IslandType.SPRINGY_ISLAND;
-            // Mend: a goal island was read back as a base island.
+            // Without this case a goal island would be read back as a base island.
             case "GOAL_ISLAND":
                 return IslandType.GOAL_ISLAND;
             default:
