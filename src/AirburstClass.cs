@@ -85,7 +85,7 @@ public class AirburstClass : MonoBehaviour {
         }
         if (shouldDie) {
             if (GlobalVariables.instance.airBurstCollisionPrefab != null) {
-                GameObject airBurstInstance = GameObject.Instantiate(GlobalVariables.instance.airBurstCollisionPrefab, transform.position, transform.rotation) as GameObject;
+                GameObject airBurstInstance = GameObject.Instantiate(GlobalVariables.instance.airBurstCollisionPrefab, transform.position, transform.rotation);
 
                 // this should not be null, if it is then we should catch it
                 airBurstInstance.getOrAddComponent<ObjectKillerClass>().set(ObjectKillerClass.DIE_BY_TIME, airBurstInstance.GetComponent<ParticleSystem>().duration);
@@ -145,7 +145,7 @@ public class AirburstClass : MonoBehaviour {
         // spawn the effect at the midpoint
         if (_onSuperchargecollisionEffectPrefab != null) {
             Quaternion spawnRotation = Quaternion.identity;
-            GameObject chargedShotCollisionEffectInstance = GameObject.Instantiate(_onSuperchargecollisionEffectPrefab, midpoint, spawnRotation) as GameObject;
+            GameObject chargedShotCollisionEffectInstance = GameObject.Instantiate(_onSuperchargecollisionEffectPrefab, midpoint, spawnRotation);
             ParticleSystem pSystem = chargedShotCollisionEffectInstance.GetComponent<ParticleSystem>();
             float effectLifetime = 1.5f; // default lifetime
             if (pSystem != null) {
@@ -185,7 +185,7 @@ public class AirburstClass : MonoBehaviour {
         // hitting while the particles finish.
         Destroy(this);
         if (spawner.DispersalPEPrefab != null) {
-            GameObject dpe = Instantiate(spawner.DispersalPEPrefab, transform.position, spawner.DispersalPEPrefab.transform.rotation) as GameObject;
+            GameObject dpe = Instantiate(spawner.DispersalPEPrefab, transform.position, spawner.DispersalPEPrefab.transform.rotation);
             float dispersalLifeTime = 1f;
             ParticleSystem dPS = dpe.GetComponent<ParticleSystem>();
             if (dPS != null)

@@ -120,7 +120,7 @@ public class BasePickupClass : MonoBehaviour
 		if (pe_ != null)
 		{
 			// Effect copies are not parented to the pickup, so they outlive it.
-			GameObject peInstance = Instantiate(pe_, transform.position + peOffset, pe_.transform.rotation) as GameObject;
+			GameObject peInstance = Instantiate(pe_, transform.position + peOffset, pe_.transform.rotation);
 
 			ParticleSystem peRef_ = peInstance.GetComponent<ParticleSystem>();
 			float duration_ = 5f;

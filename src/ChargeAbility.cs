@@ -126,7 +126,7 @@ public class ChargeAbility : BaseAbilityClass{
         Owner.InputInstance.enableLook = false;
 
         if(prefabToUse != null) {
-            chargeEffect = Instantiate(prefabToUse, Owner.transform.position, prefabToUse.transform.rotation) as GameObject;
+            chargeEffect = Instantiate(prefabToUse, Owner.transform.position, prefabToUse.transform.rotation);
             chargeEffect.transform.SetParent(Owner.transform);
         }
 
@@ -153,7 +153,7 @@ public class ChargeAbility : BaseAbilityClass{
             //Flip effects if the energy has "just" gone up to 1.
             if (_wasBelow && Owner.currentEnergy >= 1.0f && superchargeEffectPrefab != null) {
                 Destroy(chargeEffect);
-                chargeEffect = Instantiate(superchargeEffectPrefab, Owner.transform.position, superchargeEffectPrefab.transform.rotation) as GameObject;
+                chargeEffect = Instantiate(superchargeEffectPrefab, Owner.transform.position, superchargeEffectPrefab.transform.rotation);
                 chargeEffect.transform.parent = Owner.transform;
 
             }else if(Owner.superCharged) {

@@ -159,7 +159,7 @@ public class JumpAbility : BaseAbilityClass{
         }
 
         if(spawnedPrefab != null) {
-            GameObject spawned = Instantiate(spawnedPrefab, Owner.transform.position, spawnedPrefab.transform.rotation) as GameObject;
+            GameObject spawned = Instantiate(spawnedPrefab, Owner.transform.position, spawnedPrefab.transform.rotation);
             // The spawned effect removes itself after twice its particle duration; the prefab must
             // carry a ParticleSystem.
             spawned.AddComponent<ObjectKillerClass>().set(ObjectKillerClass.DIE_BY_TIME, spawned.GetComponent<ParticleSystem>().duration * 2);

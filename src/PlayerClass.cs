@@ -613,7 +613,7 @@ public class PlayerClass : MonoBehaviour {
     }
 
     private void spawnEffect(GameObject prefab_, Vector3 position_) {
-        GameObject effect = Instantiate(prefab_, position_, prefab_.transform.rotation) as GameObject;
+        GameObject effect = Instantiate(prefab_, position_, prefab_.transform.rotation);
         ParticleSystem ps = effect.GetComponent<ParticleSystem>();
         Destroy(effect, ps != null ? ps.duration : 1f);
     }

@@ -276,7 +276,7 @@ public class ShootAbility : BaseAbilityClass {
                 _data.addShot(false);
             }
 
-            GameObject obj = Instantiate(prefabToInst, spawnPos, dir) as GameObject;
+            GameObject obj = Instantiate(prefabToInst, spawnPos, dir);
             // Supercharged or swallowed shots go on a separate layer from normal shots.
             string layer = Owner.superCharged || swallowedState != SwallowedState.NOTHING ? "Unstoppable" : "Shot";
             obj.setLayerRecursively(LayerMask.NameToLayer(layer));

@@ -125,7 +125,7 @@ public class SuckAbility : BaseAbilityClass {
         Quaternion rotation = Quaternion.LookRotation(Owner.lookVector);
         // The shield sits one unit ahead of the head along the look direction and is moved there
         // again each physics step.
-        _suckInstance = Instantiate(suckPrefab, _headJoint.transform.position + Owner.lookVector * 1.0f, rotation) as GameObject;
+        _suckInstance = Instantiate(suckPrefab, _headJoint.transform.position + Owner.lookVector * 1.0f, rotation);
 
         CollisionMessageDispatcher dispatcher = _suckInstance.getOrAddComponent<CollisionMessageDispatcher>();
         // Trigger and particle hits from the spawned shield both route into handleSucked.

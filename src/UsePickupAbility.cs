@@ -85,7 +85,7 @@ public class UsePickupAbility : BaseAbilityClass {
     /// on its ball.
     /// </summary>
     protected override void OnActivate() {
-        GameObject obj = Instantiate(_heldPowerup.gameObject, Owner.centerOfWeight, Owner.transform.rotation) as GameObject;
+        GameObject obj = Instantiate(_heldPowerup.gameObject, Owner.centerOfWeight, Owner.transform.rotation);
         BasePowerupClass powerup = obj.GetComponent<BasePowerupClass>();
         powerup.set(Owner);
         powerup.gameObject.SetActive(true);

@@ -66,7 +66,7 @@ namespace Gameplay.Gamemodes.KingOfTheHill
             base.OnStart();
             // Layers may not be looked up while the component is constructed, so not in the field's
             // initialiser.
-            _playerSupportingLayers = (LayerMask)LayerMask.GetMask(new[] { "Tile" });
+            _playerSupportingLayers = LayerMask.GetMask(new[] { "Tile" });
         }
         protected override void OnUpdate()
         {
@@ -306,7 +306,7 @@ namespace Gameplay.Gamemodes.KingOfTheHill
                     Transform spawn = _flagInstance.GetComponentsInChildren<Transform>().FirstOrDefault(x => x.CompareTag("spawn"));
                     if (spawn != null)
                     {
-                        GameObject firework = Instantiate(_flagCapturedPEPrefab, spawn.position, _flagCapturedPEPrefab.transform.rotation) as GameObject;
+                        GameObject firework = Instantiate(_flagCapturedPEPrefab, spawn.position, _flagCapturedPEPrefab.transform.rotation);
                         float waitTime = 1.5f;
                         ParticleSystem ps = firework.GetComponentInChildren<ParticleSystem>();
                         if (ps != null)

@@ -63,7 +63,7 @@ namespace Gameplay.Gamemodes.Nootball
                 {
                     rot *= Quaternion.Euler(0, 0, 270);
                 }
-                GameObject pe = Instantiate(_onGoalMadePEPrefab, ball_.transform.position + (Vector3)goal_.Direction * _onGoalMadePESpawnOffset, rot) as GameObject;
+                GameObject pe = Instantiate(_onGoalMadePEPrefab, ball_.transform.position + (Vector3)goal_.Direction * _onGoalMadePESpawnOffset, rot);
                 ParticleSystem ps = pe.GetComponentInChildren<ParticleSystem>();
                 // Keeps the effect alive 20% longer than the particle duration so that the last
                 // particles can fade out.
@@ -186,7 +186,7 @@ namespace Gameplay.Gamemodes.Nootball
 
             PickupSpawnBlockClass[] locations = LevelClass.Instance.getPickupSpawnPoints().ToArray();
             PickupSpawnBlockClass location = locations[Random.Range(0, locations.Length)];
-            GameObject o = Instantiate(_footballPrefab.gameObject, location.transform.position, _footballPrefab.transform.rotation) as GameObject;
+            GameObject o = Instantiate(_footballPrefab.gameObject, location.transform.position, _footballPrefab.transform.rotation);
 
             _footballInstance = o.GetComponent<FootBallPowerupClass>();
             CollisionMessageDispatcher cmd = o.getOrAddComponent<CollisionMessageDispatcher>();
@@ -200,7 +200,7 @@ namespace Gameplay.Gamemodes.Nootball
 
             cmd.OnMessageDispatcherDestroyCallback.AddListener(OnBallDestroyed);
 
-            GameObject pe = Instantiate(_onBallSpawnPE, _footballInstance.transform.position, _onBallSpawnPE.transform.rotation) as GameObject;
+            GameObject pe = Instantiate(_onBallSpawnPE, _footballInstance.transform.position, _onBallSpawnPE.transform.rotation);
             float spawnPEDuration = 1;
             ParticleSystem ps = pe.GetComponent<ParticleSystem>();
             // A duration of 1 second is used when the effect has no ParticleSystem at its root.
