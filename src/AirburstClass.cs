@@ -46,8 +46,7 @@ public class AirburstClass : MonoBehaviour {
     private void OnTriggerEnter (Collider col_) {
         // kill sets killed before the component is destroyed, so triggers still queued in the same
         // frame are ignored.
-        bool alive = !killed;
-        if (alive) {
+        if (!killed) {
             handleHit(col_.gameObject);
         }
     }

@@ -187,8 +187,7 @@ public abstract class BaseAbilityClass : MonoBehaviour
         // Counts the use and raises the data event before the animation and OnActivate.
         abilityData.increaseUseTimes();
         IsActive = true;
-        var trigger = TriggerName;
-        Owner.animator.SetTrigger(trigger);
+        Owner.animator.SetTrigger(TriggerName);
         OnActivate();
         StartTime = Time.time;
     }

@@ -103,8 +103,7 @@ public class JumpAbility : BaseAbilityClass{
     public override bool canUse() {
         // A double jump is always allowed until used, so this is true whenever either jump is
         // still unspent.
-        bool tempCan = (canNormalJump || canDoubleJump) && base.canUse();
-        return tempCan;
+        return (canNormalJump || canDoubleJump) && base.canUse();
     }
 
     /// <summary>

@@ -116,8 +116,7 @@ public class SuckAbility : BaseAbilityClass {
     public override bool canUse() {
         // Requires more energy than the minimum shield time would drain, so a block can always
         // last its minimum duration.
-        bool tempCan = (Owner.currentEnergy > (Owner.stats.shieldMinTime * Owner.stats.energyBarDrainRate));
-        return tempCan && base.canUse();
+        return (Owner.currentEnergy > (Owner.stats.shieldMinTime * Owner.stats.energyBarDrainRate)) && base.canUse();
     }
 
     protected override void OnActivate() {

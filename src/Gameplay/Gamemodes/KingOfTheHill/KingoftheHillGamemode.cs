@@ -215,11 +215,10 @@ namespace Gameplay.Gamemodes.KingOfTheHill
         {
             foreach (PlayerClass player in LevelClass.Instance.activePlayers)
             {
-                PlayerClass playerIt = player;
                 // Players sharing a team value join one TeamData, but NO_TEAM players each get a
                 // TeamData of their own, so in free-for-all every player is a one-member team.
-                TeamData team = _teams.FirstOrDefault(x => x.getTeam() == playerIt.playerData.team);
-                if (team == null || playerIt.playerData.team == Team.NO_TEAM)
+                TeamData team = _teams.FirstOrDefault(x => x.getTeam() == player.playerData.team);
+                if (team == null || player.playerData.team == Team.NO_TEAM)
                 {
                     team = new TeamData();
                     _teams.Add(team);
