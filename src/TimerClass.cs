@@ -99,14 +99,13 @@ public class TimerClass : MonoBehaviour
             _value += tickingUp ? Time.fixedDeltaTime : -Time.fixedDeltaTime;
         }
 
-        // Despite their names, minutes holds hours, seconds holds minutes and milliseconds holds
-        // seconds. For example 3725 s gives 1, 2 and 5.
-        int minutes = (int)(_value / 3600f);
-        int seconds = (int)((_value - minutes*3600) / 60f);
-        int milliseconds = (int)(_value%60f);
+        // For example 3725 s gives 1 hour, 2 minutes and 5 seconds.
+        int hours = (int)(_value / 3600f);
+        int minutes = (int)((_value - hours*3600) / 60f);
+        int seconds = (int)(_value%60f);
         // This is the total whole seconds, and a listener fires once each time it changes. Seconds
         // skipped in one step, or repeated after reset, are not reported.
-        int secondCount = milliseconds + seconds*60 + minutes * 3600;
+        int secondCount = seconds + minutes*60 + hours * 3600;
 
         if (_lastCheckedSecond != secondCount)
         {
@@ -128,9 +127,9 @@ public class TimerClass : MonoBehaviour
         if (_minutesNrs != null)
         {
             // Only the minutes and seconds parts are displayed; hours are not.
-            setValue(seconds, _minutesNrs);
+            setValue(minutes, _minutesNrs);
         }
-        setValue(milliseconds, _secondsNrs);
+        setValue(seconds, _secondsNrs);
     }
 
     #endregion
