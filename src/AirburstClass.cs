@@ -154,7 +154,7 @@ public class AirburstClass : MonoBehaviour {
         }
 
         // trigger a detectionsphere around the midpoint. apply explosion forces.
-        Collider[] colliders = Physics.OverlapSphere(midpoint, onSCCExplosionRadius, PlayerClass.IGNORE_ALL_PLAYER_MASK, QueryTriggerInteraction.Ignore);
+        Collider[] colliders = Physics.OverlapSphere(midpoint, onSCCExplosionRadius, PlayerClass.ALL_PLAYERS_MASK, QueryTriggerInteraction.Ignore);
         foreach (Collider col in colliders) {
             Debug.Log("hit collider with name: " + col.name);
             PlayerClass player = col.GetComponent<PlayerClass>();

@@ -22,10 +22,10 @@ public class PlayerClass : MonoBehaviour {
     private const string SUPERCHARGE_KEY = "superCharged";
 
     /// <summary>
-    /// The four player layers "Player1".."Player4". Despite the name it selects players: the
-    /// charged shot clash uses it to find whom to push.
+    /// The four player layers "Player1".."Player4". The charged shot clash uses it to find whom to
+    /// push.
     /// </summary>
-    public static int IGNORE_ALL_PLAYER_MASK { get { return LayerMask.GetMask("Player1", "Player2", "Player3", "Player4"); } }
+    public static int ALL_PLAYERS_MASK { get { return LayerMask.GetMask("Player1", "Player2", "Player3", "Player4"); } }
 
     #region fields
     /// <summary>
@@ -125,7 +125,7 @@ public class PlayerClass : MonoBehaviour {
     /// <summary>
     /// Everything but players and this player's own layer.
     /// </summary>
-    int groundMask { get { return ~(IGNORE_ALL_PLAYER_MASK | (1 << gameObject.layer)); } }
+    int groundMask { get { return ~(ALL_PLAYERS_MASK | (1 << gameObject.layer)); } }
     #endregion
 
     #region set up, spawn and death
