@@ -276,19 +276,19 @@ public class ShootAbility : BaseAbilityClass {
                 _data.addShot(false);
             }
 
-            GameObject obj = Instantiate(prefabToInst, spawnPos, dir);
+            GameObject shot = Instantiate(prefabToInst, spawnPos, dir);
             // Supercharged or swallowed shots go on a separate layer from normal shots.
             string layer = Owner.superCharged || swallowedState != SwallowedState.NOTHING ? "Unstoppable" : "Shot";
-            obj.setLayerRecursively(LayerMask.NameToLayer(layer));
-            obj.getOrAddComponent<PropulsionClass>().set(obj.transform.forward * shotSpeed, Vector3.zero);
+            shot.setLayerRecursively(LayerMask.NameToLayer(layer));
+            shot.getOrAddComponent<PropulsionClass>().set(shot.transform.forward * shotSpeed, Vector3.zero);
             // Lifetime equals range over speed; a range of 20 at speed 10 lives 2 seconds.
             float time = maxTravelDistance / shotSpeed;
-            obj.getOrAddComponent<AirburstClass>().set(this, Owner.superCharged || (swallowedState != SwallowedState.NOTHING), time);
+            shot.getOrAddComponent<AirburstClass>().set(this, Owner.superCharged || (swallowedState != SwallowedState.NOTHING), time);
             if (swallowedState != SwallowedState.NOTHING) Owner.OnSpit();
 
             // The SuckAbility only catches shots tagged airBurst, so charged or swallowed shots
             // cannot be sucked.
-            obj.tag = (Owner.superCharged || (swallowedState != SwallowedState.NOTHING)) ? "SuperCharge" : "airBurst";
+            shot.tag = (Owner.superCharged || (swallowedState != SwallowedState.NOTHING)) ? "SuperCharge" : "airBurst";
 
         }
 

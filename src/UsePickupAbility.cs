@@ -85,8 +85,8 @@ public class UsePickupAbility : BaseAbilityClass {
     /// on its ball.
     /// </summary>
     protected override void OnActivate() {
-        GameObject obj = Instantiate(_heldPowerup.gameObject, Owner.centerOfWeight, Owner.transform.rotation);
-        BasePowerupClass powerup = obj.GetComponent<BasePowerupClass>();
+        GameObject powerupObject = Instantiate(_heldPowerup.gameObject, Owner.centerOfWeight, Owner.transform.rotation);
+        BasePowerupClass powerup = powerupObject.GetComponent<BasePowerupClass>();
         powerup.set(Owner);
         powerup.gameObject.SetActive(true);
         powerup.activate();

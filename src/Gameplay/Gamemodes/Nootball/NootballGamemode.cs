@@ -186,10 +186,10 @@ namespace Gameplay.Gamemodes.Nootball
 
             PickupSpawnBlockClass[] locations = LevelClass.Instance.getPickupSpawnPoints().ToArray();
             PickupSpawnBlockClass location = locations[Random.Range(0, locations.Length)];
-            GameObject o = Instantiate(_footballPrefab.gameObject, location.transform.position, _footballPrefab.transform.rotation);
+            GameObject ballObject = Instantiate(_footballPrefab.gameObject, location.transform.position, _footballPrefab.transform.rotation);
 
-            _footballInstance = o.GetComponent<FootBallPowerupClass>();
-            CollisionMessageDispatcher cmd = o.getOrAddComponent<CollisionMessageDispatcher>();
+            _footballInstance = ballObject.GetComponent<FootBallPowerupClass>();
+            CollisionMessageDispatcher cmd = ballObject.getOrAddComponent<CollisionMessageDispatcher>();
 
             _footballInstance.set(null);
             _footballInstance.gameObject.SetActive(true);
