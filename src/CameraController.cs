@@ -175,15 +175,15 @@ public class CameraController : MonoBehaviour {
         //vektor from current position to targetPosition
         Vector3 dir = _targetPosition - _body.position;
         //Magnitude -> distance from current position to targetposition
-        float normalDir = dir.magnitude;
+        float distance = dir.magnitude;
         //distance is greater than zero
-        if (normalDir > 0f){
+        if (distance > 0f){
             //direction the camera wants to go
-            Vector3 camDir = dir / normalDir;
+            Vector3 camDir = dir / distance;
             //squared current speed of the camera
-            float camRequiredSquareSpeed = _body.velocity.sqrMagnitude;
+            float camSquareSpeed = _body.velocity.sqrMagnitude;
             //if the target can be reached within the next fixedUpdate
-            if (normalDir * normalDir <= camRequiredSquareSpeed * Time.fixedDeltaTime * Time.fixedDeltaTime)
+            if (distance * distance <= camSquareSpeed * Time.fixedDeltaTime * Time.fixedDeltaTime)
             {
                 //directly set the position
                 _body.MovePosition(_targetPosition);
@@ -348,10 +348,10 @@ public class CameraController : MonoBehaviour {
     /// </summary>
     private void clampZoom()
     {
-        Rect levelRectPadded = levelRectNegativePadding;
-        float levelRatio = levelRectPadded.width / levelRectPadded.height;
+        Rect levelRectInside = levelRectNegativePadding;
+        float levelRatio = levelRectInside.width / levelRectInside.height;
         // Uses whichever side of the level limits the fit at this aspect, expressed as a height.
-        float longerSide = levelRatio > Camera.main.aspect ? levelRectPadded.width / Camera.main.aspect : levelRectPadded.height;
+        float longerSide = levelRatio > Camera.main.aspect ? levelRectInside.width / Camera.main.aspect : levelRectInside.height;
         float maxDistance = longerSide * 0.5f / Mathf.Tan(Camera.main.fieldOfView * 0.5f * Mathf.Deg2Rad);
         float newZ = Mathf.Max(_body.position.z, -maxDistance);
         transform.position = new Vector3(transform.position.x, transform.position.y, newZ);
