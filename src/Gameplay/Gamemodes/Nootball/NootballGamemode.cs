@@ -194,9 +194,9 @@ namespace Gameplay.Gamemodes.Nootball
             _footballInstance.set(null);
             _footballInstance.gameObject.SetActive(true);
             _footballInstance.activate();
-            // 4 is the tracking key, and removeTrackedObject in OnBallDestroyed must use the same
-            // key.
-            LevelClass.Instance.OSArrowController.AddTrackedObject(_footballInstance.getPosition, 4);
+            // The ball takes the first tracking slot after the players' ones, and
+            // removeTrackedObject in OnBallDestroyed must use the same slot.
+            LevelClass.Instance.OSArrowController.AddTrackedObject(_footballInstance.getPosition, GlobalVariables.instance.maxPlayerCount);
 
             cmd.OnMessageDispatcherDestroyCallback.AddListener(OnBallDestroyed);
 
@@ -241,7 +241,7 @@ namespace Gameplay.Gamemodes.Nootball
         {
             _footballInstance = null;
 
-            LevelClass.Instance.OSArrowController.removeTrackedObject(4);
+            LevelClass.Instance.OSArrowController.removeTrackedObject(GlobalVariables.instance.maxPlayerCount);
 
             // A ball is respawned here only when no respawn is already scheduled and the game is
             // not ending. This covers balls destroyed outside goals.
