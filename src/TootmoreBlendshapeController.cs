@@ -27,7 +27,7 @@ public class TootmoreBlendshapeController : MonoBehaviour {
   }
 
   private void OnPlayerStatisticsUpdated(PlayerStatistics statistics_, string eventData_) {
-    // Mend: a background that LevelClass.updateEnvironment replaced stays a listener after it is
+    // A background that LevelClass.updateEnvironment replaced stays a listener after it is
     // destroyed, and its heads are gone.
     if (this == null) {
       return;

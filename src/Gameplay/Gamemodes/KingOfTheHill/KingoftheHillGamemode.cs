@@ -190,8 +190,8 @@ namespace Gameplay.Gamemodes.KingOfTheHill
             // Runs after _teams is cleared so OnResetCurrentHill reaches no teams; materials and
             // spawn locks are still restored.
             resetCurrentHill();
-            // Mend: as in SwitchHill; a rematch's first hill counted as captured by nobody, so it
-            // threw on colouring and could never be captured.
+            // As in SwitchHill; else a rematch's first hill counts as captured by nobody, so it
+            // throws on colouring and can never be captured.
             _isCaptured = false;
             if (_flagInstance != null)
             {
@@ -696,7 +696,7 @@ namespace Gameplay.Gamemodes.KingOfTheHill
         }
         public float getLastTimePlayerLeftHill()
         {
-            // Mend: a team mate who never stood on the hill has no stay; Last() threw for him.
+            // A team mate who never stood on the hill has no stay, and Last() would throw for him.
             return _hillTimes.Count > 0 ? _hillTimes.Last().second : float.MinValue;
         }
         public void setPlayer(PlayerClass player_)

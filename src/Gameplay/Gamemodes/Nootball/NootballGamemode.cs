@@ -28,8 +28,8 @@ namespace Gameplay.Gamemodes.Nootball
             if (_footballInstance != null)
             {
                 LevelClass.Instance.looseObjects.Remove(_footballInstance.gameObject);
-                // Mend: scheduled before the points are given, so that a goal that ends the game
-                // has it cancelled by OnGameOverDetails (the ball came back on the game-over screen).
+                // Scheduled before the points are given, so that a goal that ends the game has it
+                // cancelled by OnGameOverDetails (else the ball comes back on the game-over screen).
                 Invoke("spawnNootBall", timeUntilBallRespawn);
                 PlayerClass lastUser = ball_.lastUser;
                 if (lastUser == null)
