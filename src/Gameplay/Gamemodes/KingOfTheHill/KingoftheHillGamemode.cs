@@ -338,36 +338,36 @@ namespace Gameplay.Gamemodes.KingOfTheHill
                 // overwrite them; resetIslandMaterials clears this for the next hill.
                 _islandOriginalMaterials = _currentHill.blocks.Select(x => x.getMaterial()).ToArray();
             }
-            Material untagged = null;
-            Material shootyUntagged = null;
+            Material blockMaterial = null;
+            Material shootyMaterial = null;
             TeamData teamData = getCapturingTeam();
             if (_isCaptured)
             {
                 if (LevelClass.Instance.gameData.teamsEnabled)
                 {
                     Team team = teamData.getTeam();
-                    untagged = _currentHill.parentLevel.EnvironmentData.getKothTaggedMaterial(team);
-                    shootyUntagged = _currentHill.parentLevel.EnvironmentData.getKothTaggedShootyMaterial(team);
+                    blockMaterial = _currentHill.parentLevel.EnvironmentData.getKothTaggedMaterial(team);
+                    shootyMaterial = _currentHill.parentLevel.EnvironmentData.getKothTaggedShootyMaterial(team);
                 }
                 else
                 {
                     int index = teamData.getPlayerData(0).Player.playerData.playerIndex - 1;
-                    untagged = _currentHill.parentLevel.EnvironmentData.getKothTaggedMaterial(index);
-                    shootyUntagged = _currentHill.parentLevel.EnvironmentData.getKothTaggedShootyMaterial(index);
+                    blockMaterial = _currentHill.parentLevel.EnvironmentData.getKothTaggedMaterial(index);
+                    shootyMaterial = _currentHill.parentLevel.EnvironmentData.getKothTaggedShootyMaterial(index);
                 }
             }
             else
             {
-                untagged = _currentHill.parentLevel.EnvironmentData.getKothUntaggedMaterial();
-                shootyUntagged = _currentHill.parentLevel.EnvironmentData.getKothUntaggedShootyMaterial();
+                blockMaterial = _currentHill.parentLevel.EnvironmentData.getKothUntaggedMaterial();
+                shootyMaterial = _currentHill.parentLevel.EnvironmentData.getKothUntaggedShootyMaterial();
             }
             foreach (BaseBlockClass block in _currentHill.blocks)
             {
                 if (block is ShootyBlockClass)
                 {
-                    block.setMaterial(shootyUntagged);
+                    block.setMaterial(shootyMaterial);
                 }
-                else { block.setMaterial(untagged); }
+                else { block.setMaterial(blockMaterial); }
             }
         }
 
